@@ -1,0 +1,6 @@
+internal enum EditState
+{
+    None = 0,
+    Narrow = 1,
+    Big = 2,
+}

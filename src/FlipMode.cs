@@ -1,0 +1,5 @@
+public enum FlipMode
+{
+    RightToLeft = 0,
+    LeftToRight = 1,
+}

@@ -1,0 +1,31 @@
+using DG.Tweening;
+using UnityEngine;
+using qhEvent;
+using qhUtil;
+
+public class IndexEnviromentCtrl : MonoBehaviour
+{
+    void Start()
+    {
+        GlobalEvent.subscribe(GlobalEventID.IntoFreeModeModelDes, onFreeOpMode);
+    }
+
+    void OnDestroy()
+    {
+        GlobalEvent.unsubscribe(GlobalEventID.IntoFreeModeModelDes, onFreeOpMode);
+    }
+
+
+
+    /// <summary>
+    /// The environment stops rotating while free mode is active and resumes when it ends.
+    /// </summary>
+    bool onFreeOpMode(object sender, bool e)
+    {
+        GetComponent<RotateYAxis>().EnableRotate(!e);
+        return true;
+    }
+
+
+
+}

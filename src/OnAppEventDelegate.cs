@@ -1,0 +1,1 @@
+public delegate void OnAppEventDelegate(int name, string[] param);

@@ -1,0 +1,1 @@
+public delegate float[] funSmooth(float[] in_);
