@@ -17,7 +17,7 @@ public class BuildWordsUtil
         // the prefix entry plus the shape entry.
         if (colorId >= 0)
         {
-            var item = CF_ModelTexture_DataSetBase.Instance.getItem(colorId);
+            var item = CF_ModelTexture.Instance.getItem(colorId);
             UnityEngine.Debug.Log(dorlaTor.LangManager.GetTextItem(330));
             UnityEngine.Debug.Log(dorlaTor.LangManager.GetTextItem(colorId + 103));
             UnityEngine.Debug.Log(dorlaTor.LangManager.GetTextItem(shapeId + 183));
@@ -55,7 +55,7 @@ public class BuildWordsUtil
     /// <returns></returns>
     public static string getDetail(DateTime date,int colorId,int shapeId)
     {
-        var shap = CF_ModelShpae_DataSetBase.Instance.getItem(shapeId);
+        var shap = CF_ModelShapeLink.Instance.getItem(shapeId);
 
         var clendar = new ChineseCalendar(date);
 
@@ -74,7 +74,7 @@ public class BuildWordsUtil
         // As in getName, a negative colorId omits the colour clause.
         if (colorId >= 0)
         {
-            var item = CF_ModelTexture_DataSetBase.Instance.getItem(colorId);
+            var item = CF_ModelTexture.Instance.getItem(colorId);
             return clendar.GanZhiDateString + "制成此器。该器物造型别致，通体" + item.name + "，完成度高，质量上乘，堪称佳作。" + shap.res_name;
         }
         return clendar.GanZhiDateString + "制成此器。该器物造型别致，完成度高，质量上乘，堪称佳作。" + shap.res_name;

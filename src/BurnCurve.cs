@@ -125,7 +125,7 @@ public class BurnCurve : ModelController
 		curDB = 0;
 		tempBar.value = TempInitValue;
 		txtBurnTimer.gameObject.SetActive(false);
-		qhEvent.GlobalEvent.fire(qhEventType.EVT_ShowUICurve, gameObject, 0);
+		qhEvent.GlobalEvent.fire(qhEvent.ID.burn_start, gameObject, 0);
 		// The extra 3 s covers the countdown, so with BurnTime 10 the attempt fails once
 		// samplingTime reaches 13.
 		maxSampleTime = BurnTime + 3;
@@ -248,7 +248,7 @@ public class BurnCurve : ModelController
 		finishUI.SetActive(false);
 		photoUI.SetActive(true);
 		burnBg.SetActive(false);
-		qhEvent.GlobalEvent.fire(qhEventType.EVT_BurnFinishConfirm, null, true);
+		qhEvent.GlobalEvent.fire(qhEvent.ID.burn_finish, null, true);
 	}
 
 	public void reset()
@@ -352,7 +352,7 @@ public class BurnCurve : ModelController
 		}
 
 		isSampling = false;
-		qhEvent.GlobalEvent.fire(qhEventType.EVT_BurnCurveSampleFinish, gameObject, bBurnFailed);
+		qhEvent.GlobalEvent.fire(qhEvent.ID.EVT_BurnCurveSampleFinish, gameObject, bBurnFailed);
 		qhUtil.Misc.DisableMicrophone();
 		if (noiseScript != null)
 		{
@@ -386,7 +386,7 @@ public class BurnCurve : ModelController
 		countdown.GetChild(0).gameObject.SetActive(true);
 		yield return new WaitForSeconds(1);
 		countdown.GetChild(0).gameObject.SetActive(false);
-		qhEvent.GlobalEvent.fire(qhEventType.EVT_BurnCurveCountDownFin, gameObject, 0);
+		qhEvent.GlobalEvent.fire(qhEvent.ID.burn_countdown_end, gameObject, 0);
 	}
 
 	void UpdateBurnTimer()

@@ -113,7 +113,7 @@ public class CharInfo : Singleton<CharInfo>
 		mData.mGold = g;
 		mbDirty = true;
 
-		qhEvent.GlobalEvent.fire (qhLogicEvent.LE_PlayerGoldChanged, this, new Vector2Int(g, inc));
+		qhEvent.GlobalEvent.fire (qhEvent.ID.charinfo_gold_changed, this, new Vector2Int(g, inc));
 		return true;
 	}
 
@@ -123,7 +123,7 @@ public class CharInfo : Singleton<CharInfo>
 			mData.mLanguage = value;
 			mbDirty = true;
 
-			qhEvent.GlobalEvent.fire (qhLogicEvent.LE_UILanguageChanged, this, value);
+			qhEvent.GlobalEvent.fire (qhEvent.ID.ui_lang_change, this, value);
 		} 
 	}
 
@@ -163,7 +163,7 @@ public class CharInfo : Singleton<CharInfo>
 		mData.mFinishedTaskId.Add (_id);
 		mbDirty = true;
 
-		qhEvent.GlobalEvent.fire (qhLogicEvent.LE_TaskFinished, this, _id);
+		qhEvent.GlobalEvent.fire (qhEvent.ID.charinfo_task_finish, this, _id);
 
 		return true;
 	}
@@ -180,7 +180,7 @@ public class CharInfo : Singleton<CharInfo>
 		mData.mReceivedTaskId.Add (_id);
 		mbDirty = true;
 
-		qhEvent.GlobalEvent.fire (qhLogicEvent.LE_TaskReceived, this, _id);
+		qhEvent.GlobalEvent.fire (qhEvent.ID.charinfo_task_receive, this, _id);
 		return true;
 	}
 
@@ -196,7 +196,7 @@ public class CharInfo : Singleton<CharInfo>
 		mData.mBoughtModelId.Add (_id);
 		mbDirty = true;
 
-		qhEvent.GlobalEvent.fire (qhLogicEvent.LE_ModelBought, this, _id);
+		qhEvent.GlobalEvent.fire (qhEvent.ID.charinfo_bought_model, this, _id);
 		return true;
 	}
 
@@ -212,7 +212,7 @@ public class CharInfo : Singleton<CharInfo>
 		mData.mBoughtTextureId.Add (_id);
 		mbDirty = true;
 
-		qhEvent.GlobalEvent.fire (qhLogicEvent.LE_TextureBought, this, _id);
+		qhEvent.GlobalEvent.fire (qhEvent.ID.charinfo_bought_texture, this, _id);
 		return true;
 	}
 
@@ -229,7 +229,7 @@ public class CharInfo : Singleton<CharInfo>
 		mData.mSoldModelName.Add (name);
 		mbDirty = true;
 
-		qhEvent.GlobalEvent.fire (qhLogicEvent.LE_ModelSold, this, name);
+		qhEvent.GlobalEvent.fire (qhEvent.ID.charinfo_sold_model, this, name);
 		return true;
 	}
 

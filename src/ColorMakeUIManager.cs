@@ -46,11 +46,11 @@ public class ColorMakeUIManager : ModelController {
     private Vector3 incGoldPosition;
     // Use this for initialization
     void Start () {
-        qhEvent.GlobalEvent.subscribe<int>((int)UIEventCode.GlazeColorClick, OnGlazeColorClick);
-        qhEvent.GlobalEvent.subscribe<int>((int)UIEventCode.MainTextureClick, OnMainTextureClick);
-        qhEvent.GlobalEvent.subscribe<int>((int)UIEventCode.NarrowColorClick, OnNarrowColorClick);
-        qhEvent.GlobalEvent.subscribe<int>((int)UIEventCode.NarrowTextureClick, OnNarrowTextureClick);
-        qhEvent.GlobalEvent.subscribe<int>((int)UIEventCode.NarrowFromOutside, ResetMoneyAndButton);
+        qhEvent.GlobalEvent.subscribe<int>(ID.makeprocess_glazecolor_onclick, OnGlazeColorClick);
+        qhEvent.GlobalEvent.subscribe<int>(ID.makeprocess_maintexture_onclick, OnMainTextureClick);
+        qhEvent.GlobalEvent.subscribe<int>(ID.makeprocess_narrowcolor_onclick, OnNarrowColorClick);
+        qhEvent.GlobalEvent.subscribe<int>(ID.makeprocess_narrowtexture_onclick, OnNarrowTextureClick);
+        qhEvent.GlobalEvent.subscribe<int>(ID.makeprocess_resetbutton, ResetMoneyAndButton);
 
         InitButton();
 
@@ -67,11 +67,11 @@ public class ColorMakeUIManager : ModelController {
 		// Calls the base OnDestroy first, then drops every event subscription made in Start so the
 		// global event bus never calls into a destroyed object.
 		base.OnDestroy ();
-		qhEvent.GlobalEvent.unsubscribe<int> ((int)UIEventCode.GlazeColorClick, OnGlazeColorClick);
-		qhEvent.GlobalEvent.unsubscribe<int> ((int)UIEventCode.MainTextureClick, OnMainTextureClick);
-		qhEvent.GlobalEvent.unsubscribe<int> ((int)UIEventCode.NarrowColorClick, OnNarrowColorClick);
-        qhEvent.GlobalEvent.unsubscribe<int>((int)UIEventCode.NarrowTextureClick, OnNarrowTextureClick);
-        qhEvent.GlobalEvent.unsubscribe<int>((int)UIEventCode.NarrowFromOutside, ResetMoneyAndButton);
+		qhEvent.GlobalEvent.unsubscribe<int> (ID.makeprocess_glazecolor_onclick, OnGlazeColorClick);
+		qhEvent.GlobalEvent.unsubscribe<int> (ID.makeprocess_maintexture_onclick, OnMainTextureClick);
+		qhEvent.GlobalEvent.unsubscribe<int> (ID.makeprocess_narrowcolor_onclick, OnNarrowColorClick);
+        qhEvent.GlobalEvent.unsubscribe<int>(ID.makeprocess_narrowtexture_onclick, OnNarrowTextureClick);
+        qhEvent.GlobalEvent.unsubscribe<int>(ID.makeprocess_resetbutton, ResetMoneyAndButton);
 	}
 
 	
@@ -122,7 +122,7 @@ public class ColorMakeUIManager : ModelController {
     /// </summary>
     private void ShowColorPanel()
     {
-        GlobalEvent.fire<string>((int)UIEventCode.DoDemonEffect, this, string.Empty);
+        GlobalEvent.fire<string>(ID.makeprocess_showcolorpanel, this, string.Empty);
 
         if (isColorButtonActive)
         {
@@ -148,12 +148,12 @@ public class ColorMakeUIManager : ModelController {
         if (narrowTexturePanel.activeSelf)
         {
             textureButtonLang.setId(70);
-            GlobalEvent.fire<string>((int)UIEventCode.ShowNarrowBrush, this, string.Empty);
+            GlobalEvent.fire<string>(ID.makeprocess_shownarrowtexturepanel, this, string.Empty);
         }
         else
         {
             textureButtonLang.setId(15);
-            GlobalEvent.fire<string>((int)UIEventCode.ShowMainTexture, this, string.Empty);
+            GlobalEvent.fire<string>(ID.makeprocess_showmaintexturepanel, this, string.Empty);
         }
 
         // When the texture panel is already open, a second tap swaps the big and narrow panels
@@ -177,7 +177,7 @@ public class ColorMakeUIManager : ModelController {
     {
         HideAllPanel();
         ResetMoneyAndButton();
-        GlobalEvent.fire<object>((int)UIEventCode.FrontPivot, null, null);
+        GlobalEvent.fire<object>(ID.makeprocess_showbook, null, null);
     }
 
     IEnumerator SwtichPanelAnim()
@@ -352,7 +352,7 @@ public class ColorMakeUIManager : ModelController {
 
         ChangeButtonSize(index);
         ChangeButtonState(index);
-        GlobalEvent.fire((int)UIEventCode.OnControlButtonClick, null, index);
+        GlobalEvent.fire(ID.makeprocess_changepanelstate, null, index);
     }
 
     /// <summary>
@@ -468,7 +468,7 @@ public class ColorMakeUIManager : ModelController {
     public bool OnNarrowTextureClick(object sender, int temp)
     {
         CF_ModelTexture_DataEntry d = CF_ModelTexture.Instance.getItemByIdx(temp);
-        GlobalEvent.fire((int)UIEventCode.UIGetTextureData, null, temp);
+        GlobalEvent.fire(ID.UIGetTextureData, null, temp);
         makeUtil.OnTextureClick(d);
         state = EditState.Narrow;
 
@@ -606,7 +606,7 @@ public class ColorMakeUIManager : ModelController {
                         {
                             state = EditState.None;
                         }
-                        GlobalEvent.fire((int)UIEventCode.TurnPage, this, 0);
+                        GlobalEvent.fire(ID.TurnPage, this, 0);
                     }),
                     msgBox.ButtonArg.Cancel ()
                 });

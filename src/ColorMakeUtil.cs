@@ -101,8 +101,8 @@ public class ColorMakeUtil : MonoBehaviour
 
     public void OnGlazeColorClick(int id)                                                                                //施釉按钮点击(这个id不是索引)
     {
-        CF_ModelTexture_DataEntry entry = CF_ModelTexture_DataEntry.Instance.getItemByIdx(id);
-        CF_ModelColor_DataEntry item= CF_ModelColor_DataEntry.Instance.getItem(entry.color_id);
+        CF_ModelTexture_DataEntry entry = CF_ModelTexture.Instance.getItemByIdx(id);
+        CF_ModelColor_DataEntry item= CF_ModelColor.Instance.getItem(entry.color_id);
         // Entry 53 is the colorless glaze: it keeps existing decoration and only swaps the glaze.
         // Every other glaze resets the model and clears main and narrow data first.
         if(entry.ID==53)                                                                                                //无色情况
@@ -724,7 +724,7 @@ public class ColorMakeUtil : MonoBehaviour
         {
             return;
         }
-        CF_ModelColor_DataEntry item = CF_ModelColor_DataEntry.Instance.getItem(type);
+        CF_ModelColor_DataEntry item = CF_ModelColor.Instance.getItem(type);
         Texture t = Singleton<AssetMgr>.Instance.LoadAsset<Texture>(picture_path_dir + item.res_name + picture_type_name);      // 通过路径取得变化资源 
         // Color entry type 2 fills the base kiln layer, type 1 the extra overlay layer.
         if (item.type==2)
@@ -753,8 +753,8 @@ public class ColorMakeUtil : MonoBehaviour
             SetGlazeColor("default");
             return;
         }
-        CF_ModelTexture_DataEntry entry =CF_ModelTexture_DataEntry.Instance.getItem(id);
-        CF_ModelColor_DataEntry item =CF_ModelColor_DataEntry.Instance.getItem(entry.color_id);
+        CF_ModelTexture_DataEntry entry =CF_ModelTexture.Instance.getItem(id);
+        CF_ModelColor_DataEntry item =CF_ModelColor.Instance.getItem(entry.color_id);
 
         SetGlazeColor(item.res_name);
     }
@@ -773,7 +773,7 @@ public class ColorMakeUtil : MonoBehaviour
             SetMainTextureByPhotoPath(currentTexedData.maintexturePath);
             return;
         }
-        CF_ModelTexture_DataEntry entry = CF_ModelTexture_DataEntry.Instance.getItem(textureID);
+        CF_ModelTexture_DataEntry entry = CF_ModelTexture.Instance.getItem(textureID);
         ChangeMainTexture(entry.res_name, colorID);
     }
 

@@ -64,8 +64,8 @@ public class DisplayModelManager : ModelController
         // exactly one page.
         cameraWidth = Camera.main.orthographicSize * Camera.main.pixelWidth / Camera.main.pixelHeight * 2;
 
-        GlobalEvent.subscribe(GlobalEventID.IndexModeDisplayUI, onDisplayModelActivate);
-        GlobalEvent.subscribe(GlobalEventID.IndexRemoveOneModel, OnModelRemove);
+        GlobalEvent.subscribe<bool>(ID.display_model_activate, onDisplayModelActivate);
+        GlobalEvent.subscribe<DisplayModelInfo.Node>(ID.display_model_remove, OnModelRemove);
     }
 
     void Start()
@@ -75,7 +75,7 @@ public class DisplayModelManager : ModelController
         onDisplayModelActivate(this, false);
         if (Singleton<CharInfo>.Instance.FromWorkShopOrder)
         {
-            GlobalEvent.fire(GlobalEventID.IndexModeDisplayUI, this, true);
+            GlobalEvent.fire(ID.display_model_activate, this, true);
             Singleton<CharInfo>.Instance.LastDisplayModelIdx = 0;
             Singleton<CharInfo>.Instance.MarkFromWorkShopOrder(0);
         }
@@ -87,8 +87,8 @@ public class DisplayModelManager : ModelController
     {
         base.OnDestroy();
 
-        GlobalEvent.unsubscribe(GlobalEventID.IndexModeDisplayUI, onDisplayModelActivate);
-        GlobalEvent.unsubscribe(GlobalEventID.IndexRemoveOneModel, OnModelRemove);
+        GlobalEvent.unsubscribe<bool>(ID.display_model_activate, onDisplayModelActivate);
+        GlobalEvent.unsubscribe<DisplayModelInfo.Node>(ID.display_model_remove, OnModelRemove);
     }
 
     bool OnModelRemove(object obj, DisplayModelInfo.Node node)
@@ -99,7 +99,7 @@ public class DisplayModelManager : ModelController
         StartCoroutine(modelPosAnimBack());
         isRemoving = true;
         
-        GlobalEvent.fire(GlobalEventID.RefreshIndexDisplayModelNum, this, prev);
+        GlobalEvent.fire(ID.display_model_change, this, prev);
         return true;
     }
 
@@ -163,8 +163,8 @@ public class DisplayModelManager : ModelController
                 switch (showMode)
                 {
                     case ShowMode.IndexUI:
-                        GlobalEvent.fire(GlobalEventID.IndexModeDisplayUI, this, true);
-                        GlobalEvent.fire(GlobalEventID.RefreshIndexDisplayModelNum, this, Singleton<DisplayModelInfo>.Instance.CurModel);
+                        GlobalEvent.fire(ID.display_model_activate, this, true);
+                        GlobalEvent.fire(ID.display_model_change, this, Singleton<DisplayModelInfo>.Instance.CurModel);
                         break;
                     case ShowMode.ModelDisplay:
                         {    
@@ -277,7 +277,7 @@ public class DisplayModelManager : ModelController
             Vector2 mdv = tl[tl.Count - 1].mPosition - tl[0].mPosition;
             if (mdv.x > 0)
             {
-                GlobalEvent.fire(GlobalEventID.IndexModeDisplayUI, this, true);
+                GlobalEvent.fire(ID.display_model_activate, this, true);
             }
             return;
         }
@@ -394,7 +394,7 @@ public class DisplayModelManager : ModelController
         if (next != null)
             next.model.SetActive(false);
 
-        GlobalEvent.fire(GlobalEventID.IntoFreeModeModelDes, this, true);
+        GlobalEvent.fire(ID.display_model_freemode, this, true);
     }
 
     void ExitFreeOpMode()
@@ -413,7 +413,7 @@ public class DisplayModelManager : ModelController
         if (next != null)
             next.model.SetActive(true);
 
-        GlobalEvent.fire(GlobalEventID.IntoFreeModeModelDes, this, false);
+        GlobalEvent.fire(ID.display_model_freemode, this, false);
     }
 
     /// <summary>

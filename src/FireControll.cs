@@ -89,7 +89,7 @@ public class FireControll : MonoBehaviour
         fireBackGround.enabled = false;
         blowSound.enabled = false;
         // Must be unsubscribed when the fire finishes, as FirePot does, or input keeps arriving.
-        qhEvent.GlobalEvent.subscribe<WB_Microphone>((int)NetworkConfig.UDPMsgType.MSG_SPEECHANALYZE_CC2U, onMicroPhoneInput);
+        qhEvent.GlobalEvent.subscribe<WB_Microphone>(qhEvent.ID.input_microphone, onMicroPhoneInput);
         qhUtil.Misc.EnableMicrophone();
         InteractTest.isRecording = true;
         changeMat.SetFloat("_Fire_Power", 0);
@@ -187,7 +187,7 @@ public class FireControll : MonoBehaviour
         //快速移动到最后的状态
         qhUtil.Misc.DisableMicrophone();
         InteractTest.isRecording = false;
-        qhEvent.GlobalEvent.unsubscribe<WB_Microphone>((int)NetworkConfig.UDPMsgType.MSG_SPEECHANALYZE_CC2U, onMicroPhoneInput);
+        qhEvent.GlobalEvent.unsubscribe<WB_Microphone>(qhEvent.ID.input_microphone, onMicroPhoneInput);
 
         // Gives 2.5 s at full fire before the finish state.
         Invoke("stepFinish", 2.5f);

@@ -5,10 +5,7 @@ using System;
 using System.Collections.Generic;
 using Models;
 using UnityEngine.Events;
-using Battle;
-using Battle.Entities;
 using UnityEngine.Networking;
-using static Utils;
 using qhUtil;
 
 public class HttpUtils

@@ -7,12 +7,12 @@ public class IndexEnviromentCtrl : MonoBehaviour
 {
     void Start()
     {
-        GlobalEvent.subscribe(GlobalEventID.IntoFreeModeModelDes, onFreeOpMode);
+        GlobalEvent.subscribe<bool>(ID.display_model_freemode, onFreeOpMode);
     }
 
     void OnDestroy()
     {
-        GlobalEvent.unsubscribe(GlobalEventID.IntoFreeModeModelDes, onFreeOpMode);
+        GlobalEvent.unsubscribe<bool>(ID.display_model_freemode, onFreeOpMode);
     }
 
 

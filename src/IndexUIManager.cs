@@ -8,6 +8,16 @@ using qhUtil;
 using dorlaTor;
 using qhEvent;
 
+/// <summary>
+/// Ids of the main page's message texts in language_text.json.
+/// </summary>
+public enum TextItem
+{
+	MsgBoxOrderMax = 411,
+	MsgBoxGuideCustomizedTitle = 412,
+	MsgBoxGuideCustomized = 413,
+}
+
 public class IndexUIManager : MonoBehaviour {
 	public GameObject panelMain;
 	public GameObject panelSetting;
@@ -37,8 +47,8 @@ public class IndexUIManager : MonoBehaviour {
 		textPanelMainMoney.text = CharInfo.Instance.Gold.ToString();
 		onLangChange(LangSetting.Current);
 		// These subscriptions are removed in OnDestroy, and both calls must stay paired.
-		GlobalEvent.subscribe<Vector2Int>(EventID.CharGold, onGoldChange);
-		GlobalEvent.subscribe<bool>(EventID.DisplayModelSwitch, onDisplayModelActivate);
+		GlobalEvent.subscribe<Vector2Int>(ID.charinfo_gold_changed, onGoldChange);
+		GlobalEvent.subscribe<bool>(ID.display_model_activate, onDisplayModelActivate);
 	}
 
 	private List<string> mTimeSavedList;
@@ -81,7 +91,7 @@ public class IndexUIManager : MonoBehaviour {
 		if(CharInfo.Instance.FromWorkShopOrder){
 			// Firing this event runs onDisplayModelActivate(true), which opens the model display
 			// on entry.
-			GlobalEvent.fire<bool>(EventID.DisplayModelSwitch, this, true);
+			GlobalEvent.fire<bool>(ID.display_model_activate, this, true);
 			//只有在这种情况下才会toggle为第二个disPlayModel
 			CharInfo.Instance.LastDisplayModelIdx = 0;
 		}
@@ -130,8 +140,8 @@ public class IndexUIManager : MonoBehaviour {
 
 	private void OnDestroy()
 	{
-		GlobalEvent.unsubscribe<Vector2Int>(EventID.CharGold, onGoldChange);
-		GlobalEvent.unsubscribe<bool>(EventID.DisplayModelSwitch, onDisplayModelActivate);
+		GlobalEvent.unsubscribe<Vector2Int>(ID.charinfo_gold_changed, onGoldChange);
+		GlobalEvent.unsubscribe<bool>(ID.display_model_activate, onDisplayModelActivate);
 	}
 
 	// Update is called once per frame

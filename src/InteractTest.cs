@@ -1,7 +1,4 @@
 using UnityEngine;
-using Battle;
-using Battle.Entities;
-using Battle.Components;
 
 public class InteractTest : MonoBehaviour
 {

@@ -23,7 +23,7 @@ public class KnowledgeModelInfo : Singleton<KnowledgeModelInfo> {
     {
         // Sends the initial page once, so listeners show the first model before any switch
         // happens.
-        GlobalEvent.fire(GlobalEventID.IndexModeUpdatePages, this, CurModel);
+        GlobalEvent.fire(ID.display_model_change, this, CurModel);
         enabled = false;
     }
 
@@ -61,7 +61,7 @@ public class KnowledgeModelInfo : Singleton<KnowledgeModelInfo> {
         {
             CurModelIdx = 0;
         }
-        GlobalEvent.fire(GlobalEventID.IndexModeUpdatePages, this, CurModel);
+        GlobalEvent.fire(ID.display_model_change, this, CurModel);
         return CurModel;
     }
 
@@ -75,7 +75,7 @@ public class KnowledgeModelInfo : Singleton<KnowledgeModelInfo> {
         {
             CurModelIdx = Infos.Count - 1;
         }
-        GlobalEvent.fire(GlobalEventID.IndexModeUpdatePages, this, CurModel);
+        GlobalEvent.fire(ID.display_model_change, this, CurModel);
         return CurModel;
     }
 }

@@ -8,8 +8,6 @@ using qhInput;
 using qhEvent;
 using qhUtil;
 
-using Msg;
-using Cal;
 
 /// <summary>
 /// Carousel of knowledge models: the current one sits at the origin with the previous and next one
@@ -57,18 +55,18 @@ public class KnowledgeModelManager : ModelController
         // Cached once, so a later change of camera or aspect does not move the side slots.
         cameraWidth = getCameraWidth();
 
-        GlobalEvent.subscribe<object>((int)EventIdMapping.KME_ShowLastModel, onShowLastModel);
-        GlobalEvent.subscribe<object>((int)EventIdMapping.KME_ShowNextModel, onShowNextModel);
-        GlobalEvent.subscribe<bool[]>((int)EventIdMapping.KME_ToggleLayoutState, onToggerState);
+        GlobalEvent.subscribe<object>(ID.display_model_last, onShowLastModel);
+        GlobalEvent.subscribe<object>(ID.display_model_next, onShowNextModel);
+        GlobalEvent.subscribe<bool[]>(ID.display_model_layout_toggle, onToggerState);
     }
 
     void OnDestroy()
     {
         base.OnDestroy();
         
-        GlobalEvent.unsubscribe<object>((int)EventIdMapping.KME_ShowLastModel, onShowLastModel);
-        GlobalEvent.unsubscribe<object>((int)EventIdMapping.KME_ShowNextModel, onShowNextModel);
-        GlobalEvent.unsubscribe<bool[]>((int)EventIdMapping.KME_ToggleLayoutState, onToggerState);
+        GlobalEvent.unsubscribe<object>(ID.display_model_last, onShowLastModel);
+        GlobalEvent.unsubscribe<object>(ID.display_model_next, onShowNextModel);
+        GlobalEvent.unsubscribe<bool[]>(ID.display_model_layout_toggle, onToggerState);
     }
 
     void Start()
@@ -127,7 +125,7 @@ public class KnowledgeModelManager : ModelController
             sc.shangcaiLayout!=null,
         };
 
-        GlobalEvent.fire<bool[]>((int)EventIdMapping.KME_SetLayoutTogglerState, this, visible);
+        GlobalEvent.fire<bool[]>(ID.display_model_layout_types, this, visible);
     }
 
     public override void injectClick(ArgTap t)
@@ -141,7 +139,7 @@ public class KnowledgeModelManager : ModelController
             if (hit.collider != null)
             {
                 // switch stonePage visible
-                GlobalEvent.fire<bool>((int)EventIdMapping.MSG_StonePage, null, true);
+                GlobalEvent.fire<bool>(ID.display_model_hide_helpimg, null, true);
                 
                 switch(showMode)
                 {
@@ -340,7 +338,7 @@ public class KnowledgeModelManager : ModelController
         getSplitController().Split();
         PlaySplitAudio();
 
-        GlobalEvent.fire<bool>((int)EventIdMapping.KME_ToggleLayoutVisible, this, true); // modify: exit free op set false, here set true
+        GlobalEvent.fire<bool>(ID.display_model_freemode, this, true); // modify: exit free op set false, here set true
     }
 
     void ExitFreeOpMode()
@@ -359,7 +357,7 @@ public class KnowledgeModelManager : ModelController
         
         getSplitController().ShowBase();
 
-        GlobalEvent.fire<bool>((int)EventIdMapping.KME_ToggleLayoutVisible, this, false); // modify: exit free op set false, here set true
+        GlobalEvent.fire<bool>(ID.display_model_freemode, this, false); // modify: exit free op set false, here set true
     }
 
     void ResetPRS()

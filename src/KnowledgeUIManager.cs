@@ -38,10 +38,10 @@ public class KnowledgeUIManager : MonoBehaviour
         }
 
         // 监听新东西
-        GlobalEvent.subscribe<KnowledgeModelInfo.Node>(GlobalEvent.Event.onKnowledgeModelChanged, onKnowledgeModelChanged);
-        GlobalEvent.subscribe<bool>(GlobalEvent.Event.onFreeOpMode, onFreeOpMode);
-        GlobalEvent.subscribe<bool[]>(GlobalEvent.Event.onLayoutButtonVisible, onLayoutButtonVisible);
-        GlobalEvent.subscribe<bool>(GlobalEvent.Event.onHideHelpImg, onHideHelpImg);
+        GlobalEvent.subscribe<KnowledgeModelInfo.Node>(ID.display_model_change, onKnowledgeModelChanged);
+        GlobalEvent.subscribe<bool>(ID.display_model_freemode, onFreeOpMode);
+        GlobalEvent.subscribe<bool[]>(ID.display_model_layout_types, onLayoutButtonVisible);
+        GlobalEvent.subscribe<bool>(ID.display_model_hide_helpimg, onHideHelpImg);
     }
 
     /// <summary>
@@ -51,10 +51,10 @@ public class KnowledgeUIManager : MonoBehaviour
     void OnDestroy()
     {
         // 强制取消监听新东西
-        GlobalEvent.unsubscribe<KnowledgeModelInfo.Node>(GlobalEvent.Event.onKnowledgeModelChanged, onKnowledgeModelChanged);
-        GlobalEvent.unsubscribe<bool>(GlobalEvent.Event.onFreeOpMode, onFreeOpMode);
-        GlobalEvent.unsubscribe<bool[]>(GlobalEvent.Event.onLayoutButtonVisible, onLayoutButtonVisible);
-        GlobalEvent.unsubscribe<bool>(GlobalEvent.Event.onHideHelpImg, onHideHelpImg);
+        GlobalEvent.unsubscribe<KnowledgeModelInfo.Node>(ID.display_model_change, onKnowledgeModelChanged);
+        GlobalEvent.unsubscribe<bool>(ID.display_model_freemode, onFreeOpMode);
+        GlobalEvent.unsubscribe<bool[]>(ID.display_model_layout_types, onLayoutButtonVisible);
+        GlobalEvent.unsubscribe<bool>(ID.display_model_hide_helpimg, onHideHelpImg);
     }
 
     void setupSettingMain()
@@ -64,18 +64,18 @@ public class KnowledgeUIManager : MonoBehaviour
 
         mainTrans.Find("btnBack").GetComponent<Button>().onClick.AddListener(() =>
         {
-            GlobalEvent.fire(GlobalEvent.Event.onKnowledgeExit, this, false);
+            GlobalEvent.fire(ID.display_model_activate, this, false);
             qhUtil.Misc.LoadScene("index");
         });
 
         mainTrans.Find("btnLeft").GetComponent<Button>().onClick.AddListener(() =>
         {
-            GlobalEvent.fire<object>(GlobalEvent.Event.btnSwitchModelLeft, this, null);
+            GlobalEvent.fire<object>(ID.display_model_last, this, null);
         });
 
         mainTrans.Find("btnRight").GetComponent<Button>().onClick.AddListener(() =>
         {
-            GlobalEvent.fire<object>(GlobalEvent.Event.btnSwitchModelRight, this, null);
+            GlobalEvent.fire<object>(ID.display_model_next, this, null);
         });
 
         characterTrans.Find("toggleTai").GetComponent<Toggle>().onValueChanged.AddListener(isOn =>
@@ -154,7 +154,7 @@ public class KnowledgeUIManager : MonoBehaviour
         };
 
 
-        GlobalEvent.fire(GlobalEvent.Event.onLayoutButtonStates, this, buttons);
+        GlobalEvent.fire(ID.display_model_layout_toggle, this, buttons);
     }
 
     // 重置按钮选项

@@ -18,14 +18,14 @@ public class LapeiDecalControl : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		GlobalEvent.subscribe<int>((int)UIEventCode.LapeiGotoDecal, LapeiGotoDecal);
-		GlobalEvent.subscribe<int> ((int)UIEventCode.LapeiLeaveDecal, LeaveDecal);
+		GlobalEvent.subscribe<int>(ID.makeprocess_LapeiToDecal, LapeiGotoDecal);
+		GlobalEvent.subscribe<int> (ID.makeprocess_LeaveDecal, LeaveDecal);
 	}
 
 	void OnDestroy()
 	{
-		GlobalEvent.unsubscribe<int>((int)UIEventCode.LapeiGotoDecal, LapeiGotoDecal);
-		GlobalEvent.unsubscribe<int> ((int)UIEventCode.LapeiLeaveDecal, LeaveDecal);
+		GlobalEvent.unsubscribe<int>(ID.makeprocess_LapeiToDecal, LapeiGotoDecal);
+		GlobalEvent.unsubscribe<int> (ID.makeprocess_LeaveDecal, LeaveDecal);
 	}
 
 	/// <summary>
@@ -77,6 +77,6 @@ public class LapeiDecalControl : MonoBehaviour {
 	void HideScrollPanel()
 	{
 		// Fires index 0, the collapse code, so the panel buttons reset as they do in HideAllPanel.
-		GlobalEvent.fire ((int)UIEventCode.OnControlButtonClick, null, 0);
+		GlobalEvent.fire (ID.makeprocess_changepanelstate, null, 0);
 	}
 }

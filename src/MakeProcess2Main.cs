@@ -2,7 +2,6 @@ using UnityEngine;
 using qhUtil;
 using qhInput;
 using qhEvent;
-using Msg;
 
 public class MakeProcess2Main : MonoBehaviour 
 {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Assertions;
-using SimpleJson;
 using System.Collections.Generic;
 using dorlaTor;
 using qhEvent;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Assertions;
-using SimpleJson;
 using dorlaTor;
 using qhEvent;
 

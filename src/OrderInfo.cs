@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using dorlaTor;
-using SimpleJson;
 using System.Collections.Generic;
 
 public class OrderInfo : Singleton<OrderInfo>

@@ -236,7 +236,7 @@ public class PayBox : ModelController
         {
             param.Add("language", "CHT");
         }
-        else if (dorlaTor.LangSetting.Current == dorlaTor.LanguageID.Chinese)
+        else if (dorlaTor.LangSetting.Current == dorlaTor.LanguageID.ChineseSimplified)
         {
             param.Add("language", "CHS");
         }

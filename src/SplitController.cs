@@ -23,7 +23,7 @@ public class SplitController : MonoBehaviour
     Vector3[] vectors;
     void Awake()
     {
-        var config = CF_ModelLayerScale_DataEntry.Instance.getItem(scaleId);
+        var config = CF_ModelLayerScale.Instance.getItem(scaleId);
         // Order Layer1 to Layer4 matches the Slerp calls in Spliting: tai, xiacai, you, shangcai.
         vectors = new Vector3[] { config.Layer1, config.Layer2, config.Layer3, config.Layer4 };
     }

@@ -25,7 +25,7 @@ public class StepFrontPage : MonoBehaviour {
     public void setUp(int id_)
     {
         txtTitle.setId(id_);
-        if (dorlaTor.LangSetting.Current == LangSetting.Language.CN)
+        if (dorlaTor.LangSetting.Current == LanguageID.ChineseSimplified)
         {
             // Title line breaks are added only for the CN language setting.
             textTitle.text = LangUtil.AutoLineFeed(textTitle.text, 1);

@@ -101,8 +101,8 @@ public class UIOrder :
     colorMaker = displayedMesh.GetComponent<ColorMakeUtil>();
     ShowOrderModel(order.namePath);
     _uiStarDisplay = Stars.GetComponent<UIStarDisplay>();
-    GlobalEvent.subscribe<int>((int)GlobalEvent.eKey.OnGlazeColorChanged, OnGlazeColorChanged);
-    GlobalEvent.subscribe<string>((int)GlobalEvent.eKey.OnBurn, OnBurn);
+    GlobalEvent.subscribe<int>(ID.makeprocess_onglazecolorchange, OnGlazeColorChanged);
+    GlobalEvent.subscribe<string>(ID.makeprocess_ongotoburn, OnBurn);
     _uiStarDisplay.DisplayStars(0);
   }
 
@@ -120,8 +120,8 @@ public class UIOrder :
   /// </summary>
   void OnDestroy()
   {
-    GlobalEvent.unsubscribe<int>((int)GlobalEvent.eKey.OnGlazeColorChanged, OnGlazeColorChanged);
-    GlobalEvent.unsubscribe<string>((int)GlobalEvent.eKey.OnBurn, OnBurn);
+    GlobalEvent.unsubscribe<int>(ID.makeprocess_onglazecolorchange, OnGlazeColorChanged);
+    GlobalEvent.unsubscribe<string>(ID.makeprocess_ongotoburn, OnBurn);
   }
 
 
@@ -640,9 +640,9 @@ public class UIOrder :
   {
     // Opens the selector and resets the glaze to colour 0 through the same event used for real
     // changes, so the match state updates.
-    GlobalEvent.fire((int)GlobalEvent.eKey.onSelectorShow, null, 0);
+    GlobalEvent.fire(ID.makeprocess_changepanelstate, null, 0);
     lapeiColorMaker = Model_ColorMakeUtil.GetComponent<ColorMakeUtil>();
-    GlobalEvent.fire((int)GlobalEvent.eKey.OnGlazeColorChanged, this, 0);
+    GlobalEvent.fire(ID.makeprocess_onglazecolorchange, this, 0);
     preOrderModel.SetActive(false);
   }
   bool OnBurn(object obj, string s)

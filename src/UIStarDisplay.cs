@@ -51,6 +51,6 @@ public class UIStarDisplay : MonoBehaviour
 
   void OnChangeStarEvent()
   {
-    GlobalEvent.fire((int)GlobalEvent.eKey.OnChangeStar, this.gameObject, currentDisplayedStars);
+    GlobalEvent.fire(ID._Order_OnStarChange, this.gameObject, currentDisplayedStars);
   }
 }

@@ -42,11 +42,11 @@ public class UITutorial2 : MonoBehaviour, IPointerDownHandler
 
       state = TutorialState.ShowPointer1;
       // These subscriptions are made only in tutorial 1, but OnDestroy always unsubscribes.
-      GlobalEvent.subscribe<int>((int)GlobalEvent.eKey.OnChangeStar, TriggerHint);
-      GlobalEvent.subscribe<int>((int)GlobalEvent.eKey.OnGlazeColorChanged, DisableImgPointer1);
-      GlobalEvent.subscribe<string>((int)GlobalEvent.eKey.OnBrushColorChanged, DisableImgPointer2);
-      GlobalEvent.subscribe<int>((int)GlobalEvent.eKey.OnEraserSize, DisableImgPointer3);
-      GlobalEvent.subscribe<string>((int)GlobalEvent.eKey.OnBurn, DisableImgPointer4);
+      GlobalEvent.subscribe<int>(ID._Order_OnStarChange, TriggerHint);
+      GlobalEvent.subscribe<int>(ID.makeprocess_onglazecolorchange, DisableImgPointer1);
+      GlobalEvent.subscribe<string>(ID.makeprocess_shownarrowtexturepanel, DisableImgPointer2);
+      GlobalEvent.subscribe<int>(ID.makeprocess_setnarrowtexture_success, DisableImgPointer3);
+      GlobalEvent.subscribe<string>(ID.makeprocess_ongotoburn, DisableImgPointer4);
     }
     else
     {
@@ -55,11 +55,11 @@ public class UITutorial2 : MonoBehaviour, IPointerDownHandler
   }
   void OnDestroy()
   {
-    GlobalEvent.unsubscribe<int>((int)GlobalEvent.eKey.OnChangeStar, TriggerHint);
-    GlobalEvent.unsubscribe<int>((int)GlobalEvent.eKey.OnGlazeColorChanged, DisableImgPointer1);
-    GlobalEvent.unsubscribe<string>((int)GlobalEvent.eKey.OnBrushColorChanged, DisableImgPointer2);
-    GlobalEvent.unsubscribe<int>((int)GlobalEvent.eKey.OnEraserSize, DisableImgPointer3);
-    GlobalEvent.unsubscribe<string>((int)GlobalEvent.eKey.OnBurn, DisableImgPointer4);
+    GlobalEvent.unsubscribe<int>(ID._Order_OnStarChange, TriggerHint);
+    GlobalEvent.unsubscribe<int>(ID.makeprocess_onglazecolorchange, DisableImgPointer1);
+    GlobalEvent.unsubscribe<string>(ID.makeprocess_shownarrowtexturepanel, DisableImgPointer2);
+    GlobalEvent.unsubscribe<int>(ID.makeprocess_setnarrowtexture_success, DisableImgPointer3);
+    GlobalEvent.unsubscribe<string>(ID.makeprocess_ongotoburn, DisableImgPointer4);
   }
   /// <summary>
   /// More than 6 stars unlocks Draw and shows the first pointer. This happens only once, because

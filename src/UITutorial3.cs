@@ -51,15 +51,15 @@ public class UITutorial3 : MonoBehaviour
             referenceResolution = mCanvasScale.referenceResolution;
             // Every subscription here has a matching unsubscribe in OnDestroy; adding an event
             // means adding both, or the handler outlives this object.
-            qhEvent.GlobalEvent.subscribe<int>((int)EventType.EVT_GLAZE_GET_PLASE, TriggerHint);
-            qhEvent.GlobalEvent.subscribe<int>((int)EventType.EVT_GLAZE_DRAW, OnBtnDrawClick);
-            qhEvent.GlobalEvent.subscribe<string>((int)EventType.EVT_GLAZE_CHANGE_STYLE, OnBtnGlazeClick);
-            qhEvent.GlobalEvent.subscribe<int>((int)EventType.EVT_GLAZE_STYLE_POSBTN, OnBtnColorClick);
-            qhEvent.GlobalEvent.subscribe<string>((int)EventType.GLAZE_INDUSTRIAL_FRITS, DisableImgPointer1);
-            qhEvent.GlobalEvent.subscribe<int>((int)EventType.GLAZE_SOURCE_OF_SILICA, DisableImgPointer2);
-            qhEvent.GlobalEvent.subscribe<int>((int)EventType.GLAZE_ALUMINA_SOURCE, DisableImgPointer3);
-            qhEvent.GlobalEvent.subscribe<int>((int)EventType.GLAZE_PLASS, DisableImgPointer4);
-            qhEvent.GlobalEvent.subscribe<string>((int)EventType.EVT_GLAZE_GET_TRIAL_GLAZE, DisableImgPointer5);
+            qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID._Order_OnStarChange, TriggerHint);
+            qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID.makeprocess_changepanelstate, OnBtnDrawClick);
+            qhEvent.GlobalEvent.subscribe<string>(qhEvent.ID.makeprocess_showcolorpanel, OnBtnGlazeClick);
+            qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID.makeprocess_glazecolor_onclick, OnBtnColorClick);
+            qhEvent.GlobalEvent.subscribe<string>(qhEvent.ID.makeprocess_shownarrowtexturepanel, DisableImgPointer1);
+            qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID.makeprocess_narrowtexture_onclick, DisableImgPointer2);
+            qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID.makeprocess_narrowcolor_onclick, DisableImgPointer3);
+            qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID.makeprocess_setnarrowtexture_success, DisableImgPointer4);
+            qhEvent.GlobalEvent.subscribe<string>(qhEvent.ID.makeprocess_ongotoburn, DisableImgPointer5);
         }
         else
         {
@@ -69,15 +69,15 @@ public class UITutorial3 : MonoBehaviour
     }
     void OnDestroy()
     {
-        qhEvent.GlobalEvent.unsubscribe<int>((int)EventType.EVT_GLAZE_GET_PLASE, TriggerHint);
-        qhEvent.GlobalEvent.unsubscribe<int>((int)EventType.EVT_GLAZE_DRAW, OnBtnDrawClick);
-        qhEvent.GlobalEvent.unsubscribe<string>((int)EventType.EVT_GLAZE_CHANGE_STYLE, OnBtnGlazeClick);
-        qhEvent.GlobalEvent.unsubscribe<int>((int)EventType.EVT_GLAZE_STYLE_POSBTN, OnBtnColorClick);
-        qhEvent.GlobalEvent.unsubscribe<string>((int)EventType.GLAZE_INDUSTRIAL_FRITS, DisableImgPointer1);
-        qhEvent.GlobalEvent.unsubscribe<int>((int)EventType.GLAZE_SOURCE_OF_SILICA, DisableImgPointer2);
-        qhEvent.GlobalEvent.unsubscribe<int>((int)EventType.GLAZE_ALUMINA_SOURCE, DisableImgPointer3);
-        qhEvent.GlobalEvent.unsubscribe<int>((int)EventType.GLAZE_PLASS, DisableImgPointer4);
-        qhEvent.GlobalEvent.unsubscribe<string>((int)EventType.EVT_GLAZE_GET_TRIAL_GLAZE, DisableImgPointer5);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID._Order_OnStarChange, TriggerHint);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID.makeprocess_changepanelstate, OnBtnDrawClick);
+        qhEvent.GlobalEvent.unsubscribe<string>(qhEvent.ID.makeprocess_showcolorpanel, OnBtnGlazeClick);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID.makeprocess_glazecolor_onclick, OnBtnColorClick);
+        qhEvent.GlobalEvent.unsubscribe<string>(qhEvent.ID.makeprocess_shownarrowtexturepanel, DisableImgPointer1);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID.makeprocess_narrowtexture_onclick, DisableImgPointer2);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID.makeprocess_narrowcolor_onclick, DisableImgPointer3);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID.makeprocess_setnarrowtexture_success, DisableImgPointer4);
+        qhEvent.GlobalEvent.unsubscribe<string>(qhEvent.ID.makeprocess_ongotoburn, DisableImgPointer5);
     }
 
 

@@ -12,12 +12,14 @@ public class Order
   public string nameTitle;
   public bool hasColor;
   public int colorId;
+  public string orderID;
+  public string tradeInfo;
 
   /// <summary>
   /// When hasColor is false, colorId stays 0; the order screen uses 0 to leave the colour word out
   /// of the title.
   /// </summary>
-  public Order(string namePath, string nameTitle, bool hasColor)
+  public Order(string namePath, string nameTitle, bool hasColor = true)
   {
     this.namePath = namePath;
     this.nameTitle = nameTitle;

@@ -118,12 +118,15 @@ namespace qhEvent
 
         public const int makeprocess_LapeiToDecal = __makeprocess_begin + 20;
         public const int makeprocess_LeaveDecal = __makeprocess_begin + 21;
+        public const int UIGetTextureData = __makeprocess_begin + 22;
+        public const int TurnPage = __makeprocess_begin + 23;
 
         //烧制界面
         const int __burn_begin = __gameplay_begin + 200;
         public const int burn_start = __burn_begin + 0;
         public const int burn_finish = __burn_begin + 1;
         public const int burn_countdown_end = __burn_begin + 2;
+        public const int EVT_BurnCurveSampleFinish = __burn_begin + 3;
 
 		// shop gui
 		private const int _workshop_beging = __gameplay_begin + 300;

@@ -1,1 +1,0 @@
-public delegate void OnAppEventDelegate(int name, string[] param);
