@@ -197,9 +197,11 @@ namespace UnityEngine
                 if (!mb.mDestroyed && mb.mAwoken) Messages.Run(mb, message);
         }
 
+        /// <summary>Destroys everything, also what the OnDestroy messages create while the world goes.</summary>
         public static void Clear()
         {
-            foreach (var root in Roots().ToArray()) DestroyNow(root);
+            for (int pass = 0; pass < 5 && sObjects.Any(g => !g.mDestroyed); pass++)
+                foreach (var root in Roots().ToArray()) DestroyNow(root);
             sObjects.Clear();
             sBehaviours.Clear();
             sStartQueue.Clear();
