@@ -22,6 +22,8 @@ public class ConfigManager : MonoBehaviour {
 
     private CF_ModelShapeLink mModelShapeLink;
 
+    private CF_ModelHyperLink mModelHyperLink;
+
     void Awake()
     {
         Debug.Log("<color=green>[unity]: CSVManager Awake</color>");
@@ -34,6 +36,7 @@ public class ConfigManager : MonoBehaviour {
         mLanguageSfx = new CF_Language_Sfx();
         mModelLayerScale = new CF_ModelLayerScale();
         mModelShapeLink = new CF_ModelShapeLink();
+        mModelHyperLink = new CF_ModelHyperLink();
         
         // Each Load registers its table as the static Instance of its base type, so these calls
         // must run before anything queries that Instance.
@@ -45,6 +48,7 @@ public class ConfigManager : MonoBehaviour {
         mLanguageSfx.Load("language_sfx.csv");
         mModelLayerScale.Load("model_layer_scale.json");
         mModelShapeLink.Load("model_shape.csv");
+        mModelHyperLink.Load("model_hyperlink.csv");
     }
 
     void OnDestroy()
@@ -59,6 +63,7 @@ public class ConfigManager : MonoBehaviour {
         CF_INT_Base<CF_LanguageSfx_DataEntry>.Instance = null;
         JS_INT_Base<CF_ModelLayerScale_DataEntry>.Instance = null;
         CF_INT_Base<CF_ModelShpae_DataEntry>.Instance = null;
+        CF_INT_Base<CF_ModelHyperLink_DataEntry>.Instance = null;
         
         mModelShop = null;
         mModelColor = null;
@@ -68,5 +73,6 @@ public class ConfigManager : MonoBehaviour {
         mLanguageSfx = null;
         mModelLayerScale = null;
         mModelShapeLink = null;
+        mModelHyperLink = null;
     }
 }
