@@ -190,8 +190,9 @@ public class unbreallaControll : MonoBehaviour,IPointerClickHandler
                skinMesh.SetBlendShapeWeight(0,0f);
                rainEffect.gameObject.SetActive(false);
                // Ends the flash loop and the umbrella loop before the scene changes for the next
-               // step.
+               // step; this stops the sound fade as well, so it is started again to finish.
                StopAllCoroutines();
+               StartCoroutine(dieOutVoice());
                thunder.SetActive(false);
                InitProcessScene.Instance.showHand(0,cleanFeetControll.Instance.transform.position);
                AddColorControll.Instance.enabled = false;
