@@ -165,7 +165,8 @@ public class cleanFeetControll : MonoBehaviour, IPointerClickHandler, IDragHandl
         //开始设置火待方位  这一步很重要！因为火存在延时
         InitProcessScene.Instance.SetCameraPos(8, () =>
           {
-              StatisticsUtils.GLogEnterTechStove(this);
+              // The brush is hidden by now and cannot run the log request, so the stove sends it.
+              StatisticsUtils.GLogEnterTechStove(FireControll.Instance);
               FireControll.Instance.Init();
           });
     }
