@@ -249,6 +249,8 @@ namespace DG.Tweening
     internal sealed class DOTweenComponent : MonoBehaviour
     {
         void Update() { DOTween.Step(Time.deltaTime, Time.unscaledDeltaTime); }
+        // Without their runner the tweens are gone (the world was torn down).
+        void OnDestroy() { DOTween.Clear(); }
     }
 
     public static class DOTween
@@ -267,6 +269,7 @@ namespace DG.Tweening
             }
         }
         internal static void Remove(Tween t) { sTweens.Remove(t); }
+        internal static void Clear() { sTweens.Clear(); }
 
         internal static void Step(float dt, float unscaledDt)
         {
@@ -275,7 +278,16 @@ namespace DG.Tweening
                 if (t.mKilled) { sTweens.Remove(t); continue; }
                 if (!t.mPlaying || t.mComplete) continue;
                 if (t.TargetGone) { t.KillInternal(); sTweens.Remove(t); continue; }
-                if (t.Advance((t.mUnscaled ? unscaledDt : dt) * t.timeScale)) t.Finish();
+                try
+                {
+                    if (t.Advance((t.mUnscaled ? unscaledDt : dt) * t.timeScale)) t.Finish();
+                }
+                catch (Exception e)
+                {
+                    // Safe mode: a tween whose setter or callback throws is killed, the others go on.
+                    Debug.LogException(e);
+                    t.KillInternal();
+                }
                 if (t.mKilled) sTweens.Remove(t);
             }
         }
