@@ -156,7 +156,7 @@ public class ToolTouchKeepCtrl : ModelController {
 	public override void injectTouchMove(qhInput.ArgTouch t) {
 		if(this.enabled) {
 			//拖动时要设置无效
-			if(Mathf.Abs(t.mDeltaPosition.x) > cMaxTolerenceOffset && Mathf.Abs(t.mDeltaPosition.y) > cMaxTolerenceOffset) {
+			if(Mathf.Abs(t.mDeltaPosition.x) > cMaxTolerenceOffset || Mathf.Abs(t.mDeltaPosition.y) > cMaxTolerenceOffset) {
 				moveState = 2;
 				progressBar.value = 0;
 			}
