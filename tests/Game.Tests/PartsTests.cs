@@ -158,4 +158,102 @@ public class PartsTests : GameTest
         Assert.False(keep.enabled);
         Assert.Empty(Player.Exceptions);
     }
+
+    [Fact]
+    public void J34_Viewers_MoveTurnOrScaleTheirObject()
+    {
+        var cam = Scene();
+        Vector2 right = Mid + new Vector2(300, 0);
+        // stone rot: a sideways drag turns it about the view's up axis; the release throws it spinning
+        var rot = Part<StoneRotCtrl>(c => c.gameObject.AddComponent<Rigidbody>());
+        TestWorld.Drag(Mid, right, 3);
+        Assert.True(rot.transform.forward.x > 0);
+        var body = rot.GetComponent<Rigidbody>();
+        Assert.True(!body.isKinematic && body.angularVelocity.y > 0 && body.angularVelocity.x == 0);
+        rot.enabled = false;
+        // stone rotate: the same drag turns it the other way
+        var rotate = Part<StoneRotateCtrl>();
+        TestWorld.Drag(Mid, right, 3);
+        Assert.True(rotate.transform.forward.x < 0);
+        rotate.enabled = false;
+        // stone Y rot: 0.15 degree per pixel about Y, with a turning sound until release
+        var turn = Audio("turn");
+        var yrot = Part<StoneYRotCtrl>(c => { c.turnAudio = turn; c.gameObject.AddComponent<Rigidbody>(); });
+        Finger(TouchPhase.Began, Mid);
+        Finger(TouchPhase.Moved, right, new Vector2(300, 0));
+        Assert.Equal(315f, yrot.transform.eulerAngles.y, 2);
+        Assert.True(turn.isPlaying);
+        Finger(TouchPhase.Ended, right);
+        Assert.False(turn.isPlaying);
+        Assert.True(yrot.GetComponent<Rigidbody>().angularVelocity.y < 0);
+        yrot.enabled = false;
+        // stone zoom: pinches scale it within its limits
+        var zoom = Part<StoneZoomCtrl>();
+        TestWorld.Pinch(Mid, 100, 150);
+        Assert.Equal(1.5f, zoom.transform.localScale.x, 3);
+        TestWorld.Pinch(Mid, 200, 50);
+        Assert.Equal(Vector3.one * 0.5f, zoom.transform.localScale);
+        TestWorld.Pinch(Mid, 100, 1000);
+        Assert.Equal(Vector3.one * 2f, zoom.transform.localScale);
+        zoom.enabled = false;
+
+        // display rotate: spins by itself; a touch in the middle band stops the spin and turns it by hand
+        var display = Part<DisplayRotateController>();
+        Player.Run(0.1f);
+        Assert.True(display.transform.eulerAngles.y > 20);
+        Finger(TouchPhase.Began, Mid);
+        float held = display.transform.eulerAngles.y;
+        Finger(TouchPhase.Moved, Mid + new Vector2(40, 0), new Vector2(40, 0));
+        Player.Run(0.2f);
+        Assert.Equal(held - 20f, display.transform.eulerAngles.y, 2);
+        Finger(TouchPhase.Ended, right);
+        Finger(TouchPhase.Began, new Vector2(540, 100));
+        held = display.transform.eulerAngles.y;
+        Player.Run(0.1f);
+        Assert.NotEqual(held, display.transform.eulerAngles.y, 2);
+        Finger(TouchPhase.Ended, right);
+        display.enabled = false;
+
+        // rotate Y axis: turns at its speed, slows to a stop when told, and resets to its pose
+        var spin = Part<RotateYAxis>();
+        Player.Run(1f);
+        Assert.Equal(30f, spin.transform.eulerAngles.y, 0);
+        spin.EnableRotate(false);
+        Player.Run(2f);
+        float stopped = spin.transform.eulerAngles.y;
+        Assert.InRange(stopped, 50f, 54f);
+        Player.Run(0.5f);
+        Assert.Equal(stopped, spin.transform.eulerAngles.y);
+        spin.Reset();
+        Assert.Equal(285f, spin.transform.eulerAngles.y, 2);
+
+        // reset Y rotation: turns back to its target within a second, then stops
+        var back = Part<ResetYRotation>(c => c.transform.eulerAngles = new Vector3(0, 90, 0));
+        Player.Run(0.5f);
+        Assert.InRange(back.transform.eulerAngles.y, 35f, 55f);
+        Player.Run(0.6f);
+        Assert.Equal(Quaternion.identity, back.transform.rotation);
+        Assert.False(back.enabled);
+
+        // set camera: one adjustment, then a one-second move to the offset that ends facing the focus
+        var focus = new GameObject("focus").transform;
+        focus.position = new Vector3(2, 0, 0);
+        var move = cam.gameObject.AddComponent<SetCamera>();
+        move.enabled = false;
+        move.SetParams(focus, new Vector3(0, 5, -10), new Vector3(0, 1, 0), 3);
+        move.AdjustOnce();
+        Near(new Vector3(2, 5, -10), cam.transform.position);
+        Near((new Vector3(2, 1, 0) - cam.transform.position).normalized, cam.transform.forward);
+        cam.orthographicSize = 5;
+        move.enabled = true;
+        Player.Run(0.5f);
+        Near(new Vector3(1, 5, -10), cam.transform.position);
+        Assert.Equal(4f, cam.orthographicSize, 1);
+        Player.Run(0.6f);
+        Assert.False(move.enabled);
+        Near(new Vector3(0, 5, -10), cam.transform.position);
+        Near((new Vector3(2, 1, 0) - cam.transform.position).normalized, cam.transform.forward);
+        Assert.Equal(3f, cam.orthographicSize, 1);
+        Assert.Empty(Player.Exceptions);
+    }
 }
