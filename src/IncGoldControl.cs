@@ -31,9 +31,8 @@ public class IncGoldControl : MonoBehaviour {
             transform.localPosition += new Vector3(0, deltaTime * mHeightInScreen, 0);
 
             Color cr = mImage.color;
-            // Alpha is (1 - t) / mMaxTime, which fades to 0 exactly at the end only when mMaxTime
-            // is 1.
-            cr.a = (1 - mTime) / mMaxTime;
+            // Alpha falls from 1 to 0 over mMaxTime.
+            cr.a = 1 - mTime / mMaxTime;
             mImage.color = cr;
 
             if (mTime >= mMaxTime)

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using dorlaTor;
 using qhInput;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,12 +22,12 @@ public class PartsTests : GameTest
         return cam;
     }
 
-    /// <summary>A part on a new object, wired before it wakes, as a scene holds it.</summary>
-    static T Part<T>(Action<T> wire = null, Vector3 at = default) where T : Component
+    /// <summary>A part on a new object (after the components it needs), wired before it wakes, as a scene holds it.</summary>
+    static T Part<T>(Action<T> wire = null, params Type[] with) where T : Component
     {
         var go = new GameObject(typeof(T).Name);
         go.SetActive(false);
-        go.transform.position = at;
+        foreach (var t in with) go.AddComponent(t);
         var c = go.AddComponent<T>();
         wire?.Invoke(c);
         go.SetActive(true);
@@ -47,7 +49,9 @@ public class PartsTests : GameTest
 
     static void Near(Vector3 expected, Vector3 actual) { Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " != " + actual); }
 
-    static AudioSource Audio(string name) { var a = new GameObject(name).AddComponent<AudioSource>(); a.clip = AudioClip.Create(name, 44100, 1, 44100, false); return a; }
+    static AudioClip Clip(string name, int seconds = 1) { return AudioClip.Create(name, 44100 * seconds, 1, 44100, false); }
+
+    static AudioSource Audio(string name) { var a = new GameObject(name).AddComponent<AudioSource>(); a.clip = Clip(name); return a; }
 
     static ParticleSystem Particles(string name) { var p = new GameObject(name).AddComponent<ParticleSystem>(); p.Stop(); return p; }
 
@@ -254,6 +258,181 @@ public class PartsTests : GameTest
         Near(new Vector3(0, 5, -10), cam.transform.position);
         Near((new Vector3(2, 1, 0) - cam.transform.position).normalized, cam.transform.forward);
         Assert.Equal(3f, cam.orthographicSize, 1);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    static ToggleArg Arg(float from, float to, float seconds) { return new ToggleArg { v3d = new Vector3(from, to, seconds) }; }
+
+    [Fact]
+    public void J35_UiParts_DoWhatTheirCodeSays()
+    {
+        GamePlayer.FirstScene.Build(); // the boot scene's GameMain (native bridge, click sound) stays in every scene
+        Assert.True(TestWorld.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Main", 10f));
+        new GameObject("config").AddComponent<ConfigManager>();
+        var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform;
+        Player.Frame();
+        // popups: toast shows a second, fades for two, goes and calls back; loading spins until dismissed;
+        // msgBox lays out its buttons, a click runs the action and closes it
+        bool toasted = false, yes = false;
+        var toast = Toast.Show("saved", () => toasted = true);
+        Player.Run(0.9f);
+        Assert.True(toast.content.text == "saved" && toast.canvasGrop.alpha == 1 && toast.transform.parent == canvas);
+        Player.Run(2.2f);
+        Assert.True(toast == null && toasted);
+        var loading = Loading.Show();
+        Player.Frame();
+        Assert.True(loading.IsShow());
+        Assert.Equal(360f - 500f / 30, loading.starImg.rectTransform.eulerAngles.z, 2);
+        loading.Dissmiss();
+        Player.Frame();
+        Assert.True(loading == null);
+        var box = msgBox.Show("title", "sure?", msgBox.ButtonArg.Yes(() => yes = true), msgBox.ButtonArg.No());
+        Player.Frame();
+        Assert.Equal(new[] { true, true, false }, box.btnList.Select(b => b.gameObject.activeSelf));
+        Assert.Equal(LangManager.GetTextItem(180), box.btnTextList[1].text);
+        Assert.Equal(0.7f, box.btnList[1].GetComponent<RectTransform>().anchorMax.x);
+        box.btnList[0].onClick.Invoke();
+        Assert.True(yes && !box.btnList[1].interactable);
+        Player.Run(0.6f);
+        Assert.True(box == null);
+
+        // timed parts, started together
+        var music = Part<MusicControl>(null, typeof(AudioSource));
+        music.clip = Clip("bgm", 10);
+        music.PlayFadeIn();
+        var target = new GameObject("target");
+        var active = Part<ActiveToggle>(c => c.mTargets = new[] { target });
+        var alpha = Part<AlphaFadeToggle>(c => c.mbDeactivateAfterFadeOut = true, typeof(MeshRenderer));
+        var volume = Part<AudioFadeToggle>(null, typeof(AudioSource));
+        var blend = Part<BlendShapeToggle>(null, typeof(SkinnedMeshRenderer));
+        var zoom = Part<ZoomToggle>(c => { c.mbUseCurrent = true; c.transform.localScale = Vector3.one * 0.5f; });
+        var anim = Part<AnimationToggle>(c => c.bShutdownAfterToggleOn = true);
+        var pop = Part<Scale0To1>();
+        var fade = Part<UIFade>(null, typeof(RectTransform), typeof(Image));
+        var title = Part<UITitle>(null, typeof(RectTransform), typeof(Text));
+        var fifo = Part<ImageFiFo>(c => c.Duration = new Vector3(0.5f, 1, 0.5f), typeof(RectTransform), typeof(Image));
+        var hint = Part<UITutorialHint>(c => c.GetComponent<RectTransform>().anchoredPosition = new Vector2(5, 0), typeof(RectTransform));
+        var star = Part<UIStarAnimation>(null, typeof(RectTransform));
+        Assert.Equal(new Vector3(2, 2, 0), star.transform.localScale);
+        var typer = Part<Typewriter>(c => { c.autoWrite = true; c.GetComponent<Text>().text = "abc"; }, typeof(RectTransform), typeof(Text));
+        int typed = 0;
+        typer.AddCompleteListener(() => typed++);
+        var gold = Part<IncGoldControl>(c => c.mMaxTime = 2, typeof(RectTransform), typeof(Image));
+        gold.StartIncMoney(1);
+        var team1 = new GameObject("team1", typeof(RectTransform)).GetComponent<RectTransform>();
+        var team2 = new GameObject("team2", typeof(RectTransform)).GetComponent<RectTransform>();
+        team2.anchoredPosition = new Vector2(0, -100);
+        Part<UIAbout>(c => { c.rectTeam1 = team1; c.rectTeam2 = team2; c.speed = 100; });
+        Player.Frame();
+        active.toggleOn(null, Arg(0, 1, 0.5f));
+        alpha.toggleOff(null, Arg(0, 1, 0.5f));
+        volume.toggleInv(null, Arg(0, 0.8f, 0.5f));
+        blend.toggleOn(null, Arg(0, 100, 0.5f));
+        zoom.toggleOn(null, Arg(0, 2, 0.5f));
+        anim.toggleOn(null, Arg(1, 1, 0));
+        Assert.True(anim.isOn && anim.isFinished && !anim.isAlive);
+        Assert.False(target.activeSelf || active.isFinished);
+        Assert.Equal(0.5f, zoom.transform.localScale.x);
+        Assert.True(pop.transform.localScale.x < 0.2f && fifo.GetComponent<Image>().color.a < 0.2f);
+        Assert.Equal("a", typer.GetComponent<Text>().text);
+        Player.Run(0.5f);
+        Assert.InRange(hint.GetComponent<RectTransform>().anchoredPosition.y, 0.5f, 9.5f);
+        hint.gameObject.SetActive(false);
+        Vector2 hintAt = hint.GetComponent<RectTransform>().anchoredPosition;
+        Player.Run(0.5f);
+        Assert.Equal(hintAt, hint.GetComponent<RectTransform>().anchoredPosition);
+        Assert.InRange(music.volume, 0.3f, 0.4f);
+        Assert.True(target.activeSelf && active.isFinished && active.isOn);
+        Assert.True(!alpha.gameObject.activeSelf && alpha.GetComponent<MeshRenderer>().material.color.a == 0);
+        Assert.Equal(0.8f, volume.GetComponent<AudioSource>().volume);
+        Assert.Equal(100f, blend.GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight(0));
+        Assert.Equal(Vector3.one * 2, zoom.transform.localScale);
+        Assert.True(pop.transform.localScale == Vector3.one && !pop.enabled);
+        Assert.Equal(1f, fifo.GetComponent<Image>().color.a);
+        Assert.Equal(new Vector3(1, 1, 0), star.transform.localScale);
+        Assert.True(typer.GetComponent<Text>().text == "abc" && typed == 1);
+        Assert.Equal(0.5f, gold.GetComponent<Image>().color.a, 1);
+        Assert.InRange(gold.transform.localPosition.y, Screen.height * 0.19f, Screen.height * 0.21f);
+        Assert.Equal(1f, fade.GetComponent<Image>().color.a);
+        Player.Run(1.5f);
+        Assert.InRange(fade.GetComponent<Image>().color.a, 0.05f, 0.95f);
+        Assert.InRange(title.GetComponent<Text>().color.a, 0.05f, 0.95f);
+        Assert.False(fifo.gameObject.activeSelf);
+        Assert.True(gold == null);
+        Assert.Equal(0.7f, music.volume);
+        Assert.InRange(team1.anchoredPosition.y, 40, 60);
+        Assert.InRange(team2.anchoredPosition.y, -60, -40);
+        music.Pause(0.5f, 0.2f);
+        Player.Run(0.7f);
+        Assert.False(fade.gameObject.activeSelf || title.gameObject.activeSelf);
+        Assert.True(music.volume == 0.2f && music.isPlaying);
+
+        // at once: opaque pages hide the 3D scene while any is open
+        var cam = new GameObject("cam").AddComponent<Camera>();
+        var world = new GameObject("world");
+        Part<UIOpaquePageResponse>(c => { c.CameraList = new[] { cam }; c.ObjectList = new[] { world }; });
+        var page1 = Part<UIOpaquePage>();
+        var page2 = Part<UIOpaquePage>();
+        page1.gameObject.SetActive(false);
+        Assert.False(cam.enabled || world.activeSelf);
+        page2.gameObject.SetActive(false);
+        Assert.True(cam.enabled && world.activeSelf);
+        // text parts, the next frame: letter spacing, best fit, byte limit, phone characters
+        var safe = Part<Resize>(c => c.transform.SetParent(canvas), typeof(RectTransform));
+        var spaced = Part<TextSpacing>(c => { c._textSpacing = 10; c.GetComponent<Text>().text = "ab\ncd"; }, typeof(RectTransform), typeof(Text));
+        var shrink = Part<ShrinkText>(c => { c.font = new Font("f"); c.resizeTextForBestFit = true; c.rectTransform.sizeDelta = new Vector2(100, 20); c.text = "abcdefghij"; }, typeof(RectTransform));
+        var limit = Part<InputLimitByte>(c => c.MaxLimit = 5, typeof(RectTransform), typeof(InputField));
+        var phone = Part<PhoneInputField>(null, typeof(RectTransform));
+        var content = new GameObject("content", typeof(RectTransform)).transform;
+        var about = Part<AboutPage>(c => c.contentRec = (RectTransform)content);
+        var money = Part<MoneyTextControl>(c => c.money = c.gameObject.AddComponent<Text>(), typeof(RectTransform));
+        var click = GameObject.Find("GameMain/UICommonClick").GetComponent<AudioSource>();
+        var button = Part<ButtonClickAudio>(c => c.Clip = Clip("click"), typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+        button.onClick.Invoke();
+        Assert.False(click.isPlaying);
+        Player.Frame();
+        var rt = (RectTransform)safe.transform;
+        Assert.True(rt.anchorMin == Vector2.zero && rt.anchorMax == Vector2.one);
+        Assert.Equal(new[] { 0f, 17f, 0f, 17f }, new[] { 0, 4, 12, 16 }.Select(i => spaced.GetComponent<Text>().LastMesh[i].position.x));
+        Assert.Equal(10f, shrink.LastMesh[1].position.x - shrink.LastMesh[0].position.x);
+        shrink.text = new string('x', 20);
+        Player.Frame();
+        Assert.Equal(5f, shrink.LastMesh[1].position.x - shrink.LastMesh[0].position.x);
+        var field = limit.GetComponent<InputField>();
+        field.Type("ab中cd");
+        Assert.Equal("ab中", field.text);
+        phone.text = "+86 138-0a99";
+        Assert.Equal("+86 138-0", phone.text);
+        // about page comes back to its top; the coin label follows gold; a click sounds after half a second
+        content.position += Vector3.up * 300;
+        about.gameObject.SetActive(false);
+        Assert.Equal(Vector3.zero, content.position);
+        int coins = Singleton<CharInfo>.Instance.Gold;
+        Assert.Equal(coins.ToString(), money.money.text);
+        Singleton<CharInfo>.Instance.IncGold(-300);
+        Assert.Equal((coins - 300).ToString(), money.money.text);
+        Player.Run(0.5f);
+        button.onClick.Invoke();
+        Assert.True(click.isPlaying);
+        // interact test: M held is a microphone level falling from 40, B makes it rise, only while recording
+        var mic = new GameObject("mic").AddComponent<RecordingController>();
+        Part<InteractTest>();
+        Input.PressKey(KeyCode.M);
+        Player.Frame();
+        Assert.Empty(mic.Calls);
+        InteractTest.isRecording = true;
+        Input.ReleaseKey(KeyCode.M);
+        Player.Frame();
+        Input.PressKey(KeyCode.M);
+        Player.Frame();
+        Assert.Equal(39f, mic.Microphone.mVolume);
+        Input.PressKey(KeyCode.B);
+        Player.Frame();
+        Player.Frame();
+        Assert.Equal(41f, mic.Microphone.mVolume);
+        Input.ReleaseKey(KeyCode.M);
+        Player.Frame();
+        Assert.Equal(3, mic.Calls.Count);
         Assert.Empty(Player.Exceptions);
     }
 }
