@@ -248,7 +248,7 @@ public class BurnCurve : ModelController
 		finishUI.SetActive(false);
 		photoUI.SetActive(true);
 		burnBg.SetActive(false);
-		qhEvent.GlobalEvent.fire(qhEvent.ID.burn_finish, null, true);
+		qhEvent.GlobalEvent.fire(qhEvent.ID.makeprocess_changeturntable, null, true);
 	}
 
 	public void reset()

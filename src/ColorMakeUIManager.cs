@@ -468,7 +468,7 @@ public class ColorMakeUIManager : ModelController {
     public bool OnNarrowTextureClick(object sender, int temp)
     {
         CF_ModelTexture_DataEntry d = CF_ModelTexture.Instance.getItemByIdx(temp);
-        GlobalEvent.fire(ID.UIGetTextureData, null, temp);
+        GlobalEvent.fire(ID.makeprocess_showchoosedback, null, temp);
         makeUtil.OnTextureClick(d);
         state = EditState.Narrow;
 

@@ -30,6 +30,7 @@ namespace GamePlayer
             var audio = new GameObject("audioControl");
             audio.transform.SetParent(main.transform, false);
             audio.AddComponent<AudioSource>().clip = AudioClip.Create("bgm", 44100 * 60, 1, 44100, false);
+            audio.AddComponent<MusicControl>();
             var click = new GameObject("UICommonClick");
             click.transform.SetParent(main.transform, false);
             click.AddComponent<AudioSource>();

@@ -1,6 +1,7 @@
 // Stand-in for Unity's rendering types. Nothing is drawn: cameras only map between world, screen and
 // viewport; textures keep pixels (LoadImage through StbImageSharp, EncodeToPNG through
-// StbImageWriteSharp); render-texture read-backs and screen captures give blank pixels of the right size.
+// StbImageWriteSharp); render-texture read-backs and screen captures give blank pixels of the right size
+// (a screen capture is written below the persistent data path, as on a phone).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -476,7 +477,8 @@ namespace UnityEngine
     public static class ScreenCapture
     {
         public static Texture2D CaptureScreenshotAsTexture() { return Texture2D.Blank(Screen.width, Screen.height, "Screenshot"); }
-        public static void CaptureScreenshot(string filename) { File.WriteAllBytes(filename, CaptureScreenshotAsTexture().EncodeToPNG()); }
+        /// <summary>As on a phone: the file name is taken below the persistent data path.</summary>
+        public static void CaptureScreenshot(string filename) { File.WriteAllBytes(Application.persistentDataPath + "/" + filename.TrimStart('/'), CaptureScreenshotAsTexture().EncodeToPNG()); }
         public static void CaptureScreenshot(string filename, int superSize) { CaptureScreenshot(filename); }
     }
 
