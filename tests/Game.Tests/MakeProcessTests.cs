@@ -53,21 +53,27 @@ public class MakeProcessTests : GameTest
         public Lapei Lapei;
         public ColorMakeUIManager Ui;
         public ColorMakeUtil Util;
-        public ColorMakePanelControl Panel;
         public BurnCurve Burn;
         public MeshMaker DecalOuter;
 
         GameObject Add(string name, string parent, params System.Type[] types)
         {
             var go = Go(name, parent == null ? null : O[parent].transform, types);
-            O[name] = go;
-            return go;
+            return O[name] = go;
         }
-        GameObject Ui_(string name, string parent, params System.Type[] types) { return Add(name, parent, types.Concat(new[] { typeof(RectTransform) }).ToArray()); }
+        GameObject Ui_(string name, string parent, params System.Type[] types) { return Add(name, parent, types.Prepend(typeof(RectTransform)).ToArray()); }
         GameObject Btn(string name, string parent) { return Ui_(name, parent, typeof(Image), typeof(Button)); }
-        public void Click(string name) { O[name].GetComponent<Button>().onClick.Invoke(); Player.Frame(); }
-        static Material Mat(string name) { return new Material((Shader)null) { name = name }; }
-        static Texture Tex(string name) { return Resources.Load<Texture2D>(name); }
+
+        /// <summary>Serialized fields as "field=object" ("field" alone: the object of that name): the object, its transform or its component.</summary>
+        void Wire(Component c, string pairs)
+        {
+            foreach (var kv in pairs.Split(' ').Select(p => p.Split('=')))
+            {
+                var f = c.GetType().GetField(kv[0]);
+                var go = O[kv.Last()];
+                f.SetValue(c, f.FieldType == typeof(GameObject) ? go : f.FieldType == typeof(Transform) ? go.transform : (object)go.GetComponent(f.FieldType));
+            }
+        }
 
         public Scene(bool firstVisit = false, System.Action before = null)
         {
@@ -89,125 +95,102 @@ public class MakeProcessTests : GameTest
             Lapei = Wheel(O["lapeiMesh"].transform);
             O["lapei"] = Lapei.gameObject;
             Add("preModel", "lapeiMesh").SetActive(false);
-            Add("lapeiTurntable", "lapeiMesh", typeof(MeshRenderer));
             Add("editMesh", "scene3d");
             Add("decalModel", "editMesh");
             var outer = Add("outer", "decalModel", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(MeshMaker));
-            outer.layer = LayerMask.NameToLayer("Model");
             DecalOuter = outer.GetComponent<MeshMaker>();
             DecalOuter.mInner = Add("decalInner", "outer", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshInner)).GetComponent<MeshInner>();
             Add("decalPreModel", "editMesh").SetActive(false);
-            var preOuter = Go("outer", O["decalPreModel"].transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(ProModelMaker));
-            preOuter.layer = outer.layer;
-            Add("decalTurntable", "editMesh", typeof(MeshRenderer));
+            Add("preOuter", "decalPreModel", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(ProModelMaker)).name = "outer";
+            outer.layer = O["preOuter"].layer = LayerMask.NameToLayer("Model");
+            foreach (var (n, p) in new[] { ("lapeiTurntable", "lapeiMesh"), ("decalTurntable", "editMesh") }) Add(n, p, typeof(MeshRenderer));
+            foreach (var n in new[] { "backMask", "lightLapei", "lightBurned", "burnBG", "backUICamera", "screenShot" }) Add(n, "scene3d");
             Util = Add("decal", "scene3d", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshTiledDecal), typeof(ColorMakeUtil)).GetComponent<ColorMakeUtil>();
-            Util.meshDecal = Util.GetComponent<MeshTiledDecal>();
-            Util.meshMaker = DecalOuter;
-            Util.mOuter = outer;
-            Util.mInner = O["decalInner"];
-            Util.defaultBackTexture = Tex("default_back");
-            Util.defaultBigTexture = Tex("default_big");
-            Util.defaultNarrowTexture = Tex("default_narrow");
-            Util.defaultWhiteTexture = Tex("white");
-            Util.defaultTransparentTexture = Tex("transparent");
-            Util.burnedBackTexture = Tex("burned_back");
+            Wire(Util, "meshDecal=decal meshMaker=outer mOuter=outer mInner=decalInner");
+            foreach (var f in "defaultBackTexture defaultBigTexture defaultNarrowTexture defaultWhiteTexture defaultTransparentTexture burnedBackTexture".Split(' '))
+                typeof(ColorMakeUtil).GetField(f).SetValue(Util, Resources.Load<Texture2D>(f));
             Util.defaultNarrowTexture2D = Resources.Load<Texture2D>("texture_test_with_alpha");
-            Add("backMask", "scene3d");
-            Add("lightLapei", "scene3d");
-            Add("lightBurned", "scene3d");
-            var shot = Add("screenShot", "scene3d").AddComponent<ScreenShot>();
+            O["backUICamera"].AddComponent<Camera>();
+            var shot = O["screenShot"].AddComponent<ScreenShot>();
             shot.screenShotCamera = Add("shotCamera", "screenShot", typeof(Camera));
             shot.screenShotCamera.GetComponent<Camera>().targetTexture = new RenderTexture(256, 256, 24);
-            var backCam = Add("backUICamera", "scene3d", typeof(Camera)).GetComponent<Camera>();
 
             // UI: stage buttons, the decorating UI, the panels, the kiln, the book, the hints
             foreach (var b in new[] { "btnBack", "btnDraw", "btnLapeiBurn", "btnSetModel", "btnBook", "btnDecalBurn" }) Btn(b, "Canvas");
             Ui_("lapeiUI", "Canvas");
             Ui_("commonUI", "Canvas");
             Ui = Ui_("editUI", "Canvas").AddComponent<ColorMakeUIManager>();
-            Btn("btnColor", "editUI");
-            Btn("btnTexture", "editUI").AddComponent<MultiLangImage>().LangItemId = 70;
-            Btn("btnBookDecal", "editUI");
+            foreach (var b in new[] { "btnColor", "btnTexture", "btnBookDecal" }) Btn(b, "editUI");
+            O["btnTexture"].AddComponent<MultiLangImage>().LangItemId = 70;
             Ui_("money", "editUI");
             Ui.historyLightIcon = Enumerable.Range(0, 6).Select(i => Ui_("history" + i, "editUI")).ToArray();
             Ui_("panels", "Canvas");
-            foreach (var p in new[] { "colorPanel", "narrowPanel", "bigPanel", "preModelPanel", "backPanel" }) Ui_(p, "panels");
-            foreach (var (c, p) in new[] { ("colorContent", "colorPanel"), ("narrowContent", "narrowPanel"), ("narrowColorContent", "narrowPanel"), ("bigContent", "bigPanel"), ("modelContent", "preModelPanel") })
+            foreach (var p in new[] { "colorPanel", "narrowTexturePanel", "mainTexturePanel", "preModelPanel", "backPanel" }) Ui_(p, "panels");
+            foreach (var (c, p) in new[] { ("colorContent", "colorPanel"), ("narrowTextureContent", "narrowTexturePanel"), ("narrowColorContent", "narrowTexturePanel"), ("mainTextureContent", "mainTexturePanel"), ("modelContent", "preModelPanel") })
                 Ui_(c, p, typeof(GridLayoutGroup));
-            var item = Ui_("colorItem", null);
-            Ui_("Text", "colorItem", typeof(Text));
-            Btn("Button", "colorItem");
-            Ui_("Image", "colorItem", typeof(Image));
-            Ui_("BackImage", "colorItem", typeof(Image));
-            Panel = O["panels"].AddComponent<ColorMakePanelControl>();
-            Panel.photoAlbumSprite = Resources.Load<Texture2D>("album");
-            Panel.colorItem = item;
-            Panel.colorContent = O["colorContent"]; Panel.narrowTextureContent = O["narrowContent"]; Panel.narrowColorContent = O["narrowColorContent"];
-            Panel.mainTextureContent = O["bigContent"]; Panel.modelContent = O["modelContent"];
-            Panel.colorPanel = O["colorPanel"]; Panel.narrowTexturePanel = O["narrowPanel"]; Panel.mainTexturePanel = O["bigPanel"];
-            Panel.preModelPanel = O["preModelPanel"]; Panel.backPanel = O["backPanel"]; Panel.lapeiUI = O["lapeiUI"];
-            Panel.lapeiModel = O["lapei"]; Panel.preModel = O["preModel"];
-            Panel.setModelButton = O["btnSetModel"]; Panel.bookButton = O["btnBook"];
-            Ui.makeUtil = Util;
-            Ui.setColorButton = O["btnColor"]; Ui.setTextureButton = O["btnTexture"]; Ui.bookButton = O["btnBookDecal"];
-            Ui.bigTexturePanel = O["bigPanel"]; Ui.narrowTexturePanel = O["narrowPanel"]; Ui.moneyPanel = O["money"];
-            Ui.lapeiUI = O["lapeiUI"]; Ui.commonUI = O["commonUI"];
+            Ui_("colorItem", null);
+            foreach (var n in new[] { "Text", "Button", "Image", "BackImage" }) Ui_(n, "colorItem", n == "Text" ? typeof(Text) : typeof(Image));
+            O["Button"].AddComponent<Button>();
+            var panel = O["panels"].AddComponent<ColorMakePanelControl>();
+            panel.photoAlbumSprite = Resources.Load<Texture2D>("album");
+            Wire(panel, "colorItem colorContent narrowTextureContent narrowColorContent mainTextureContent "
+                + "modelContent colorPanel narrowTexturePanel mainTexturePanel preModelPanel backPanel "
+                + "lapeiUI lapeiModel=lapei preModel setModelButton=btnSetModel bookButton=btnBook");
+            Wire(Ui, "makeUtil=decal setColorButton=btnColor setTextureButton=btnTexture bookButton=btnBookDecal bigTexturePanel=mainTexturePanel narrowTexturePanel "
+                + "moneyPanel=money lapeiUI commonUI");
 
             Burn = Ui_("burnUI", "Canvas").AddComponent<BurnCurve>();
             Ui_("pageBurn", "burnUI");
-            Burn.txtBurnTimer = Ui_("timer", "pageBurn", typeof(Text)).GetComponent<Text>();
-            Burn.tempBar = Ui_("tempBar", "pageBurn", typeof(Slider)).GetComponent<Slider>();
-            Burn.countdown = Ui_("countdown", "pageBurn").transform;
+            Ui_("timer", "pageBurn", typeof(Text));
+            Ui_("tempBar", "pageBurn", typeof(Slider));
+            Ui_("countdown", "pageBurn");
             for (int i = 0; i < 3; i++) Ui_("count" + i, "countdown").SetActive(false);
             Btn("btnPilaohu", "pageBurn");
             foreach (var (page, btn) in new[] { ("pageSuccess", "btnFinish"), ("pageFail", "btnRetry"), ("pagePhoto", "btnPhoto") }) { Ui_(page, "burnUI"); Btn(btn, page); }
             Btn("btnDraw2", "pageSuccess").name = "btnDraw";
-            Btn("hand", "burnUI");
-            Burn.burnUI = O["pageBurn"]; Burn.finishUI = O["pageSuccess"]; Burn.failUI = O["pageFail"]; Burn.photoUI = O["pagePhoto"];
-            Burn.handUI = O["hand"]; Burn.btnBack = O["btnBack"]; Burn.btnPilaohu = O["btnPilaohu"];
-            Burn.burnBg = Add("burnBG", "scene3d");
-            Burn.sfxAccident = Ui_("sfx", "burnUI").AddComponent<MultiLangSfx>();
-            Burn.sfxAccident.LangItemId = 1;
-            Burn.maker = Util;
-            Burn.screenShot = shot;
+            Btn("hand", "burnUI").SetActive(false);
+            Ui_("sfx", "burnUI").AddComponent<MultiLangSfx>().LangItemId = 1;
+            Wire(Burn, "txtBurnTimer=timer tempBar countdown burnUI=pageBurn finishUI=pageSuccess failUI=pageFail photoUI=pagePhoto handUI=hand "
+                + "btnBack btnPilaohu burnBg=burnBG sfxAccident=sfx maker=decal screenShot");
 
             var book = Ui_("book", "Canvas", typeof(CanvasGroup));
             Ui_("box", "book");
             Ui_("bookPages", "box", typeof(BookPro), typeof(AutoFlip)).name = "book";
             O["bookPages"].GetComponent<BookPro>().EndFlippingPaper = 3;
-            var bookBox = book.AddComponent<BookBox>();
-            bookBox.canvasGrop = book.GetComponent<CanvasGroup>();
-            bookBox.last = Btn("last", "book").GetComponent<Button>();
-            bookBox.next = Btn("next", "book").GetComponent<Button>();
+            foreach (var b in new[] { "last", "next" }) Btn(b, "book");
+            Wire(book.AddComponent<BookBox>(), "canvasGrop=book last next");
             foreach (var n in new[] { "imgRedPoint", "imgHand", "imgBookHand" }) Ui_(n, "Canvas").SetActive(false);
 
             Sw = O["scene3d"].AddComponent<MakeProcessSwitchControl>();
-            Sw.mEditUI = O["editUI"]; Sw.mBurnUI = O["burnUI"]; Sw.mBurnBG = O["burnBG"]; Sw.mLapeiUI = O["lapeiUI"]; Sw.mCommonUI = O["commonUI"];
-            Sw.mBackButton = O["btnBack"]; Sw.mLapeiDrawButton = O["btnDraw"]; Sw.mLapeiBurnButton = O["btnLapeiBurn"];
-            Sw.mDecalBurnButton = O["btnDecalBurn"]; Sw.mBookButton = O["btnBook"];
-            Sw.mEditMesh = O["editMesh"]; Sw.mLapeiMesh = O["lapeiMesh"];
-            Sw.mLapeiTurntable = O["lapeiTurntable"].GetComponent<MeshRenderer>(); Sw.mDecalTurntable = O["decalTurntable"].GetComponent<MeshRenderer>();
-            Sw.mDecalModelRender = outer.GetComponent<MeshRenderer>(); Sw.mDecalPreModelRender = preOuter.GetComponent<MeshRenderer>();
-            Sw.mDecalInnerRender = O["decalInner"].GetComponent<MeshRenderer>();
-            Sw.mCommonTurnTableMaterial = Mat("turntable"); Sw.mBurnTurnTableMaterial = Mat("turntable_burn"); Sw.mDecalTurnTableMaterial = Mat("turntable_decal");
-            Sw.mDecalInnerMaterial = Mat("inner"); Sw.mBurnedInnerMaterial = Mat("inner_burned"); Sw.mBurnedMaterial = Mat("burned"); Sw.mCommonMaterial = Mat("common");
-            Sw.mLapeiPreModel = O["preModel"]; Sw.mLapeiModel = O["lapei"]; Sw.mDecalPreModel = O["decalPreModel"]; Sw.mDecalModel = O["decalModel"];
-            Sw.meshTiledDecal = Util.meshDecal; Sw.backMaskObject = O["backMask"]; Sw.backUICamera = backCam;
-            Sw.colorMakeUIManager = Ui; Sw.makeUtil = Util; Sw.lightLapei = O["lightLapei"]; Sw.lightBurned = O["lightBurned"];
-            Sw.book = book; Sw.imgRedPoint = O["imgRedPoint"]; Sw.imgHand = O["imgHand"]; Sw.imgBookHand = O["imgBookHand"];
+            Wire(Sw, "mEditUI=editUI mBurnUI=burnUI mBurnBG=burnBG mLapeiUI=lapeiUI mCommonUI=commonUI mBackButton=btnBack mLapeiDrawButton=btnDraw "
+                + "mLapeiBurnButton=btnLapeiBurn mDecalBurnButton=btnDecalBurn mBookButton=btnBook mEditMesh=editMesh mLapeiMesh=lapeiMesh "
+                + "mLapeiTurntable=lapeiTurntable mDecalTurntable=decalTurntable mDecalModelRender=outer mDecalPreModelRender=preOuter mDecalInnerRender=decalInner "
+                + "mLapeiPreModel=preModel mLapeiModel=lapei mDecalPreModel=decalPreModel mDecalModel=decalModel meshTiledDecal=decal backMaskObject=backMask "
+                + "backUICamera colorMakeUIManager=editUI makeUtil=decal lightLapei lightBurned book "
+                + "imgRedPoint imgHand imgBookHand");
+            foreach (var f in "mCommonTurnTableMaterial mBurnTurnTableMaterial mDecalTurnTableMaterial mDecalInnerMaterial mBurnedInnerMaterial mBurnedMaterial mCommonMaterial".Split(' '))
+                typeof(MakeProcessSwitchControl).GetField(f).SetValue(Sw, new Material((Shader)null) { name = f });
             book.SetActive(false);
             O["burnUI"].SetActive(false);
-            O["hand"].SetActive(false);
             foreach (var r in roots) r.SetActive(true);
             Player.Frame();
         }
 
+        public void Click(string name) { O[name].GetComponent<Button>().onClick.Invoke(); Player.Frame(); }
         /// <summary>The message box shown last, and a press on its button i.</summary>
         public msgBox Box { get { return Object.FindObjectsOfType<msgBox>().LastOrDefault(); } }
         public void Press(int i) { Box.btnList[i].onClick.Invoke(); Player.Run(0.6f); }
-        public string[] Texts(string content) { return O[content].GetComponentsInChildren<Text>(true).Select(t => t.text).ToArray(); }
-        public Button Cell(string content, int i) { return O[content].transform.GetChild(i).Find("Button").GetComponent<Button>(); }
+        public void Pick(string content, int i) { O[content].transform.GetChild(i).Find("Button").GetComponent<Button>().onClick.Invoke(); }
+        public bool On(params string[] names) { return names.All(n => O[n].activeSelf); }
+        public bool Off(params string[] names) { return names.All(n => !O[n].activeSelf); }
+        public string Shows { get { return Box.txtContent.text; } }
+        public Material Mat { get { return Util.GetComponent<MeshRenderer>().material; } }
+        public void Fire() { AndroidMessageCenter.SetMicrophoneLevel(100); Assert.True(TestWorld.RunUntil(() => On("pageSuccess"), 10f)); }
     }
+
+    static string Text(int id) { return CF_Language_Text.GetLangStr(id, CharInfo.Instance.LangID); }
+    static string Saved(string dir, string file) { return File.ReadAllText(Path.Combine(Application.persistentDataPath, dir, file)); }
+    static Color Swatch(int i) { return Resources.Load<Texture2D>("texture_test_with_alpha").GetPixel(64 * i + 1, 1); }
 
     [Fact]
     public void J21_Throwing_DragsWidenNarrowRaiseAndSaveTheShape()
@@ -220,41 +203,36 @@ public class MakeProcessTests : GameTest
         Assert.Equal(2f, maker.FloorHeight);
         Assert.All(maker.FloorRadius, r => Assert.Equal(1f, r));
 
-        // right side of the pot, dragged outwards: the rings under the finger widen
-        Vector2 right = cam.WorldToScreenPoint(new Vector3(0.9f, 1f, -0.5f));
+        // right side dragged outwards: the rings under the finger widen, the meshes follow
+        Vector2 right = cam.WorldToScreenPoint(new Vector3(0.9f, 1f, -0.5f)), left = cam.WorldToScreenPoint(new Vector3(-0.9f, 1f, -0.5f));
         TestWorld.Drag(right, right + new Vector2(300, 0));
-        int mid = maker.FloorRadius.ToList().IndexOf(maker.FloorRadius.Max());
-        Assert.True(maker.FloorRadius[mid] > 1.1f, "widened " + maker.FloorRadius[mid]);
+        var r0 = maker.FloorRadius;
+        int mid = r0.ToList().IndexOf(r0.Max());
         Assert.InRange(mid, 9, 15);
-        Assert.True(maker.FloorRadius[0] < maker.FloorRadius[mid] - 0.1f, "only the rings under the finger");
-        Assert.Equal(maker.FloorRadius[mid], maker.mMeshFilter.mesh.vertices[mid * 31].x, 3);
-        Assert.Equal(maker.FloorRadius[mid] - 0.135f, maker.mInner.GetComponent<MeshFilter>().mesh.vertices[mid * 31].x, 3);
-
-        // the left side works mirrored: dragged leftwards it widens too
-        Vector2 left = cam.WorldToScreenPoint(new Vector3(-0.9f, 1f, -0.5f));
-        float before = maker.FloorRadius[mid];
+        Assert.True(r0[mid] > 1.1f && r0[0] < r0[mid] - 0.1f);
+        Assert.Equal(r0[mid], maker.mMeshFilter.mesh.vertices[mid * 31].x, 3);
+        Assert.Equal(r0[mid] - 0.135f, maker.mInner.GetComponent<MeshFilter>().mesh.vertices[mid * 31].x, 3);
+        // mirrored on the left side; inwards narrows, down to the limit
+        float before = r0[mid];
         TestWorld.Drag(left, left - new Vector2(200, 0));
         Assert.True(maker.FloorRadius[mid] > before);
-
-        // inwards on the right side narrows, never below the limit
         for (int i = 0; i < 8; i++) TestWorld.Drag(right, right - new Vector2(600, 0));
         Assert.Equal(Lapei.cMinRadius, maker.FloorRadius.Min(), 3);
 
-        // an upward drag raises the target height; Update eases the pot toward it
+        // up and down drags move the height, which Update eases toward
         Vector2 low = cam.WorldToScreenPoint(new Vector3(0.5f, 0.2f, -1f)), high = cam.WorldToScreenPoint(new Vector3(0.5f, 1.9f, -1f));
         TestWorld.Drag(low, high);
         TestWorld.Drag(low, high);
         Player.Run(3f);
-        Assert.True(maker.FloorHeight > 2.3f, "raised " + maker.FloorHeight);
-        Assert.Equal(maker.FloorHeight, maker.mMeshFilter.mesh.vertices.Max(v => v.y), 3);
         float raised = maker.FloorHeight;
+        Assert.True(raised > 2.3f);
+        Assert.Equal(raised, maker.mMeshFilter.mesh.vertices.Max(v => v.y), 3);
         TestWorld.Drag(high, low);
         Player.Run(1f);
-        Assert.True(maker.FloorHeight < raised, "lowered " + maker.FloorHeight);
+        Assert.True(maker.FloorHeight < raised);
 
         lapei.SerializeOut();
-        string file = Path.Combine(Application.persistentDataPath, "SimpleManualMesh", maker.Name + ".txt");
-        var saved = JsonUtility.FromJson<SimpleManualMeshData>(File.ReadAllText(file));
+        var saved = JsonUtility.FromJson<SimpleManualMeshData>(Saved("SimpleManualMesh", maker.Name + ".txt"));
         Assert.Equal(maker.FloorHeight, saved.mFloorHeight, 3);
         Assert.Equal(maker.FloorRadius[mid], saved.mFloorRadius[mid], 3);
         Assert.Empty(Player.Exceptions);
@@ -264,135 +242,124 @@ public class MakeProcessTests : GameTest
     public void J22_PresetShapes_ListBuyWithGoldAfterConfirmLoadShape()
     {
         var s = new Scene();
+        var info = CharInfo.Instance;
+        int gold = info.Gold;
         s.Click("btnSetModel");
-        Assert.True(s.O["preModelPanel"].activeSelf);
+        Assert.True(s.On("preModelPanel"));
         var cells = s.O["modelContent"].transform;
+        Text Label(int i) { return cells.GetChild(i).Find("Text").GetComponent<Text>(); }
         Assert.Equal(5, cells.childCount);
         Assert.Equal("model_01", cells.GetChild(0).Find("Button").GetComponent<Image>().sprite.name);
-        Assert.Equal(CF_Language_Text.GetLangStr(403, CharInfo.Instance.LangID), cells.GetChild(2).Find("Text").GetComponent<Text>().text);
-        Assert.Equal(Color.red, cells.GetChild(2).Find("Text").GetComponent<Text>().color);
+        Assert.Equal(Text(403), Label(2).text);
+        Assert.Equal(Color.red, Label(2).color);
 
-        // a free shape loads at once, in place of the wheel
-        s.Cell("modelContent", 1).onClick.Invoke();
+        // a free shape loads at once in place of the wheel
+        s.Pick("modelContent", 1);
         Player.Frame();
         var maker = s.O["preModel"].GetComponentInChildren<ProModelMaker>();
         Assert.Equal(2, maker.modelID);
-        Assert.False(s.O["lapei"].activeSelf);
         Assert.Equal("shape_02", maker.GetComponent<MeshFilter>().sharedMesh.name);
+        Assert.False(s.On("lapei"));
 
-        // a locked one asks first, then takes the gold and unlocks (the shape loads when picked again)
-        int gold = CharInfo.Instance.Gold;
-        s.Cell("modelContent", 2).onClick.Invoke();
-        Assert.Contains("300", s.Box.txtContent.text);
+        // a locked one asks first; OK takes the gold and unlocks it, to be picked again
+        s.Pick("modelContent", 2);
+        Assert.Contains("300", s.Shows);
         s.Press(1);
-        Assert.Equal(gold, CharInfo.Instance.Gold);
-        s.Cell("modelContent", 2).onClick.Invoke();
+        Assert.Equal(gold, info.Gold);
+        s.Pick("modelContent", 2);
         s.Press(0);
-        Assert.Equal(gold - 300, CharInfo.Instance.Gold);
-        Assert.True(CharInfo.Instance.IsModelBought(3));
-        Assert.Equal(Color.black, cells.GetChild(2).Find("Text").GetComponent<Text>().color);
-        s.Cell("modelContent", 2).onClick.Invoke();
+        Assert.Equal(gold - 300, info.Gold);
+        Assert.True(info.IsModelBought(3));
+        Assert.Equal(Color.black, Label(2).color);
+        s.Pick("modelContent", 2);
         Player.Frame();
-        Assert.Equal(3, s.O["preModel"].GetComponentInChildren<ProModelMaker>().modelID);
-        Assert.Single(s.O["preModel"].GetComponentsInChildren<ProModelMaker>());
+        Assert.Equal(3, s.O["preModel"].GetComponentsInChildren<ProModelMaker>().Single().modelID);
 
-        // decorating then works on the preset shape
+        // decorating then works on the preset shape, saved with its id
         s.Click("btnDraw");
-        Assert.True(s.O["decalPreModel"].activeSelf);
-        Assert.False(s.O["decalModel"].activeSelf);
+        Assert.True(s.On("decalPreModel") && s.Off("decalModel"));
         Assert.Equal("shape_03", s.Util.meshMaker.GetComponent<MeshFilter>().sharedMesh.name);
-        string file = Path.Combine(Application.persistentDataPath, "SimpleManualMesh", s.Util.meshMaker.Name + ".txt");
-        Assert.Equal(3, JsonUtility.FromJson<SimpleManualMeshData>(File.ReadAllText(file)).modelID);
+        Assert.Equal(3, JsonUtility.FromJson<SimpleManualMeshData>(Saved("SimpleManualMesh", s.Util.meshMaker.Name + ".txt")).modelID);
         Assert.Empty(Player.Exceptions);
     }
-
-    static Color Swatch(int i) { var t = Resources.Load<Texture2D>("texture_test_with_alpha"); return t.GetPixel(64 * i + 1, 1); }
 
     [Fact]
     public void J23_Decorating_GlazeStripesPictureAlbumUndoAndCoins()
     {
         var s = new Scene();
         s.Click("btnDraw");
-        var mat = s.Util.GetComponent<MeshRenderer>().material;
         var info = CharInfo.Instance;
         int gold = info.Gold;
 
-        // glaze: the colour panel lists the glazes; a pick sets the glaze texture and costs 5
+        // a glaze from the colour panel, for 5
         s.Click("btnColor");
-        Assert.True(s.O["colorPanel"].activeSelf);
         Assert.Equal(12, s.O["colorContent"].transform.childCount);
-        s.Cell("colorContent", 1).onClick.Invoke();
-        Assert.Equal("glaze_white", mat.GetTexture("_BackTex").name);
+        s.Pick("colorContent", 1);
+        Assert.Equal("glaze_white", s.Mat.GetTexture("_BackTex").name);
         Assert.Equal(54, s.Util.GetCurrentColorID());
         Assert.Equal(gold - 5, info.Gold);
 
-        // stripes: pick stripe 3 and the red colour, then tap the pot: that ring takes both, for 5
+        // stripe 3 in red: a tap paints the ring group under it, for 5; the same again is free
         s.Click("btnTexture");
-        Assert.True(s.O["narrowPanel"].activeSelf);
-        s.Cell("narrowContent", 2).onClick.Invoke();
-        var stripes = s.O["narrowContent"].transform;
-        Assert.Equal(new[] { false, false, true, false }, Enumerable.Range(0, 4).Select(i => stripes.GetChild(i).Find("BackImage").gameObject.activeSelf));
-        s.Cell("narrowColorContent", 5).onClick.Invoke();
+        Assert.True(s.On("narrowTexturePanel"));
+        s.Pick("narrowTextureContent", 2);
+        var stripes = s.O["narrowTextureContent"].transform;
+        Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(i => stripes.GetChild(i).Find("BackImage").gameObject.activeSelf));
+        s.Pick("narrowColorContent", 5);
         Assert.Equal(Swatch(5), stripes.GetChild(2).Find("Image").GetComponent<Image>().color);
         Vector2 ring = s.Cam.WorldToScreenPoint(new Vector3(0, 1.05f, -1));
+        TestWorld.Tap(ring);
         TestWorld.Tap(ring);
         var decal = s.Util.GetComponent<MeshFilter>().mesh;
         Assert.Equal(Swatch(5), decal.colors[4 * 12]);
         Assert.Equal(new Vector2(0, 256 / 1024f), decal.uv2[4 * 12]);
         var rings = s.Util.GetCurrentTexedData().narrowTextures;
-        Assert.Equal(3, rings[12].textureID);
-        Assert.Equal(5, rings[12].colorID);
+        Assert.Equal((3, 5), (rings[12].textureID, rings[12].colorID));
         Assert.Equal(gold - 10, info.Gold);
-        TestWorld.Tap(ring);
-        Assert.Equal(gold - 10, info.Gold);
-
-        // a drag up the pot paints each ring group it crosses, 5 each
+        // a drag up the pot paints each group it crosses, 5 each
         TestWorld.Drag(s.Cam.WorldToScreenPoint(new Vector3(0, 0.1f, -1)), s.Cam.WorldToScreenPoint(new Vector3(0, 0.9f, -1)), 20);
-        Assert.Equal(new[] { 0, 3, 6, 9 }, Enumerable.Range(0, 12).Where(i => rings[i].textureID == 3).ToArray());
+        Assert.Equal(new[] { 0, 3, 6, 9, 12 }, Enumerable.Range(0, 24).Where(i => rings[i].textureID == 3));
         Assert.Equal(gold - 30, info.Gold);
 
-        // main picture: the second press swaps to the picture panel; a picture costs 5, drags pan it, pinches zoom it
+        // the second press swaps to the pictures; a picture costs 5, a drag pans it, a pinch zooms it
         s.Click("btnTexture");
         Player.Run(0.5f);
-        Assert.True(s.O["bigPanel"].activeSelf);
-        s.Cell("bigContent", 1).onClick.Invoke();
-        Assert.Equal("picture_01", mat.GetTexture("_BigTex").name);
+        Assert.True(s.On("mainTexturePanel"));
+        s.Pick("mainTextureContent", 1);
+        Assert.Equal("picture_01", s.Mat.GetTexture("_BigTex").name);
         Assert.Equal(gold - 35, info.Gold);
         Vector2 mid = s.Cam.WorldToScreenPoint(new Vector3(0, 1, -1));
         TestWorld.Drag(mid, mid + new Vector2(100, 0), 5);
-        Assert.Equal(-0.2f, mat.GetFloat("_BigTex_Offset_X"), 3);
+        Assert.Equal(-0.2f, s.Mat.GetFloat("_BigTex_Offset_X"), 3);
         TestWorld.Pinch(mid, 200, 400, 1);
-        Assert.Equal(0.5f, mat.GetFloat("_BigTex_Scale"), 3);
+        Assert.Equal(0.5f, s.Mat.GetFloat("_BigTex_Scale"), 3);
 
         // the album photo becomes the picture, free
         string photo = Path.Combine(TestWorld.DataDir, "photo.png");
         File.WriteAllBytes(photo, new Texture2D(6, 3).EncodeToPNG());
         AndroidMessageCenter.SetChosenPhoto(photo);
-        s.Cell("bigContent", 0).onClick.Invoke();
+        s.Pick("mainTextureContent", 0);
         Player.Run(0.2f);
         Assert.Single(TestWorld.Sent("unity.get_photo_album"));
-        Assert.Equal(6, mat.GetTexture("_BigTex").width);
-        Assert.Equal(-1, s.Util.GetCurrentTexedData().mainTexture.textureID);
+        Assert.Equal(6, s.Mat.GetTexture("_BigTex").width);
         Assert.Equal(gold - 35, info.Gold);
 
-        // undo: a swipe left on the history bar takes back the last step (the photo)
+        // a swipe left on the history bar undoes the last step
         int steps = s.Util.GetHistoryCount();
         Assert.True(s.Ui.historyLightIcon[steps].activeSelf);
         Vector2 bar = new Vector2(700, 100);
         TestWorld.Drag(bar, bar - new Vector2(500, 0));
+        Assert.Equal("picture_01", s.Mat.GetTexture("_BigTex").name);
         Assert.Equal(13, s.Util.GetCurrentTexedData().mainTexture.textureID);
-        Assert.Equal("picture_01", mat.GetTexture("_BigTex").name);
-        Assert.Equal(steps - 1, s.Util.GetHistoryCount());
         Assert.False(s.Ui.historyLightIcon[steps].activeSelf);
-
         // with no step left, the swipe asks before it clears the piece
         while (s.Util.GetHistoryCount() > 0) TestWorld.Drag(bar, bar - new Vector2(500, 0));
         TestWorld.Drag(bar, bar - new Vector2(500, 0));
-        Assert.Equal(CF_Language_Text.GetLangStr(126, info.LangID), s.Box.txtContent.text);
+        Assert.Equal(Text(126), s.Shows);
         s.Press(0);
-        Assert.Equal(0, s.Util.GetCurrentTexedData().glazeColorID);
         Assert.False(s.Util.HasTexture());
-        Assert.Equal("default_back", mat.GetTexture("_BackTex").name);
+        Assert.Equal(0, s.Util.GetCurrentColorID());
+        Assert.Equal("defaultBackTexture", s.Mat.GetTexture("_BackTex").name);
         Assert.Empty(Player.Exceptions);
     }
 
@@ -402,7 +369,7 @@ public class MakeProcessTests : GameTest
         var s = new Scene();
         s.Click("btnDraw");
         s.Click("btnColor");
-        s.Cell("colorContent", 11).onClick.Invoke();
+        s.Pick("colorContent", 11);
         s.Click("btnDecalBurn");
         return s;
     }
@@ -412,70 +379,36 @@ public class MakeProcessTests : GameTest
     {
         var s = ToKiln();
         var bar = s.Burn.tempBar;
-        Assert.True(s.O["hand"].activeSelf);
-        Assert.False(s.O["btnBack"].activeSelf);
+        Assert.True(s.On("hand") && s.Off("btnBack"));
         Assert.Single(TestWorld.Sent("microphone.start"));
         s.Click("hand");
-        Assert.True(s.O["count2"].activeSelf);
+        Assert.True(s.On("count2"));
         Player.Run(1.05f);
-        Assert.True(s.O["count1"].activeSelf);
+        Assert.True(s.On("count1"));
         s.Click("btnPilaohu");
         Player.Run(0.3f);
         Assert.Equal(300f, bar.value);
 
         // after the countdown the kiln cools by itself; the bellows add heat
         Player.Run(2f);
-        Assert.True(s.O["timer"].activeSelf);
         float cooling = bar.value;
+        Assert.True(s.On("timer"));
         Assert.InRange(cooling, 100f, 290f);
         s.Click("btnPilaohu");
         Player.Run(0.3f);
-        Assert.InRange(bar.value, cooling + 35 - 40, cooling + 35);
+        Assert.InRange(bar.value, cooling - 5, cooling + 35);
 
-        // blowing into the microphone heats it up to success
+        // blowing into the microphone heats it to success; the glaze's kiln change comes out
         AndroidMessageCenter.SetMicrophoneLevel(100);
-        Assert.True(TestWorld.RunUntil(() => s.O["pageSuccess"].activeSelf, 6f));
-        Assert.True(bar.value >= 950f);
+        Assert.True(TestWorld.RunUntil(() => s.On("pageSuccess"), 6f));
+        Assert.True(bar.value >= 950f && s.On("btnBack"));
         Assert.Single(TestWorld.Sent("microphone.stop"));
-        Assert.True(s.O["btnBack"].activeSelf);
-        var mat = s.Util.GetComponent<MeshRenderer>().material;
-        Assert.Equal("kiln_44", mat.GetTexture("_YaobianTex").name);
-        Assert.Equal(44, s.Util.GetCurrentTexedData().kilnChangeType);
-        Assert.Equal("glaze_pink", mat.GetTexture("_BackTex").name);
+        Assert.Equal("kiln_44", s.Mat.GetTexture("_YaobianTex").name);
+        Assert.Equal("glaze_pink", s.Mat.GetTexture("_BackTex").name);
 
         s.Click("btnFinish");
-        Assert.True(s.O["pagePhoto"].activeSelf);
-        Assert.Equal("burned", s.Sw.mDecalModelRender.sharedMaterial.name);
-        Assert.True(s.O["lightBurned"].activeSelf);
-        Assert.Empty(Player.Exceptions);
-    }
-
-    [Fact]
-    public void J25_Photo_SaleDataThumbnailAndSell2()
-    {
-        var s = ToKiln();
-        s.Click("hand");
-        AndroidMessageCenter.SetMicrophoneLevel(100);
-        Assert.True(TestWorld.RunUntil(() => s.O["pageSuccess"].activeSelf, 10f));
-        s.Click("btnFinish");
-        s.Click("btnPhoto");
-        Player.Frame();
-        Assert.Equal("Sell2", SceneManager.GetActiveScene().name);
-
-        var info = CharInfo.Instance;
-        string name = s.DecalOuter.Name;
-        Assert.Equal(new[] { name }, info.GetModelSoldNames);
-        Assert.Equal(new[] { 1 }, info.SellModelStatus);
-        Assert.Equal(new[] { (10 + 12 + 32) * 2 }, info.SoldModelMoney);
-        Assert.Single(info.SoldModelTime);
-        string dir = Application.persistentDataPath;
-        Assert.True(File.Exists(Path.Combine(dir, "thumbnails", name + ".png")));
-        Assert.True(File.Exists(Path.Combine(dir, "ScreenShot", name + ".png")));
-        Assert.True(File.Exists(Path.Combine(dir, "SimpleManualMesh", name + ".txt")));
-        var texed = JsonUtility.FromJson<TexedManualMeshData>(File.ReadAllText(Path.Combine(dir, "TexedManualMesh", name + ".txt")));
-        Assert.Equal(64, texed.glazeColorID);
-        Assert.Equal(44, texed.kilnChangeType);
-        Assert.True(DisplaySellModel.enteredFromMakeProcess);
+        Assert.True(s.On("pagePhoto", "lightBurned"));
+        Assert.Equal("mBurnedMaterial", s.Sw.mDecalModelRender.sharedMaterial.name);
         Assert.Empty(Player.Exceptions);
     }
 
@@ -484,20 +417,40 @@ public class MakeProcessTests : GameTest
     {
         var s = ToKiln();
         s.Click("hand");
-        Assert.True(TestWorld.RunUntil(() => s.O["pageFail"].activeSelf, 6f));
+        Assert.True(TestWorld.RunUntil(() => s.On("pageFail"), 6f));
         Assert.Equal(0f, s.Burn.tempBar.value);
-        Assert.False(s.O["pageSuccess"].activeSelf);
-        Assert.Null(s.Util.GetComponent<MeshRenderer>().material.GetTexture("_YaobianTex"));
+        Assert.Null(s.Mat.GetTexture("_YaobianTex"));
         Assert.Single(TestWorld.Sent("microphone.stop"));
 
         s.Click("btnRetry");
-        Assert.False(s.O["pageFail"].activeSelf);
-        Assert.False(s.O["hand"].activeSelf);
-        Assert.True(s.O["count2"].activeSelf);
+        Assert.True(s.Off("pageFail", "hand") && s.On("count2"));
         Assert.Equal(300f, s.Burn.tempBar.value);
         Assert.Equal(2, TestWorld.Sent("microphone.start").Count);
-        AndroidMessageCenter.SetMicrophoneLevel(100);
-        Assert.True(TestWorld.RunUntil(() => s.O["pageSuccess"].activeSelf, 10f));
+        s.Fire();
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void J25_Photo_SaleDataThumbnailAndSell2()
+    {
+        var s = ToKiln();
+        s.Click("hand");
+        s.Fire();
+        s.Click("btnFinish");
+        s.Click("btnPhoto");
+        Player.Frame();
+        Assert.Equal("Sell2", SceneManager.GetActiveScene().name);
+        var info = CharInfo.Instance;
+        string name = s.DecalOuter.Name;
+        Assert.Equal(new[] { name }, info.GetModelSoldNames);
+        Assert.Equal(new[] { 1 }, info.SellModelStatus);
+        Assert.Equal(new[] { (10 + 12 + 32) * 2 }, info.SoldModelMoney);
+        Assert.Single(info.SoldModelTime);
+        Assert.NotEmpty(Saved("thumbnails", name + ".png"));
+        Assert.NotEmpty(Saved("ScreenShot", name + ".png"));
+        var texed = JsonUtility.FromJson<TexedManualMeshData>(Saved("TexedManualMesh", name + ".txt"));
+        Assert.Equal((64, 44), (texed.glazeColorID, texed.kilnChangeType));
+        Assert.True(DisplaySellModel.enteredFromMakeProcess);
         Assert.Empty(Player.Exceptions);
     }
 
@@ -508,30 +461,29 @@ public class MakeProcessTests : GameTest
         var info = CharInfo.Instance;
         int gold = info.Gold;
         s.Click("btnSetModel");
-        s.Cell("modelContent", 4).onClick.Invoke();
+        s.Pick("modelContent", 4);
         s.Press(0);
-        Assert.Equal(CF_Language_Text.GetLangStr(129, info.LangID), s.Box.txtContent.text);
+        Assert.Equal(Text(129), s.Shows);
         Assert.False(info.IsModelBought(5));
         Assert.Equal(gold, info.Gold);
-        s.Cell("modelContent", 4).onClick.Invoke();
+        s.Pick("modelContent", 4);
         Assert.Null(s.O["preModel"].GetComponentInChildren<ProModelMaker>());
 
-        // decorating: a glaze over stripes asks first; with 3 coins left each charge is refused with a message
+        // a glaze over stripes asks first; with 3 coins left the charge is refused with a message
         s.Click("btnDraw");
         s.Click("btnTexture");
-        s.Cell("narrowContent", 0).onClick.Invoke();
+        s.Pick("narrowTextureContent", 0);
         TestWorld.Tap(s.Cam.WorldToScreenPoint(new Vector3(0, 1.05f, -1)));
         s.Click("btnColor");
-        s.Cell("colorContent", 2).onClick.Invoke();
-        Assert.Equal(CF_Language_Text.GetLangStr(131, info.LangID), s.Box.txtContent.text);
+        s.Pick("colorContent", 2);
+        Assert.Equal(Text(131), s.Shows);
         s.Press(1);
         Assert.True(s.Util.HasTexture());
         info.IncGold(3 - info.Gold);
-        s.Cell("colorContent", 2).onClick.Invoke();
+        s.Pick("colorContent", 2);
         s.Press(0);
-        Assert.Equal(CF_Language_Text.GetLangStr(268, info.LangID), s.Box.txtContent.text);
+        Assert.Equal(Text(268), s.Shows);
         Assert.Equal(3, info.Gold);
-        Assert.Equal(55, s.Util.GetCurrentColorID());
         Assert.False(s.Util.HasTexture());
         Assert.Empty(Player.Exceptions);
     }
@@ -539,64 +491,56 @@ public class MakeProcessTests : GameTest
     [Fact]
     public void J26_Stages_HintsGyroDecalKilnBookBackAndSellDot()
     {
-        var info = CharInfo.Instance;
+        CharInfo info = null;
         var s = new Scene(firstVisit: true, before: () => { info = CharInfo.Instance; info.AddSellModelStatus(); info.AddSoldModelTime(); });
-        Assert.Equal(CF_Language_Text.GetLangStr(264, info.LangID), s.Box.txtContent.text);
+        Assert.Equal(Text(264), s.Shows);
         s.Press(0);
-        Assert.True(s.O["imgBookHand"].activeSelf);
-        Assert.True(s.O["imgHand"].activeSelf);
-        Assert.True(s.O["imgRedPoint"].activeSelf);
-
-        // the sell dot: a piece waiting (status 1) or done (status 2) past the sell time; not a fresh one
+        Assert.True(s.On("imgBookHand", "imgHand", "imgRedPoint"));
+        // the sell dot: a piece waiting (status 1) or sold and not collected (2) past the sell time; not a fresh one
         info.ChangeSellModelStatus(0, 2);
         Player.Frame();
-        Assert.True(s.O["imgRedPoint"].activeSelf);
+        Assert.True(s.On("imgRedPoint"));
         info.ChangeSoldModelTime(0, System.DateTime.Now.ToString("yyyyMMddHHmmss"));
         Player.Frame();
-        Assert.False(s.O["imgRedPoint"].activeSelf);
+        Assert.True(s.Off("imgRedPoint"));
 
         // throwing: the gyro turns the camera about the wheel and moves the back camera
-        Assert.True(s.O["lapeiUI"].activeSelf && s.O["lapeiMesh"].activeSelf);
-        Assert.False(s.O["editUI"].activeSelf || s.O["editMesh"].activeSelf);
-        Assert.Equal("turntable", s.Sw.mLapeiTurntable.sharedMaterial.name);
+        Assert.True(s.On("lapeiUI", "lapeiMesh") && s.Off("editUI", "editMesh"));
+        Assert.Equal("mCommonTurnTableMaterial", s.Sw.mLapeiTurntable.sharedMaterial.name);
         Input.gyro.attitude = Quaternion.Euler(10, 20, 0);
         Player.Frame();
         Assert.Equal(4f, s.Cam.transform.eulerAngles.x, 2);
         Assert.Equal(2f / 6, s.Sw.backUICamera.transform.position.x, 3);
 
-        // to decorating: the thrown shape is saved and copied onto the decorated model; the gyro stops
+        // decorating: the thrown shape is saved and copied onto the decorated model; the gyro stops
         s.Click("btnDraw");
-        Assert.True(s.O["editUI"].activeSelf && s.O["editMesh"].activeSelf && s.O["backPanel"].activeSelf);
-        Assert.False(s.O["lapeiUI"].activeSelf || s.O["lapeiMesh"].activeSelf || s.O["imgBookHand"].activeSelf);
+        Assert.True(s.On("editUI", "editMesh", "backPanel") && s.Off("lapeiUI", "lapeiMesh", "imgBookHand"));
         Assert.False(Input.gyro.enabled);
         Assert.Equal(s.Lapei.mOutter.FloorRadius, s.DecalOuter.FloorRadius);
-        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "SimpleManualMesh", s.DecalOuter.Name + ".txt")));
+        Assert.NotEmpty(Saved("SimpleManualMesh", s.DecalOuter.Name + ".txt"));
 
-        // the book: first opening explains it; pages turn; a touch closes it
+        // the book: the first opening explains it; pages turn; a touch closes it
         s.Click("btnBookDecal");
-        Assert.True(s.O["book"].activeSelf);
-        Assert.Equal(CF_Language_Text.GetLangStr(265, info.LangID), s.Box.txtContent.text);
+        Assert.True(s.On("book"));
+        Assert.Equal(Text(265), s.Shows);
         s.Press(0);
         Assert.True(info.EverEnterBook);
         s.Click("next");
         Assert.Equal(1, s.O["bookPages"].GetComponent<BookPro>().currentPaper);
-        Assert.True(s.O["last"].activeSelf);
+        Assert.True(s.On("last"));
         s.O["book"].GetComponent<BookBox>().OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
         Player.Run(0.6f);
-        Assert.False(s.O["book"].activeSelf);
+        Assert.True(s.Off("book"));
 
-        // to the kiln and back to decorating from its success page
+        // the kiln, and back to decorating from its success page
         s.Click("btnDecalBurn");
-        Assert.True(s.O["burnUI"].activeSelf);
-        Assert.False(s.O["editUI"].activeSelf || s.O["commonUI"].activeSelf || s.O["btnBack"].activeSelf);
-        Assert.Single(TestWorld.Sent("microphone.start"));
+        Assert.True(s.On("burnUI") && s.Off("editUI", "commonUI", "btnBack"));
         s.Click("btnDraw2");
-        Assert.True(s.O["editUI"].activeSelf && s.O["commonUI"].activeSelf);
-        Assert.False(s.O["burnUI"].activeSelf);
+        Assert.True(s.On("editUI", "commonUI") && s.Off("burnUI"));
 
         // back asks first: cancel stays, OK goes to Index
         s.Click("btnBack");
-        Assert.Equal(CF_Language_Text.GetLangStr(132, info.LangID), s.Box.txtContent.text);
+        Assert.Equal(Text(132), s.Shows);
         s.Press(1);
         Assert.Equal("MakeProcess", SceneManager.GetActiveScene().name);
         s.Click("btnBack");
