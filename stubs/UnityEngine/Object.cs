@@ -89,8 +89,9 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 if (type.IsAssignableFrom(typeof(GameObject))) { list.Add(go); continue; }
+                // As in Unity, only inactive objects are skipped: a disabled component is still found.
                 foreach (var c in go.mComponents)
-                    if (!c.mDestroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) list.Add(c);
+                    if (!c.mDestroyed && type.IsInstanceOfType(c)) list.Add(c);
             }
             return list.ToArray();
         }

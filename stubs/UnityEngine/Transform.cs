@@ -102,8 +102,8 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-        /// <summary>Old form: turns in place about a world axis, angle in degrees.</summary>
-        public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle, axis) * rotation; }
+        /// <summary>Old form: turns in place about a world axis, angle in radians (as Unity's obsolete overload).</summary>
+        public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation; }
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
         public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
