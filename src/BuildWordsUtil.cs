@@ -42,7 +42,7 @@ public class BuildWordsUtil
         // With this pattern, an input such as "20240315" is read as year, month and day, with no
         // separators.
         dtFormat.ShortDatePattern = "yyyyMMdd";
-        DateTime time = Convert.ToDateTime(date, dtFormat);
+        DateTime time = DateTime.ParseExact(date, dtFormat.ShortDatePattern, dtFormat);
         return getDetail(time, colorId, shapeId);
     }
 

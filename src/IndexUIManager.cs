@@ -126,8 +126,7 @@ public class IndexUIManager : MonoBehaviour {
 				langString = "Français";
 				break;
 			case LanguageID.Portuguese:
-				// This shows the text for the Portuguese case exactly as written.
-				langString = "Español";
+				langString = "Português";
 				break;
 			}
 

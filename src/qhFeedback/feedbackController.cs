@@ -152,10 +152,6 @@ public class feedbackController : ModelController
             form.AddField("linkWay", inputContact.text);
             StartCoroutine(Send("https://api.studio.example/api/v1/user/feedback", form));
         }
-        // The confirmation box is shown as soon as the requests start, before any server reply.
-        dorlaTor.msgBox.Show(string.Empty, dorlaTor.LangManager.GetTextItem(171), new dorlaTor.msgBox.ButtonArg[] { dorlaTor.msgBox.ButtonArg.OK(() => {
-            gameObject.SetActive(false); pageMain.SetActive(true);
-        }) });
     }
 
     IEnumerator POST(string url, WWWForm form)
@@ -279,6 +275,11 @@ public class feedbackController : ModelController
         print(mContent);
         // Clearing runs after the reply whether or not the request succeeded.
         Clear();
+        // The confirmation box is shown once the feedback post is answered: its OK hides this page,
+        // which would stop the token request, the uploads and the post still running.
+        dorlaTor.msgBox.Show(string.Empty, dorlaTor.LangManager.GetTextItem(171), new dorlaTor.msgBox.ButtonArg[] { dorlaTor.msgBox.ButtonArg.OK(() => {
+            gameObject.SetActive(false); pageMain.SetActive(true);
+        }) });
     }
 
     public Sprite DisplayPhoto(string pathToFile){
