@@ -164,7 +164,7 @@ public class IndexUIManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Returns true as soon as any entry with status 1 has been waiting longer than
+	/// Returns true as soon as any entry with status 1 or more has been waiting longer than
 	/// CharInfo.Instance.SellDuration seconds. mTimeSavedList and mModelStatusList are read by the
 	/// same index, so the status list must be at least as long as the time list. An empty list
 	/// returns false.
@@ -176,7 +176,7 @@ public class IndexUIManager : MonoBehaviour {
 		DateTime myTimeNow = DateTime.ParseExact(timeNow, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
 		for(int i=0;i<mTimeSavedList.Count;i++){
 			//假如没有出售
-			if(mModelStatusList[i]==1){
+			if(mModelStatusList[i]>=1){
 				// Each saved entry must match "yyyyMMddHHmmss" exactly, or ParseExact throws and
 				// Update stops checking for that frame. For example "20240101120000" parses to
 				// noon on that day.

@@ -197,6 +197,14 @@ public class IndexTests : GameTest
         Assert.False(ui.imgRedPoint.activeSelf);
         Player.Run(1.1f);
         Assert.True(ui.imgRedPoint.activeSelf);
+
+        // Sell2 marks a piece whose time has passed as waiting to be collected (2): still ready.
+        Char.ChangeSellModelStatus(0, 2);
+        Player.Frame();
+        TestWorld.Restart();
+        ui = BuildIndex();
+        Player.Run(2.1f);
+        Assert.True(ui.imgRedPoint.activeSelf);
         Assert.Empty(Player.Exceptions);
     }
 
