@@ -118,8 +118,7 @@ namespace qhEvent
 
         public const int makeprocess_LapeiToDecal = __makeprocess_begin + 20;
         public const int makeprocess_LeaveDecal = __makeprocess_begin + 21;
-        public const int UIGetTextureData = __makeprocess_begin + 22;
-        public const int TurnPage = __makeprocess_begin + 23;
+        public const int TurnPage = __makeprocess_begin + 22;
 
         //烧制界面
         const int __burn_begin = __gameplay_begin + 200;
