@@ -111,7 +111,8 @@ public class SellController : ModelController
 
     public override void injectZoomMove(ArgPinch t)
     {
-
+        // The pinch begins with scale 1, so its first step (and the first after a zoom) decides.
+        if (!isZooming) injectZoomBegin(t);
     }
 
     public override void injectTouchBegin(ArgTouch t)
