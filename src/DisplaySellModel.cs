@@ -244,11 +244,11 @@ public class DisplaySellModel : MonoBehaviour
             case (int)state.unChecked:
                 break;
             case (int)state.sold:
-                // A sold slot that was not removed before this load is set back to collectable and
-                // its sold mark is hidden.
-                Singleton<CharInfo>.Instance.ChangeSellModelStatus(index, (int)state.unChecked);
+                // A sold slot has paid its coins: it stays sold, shows its sold mark and is removed
+                // on leaving, also when it was not removed before this load.
+                if (!mListForRemove.Contains(index)) mListForRemove.Add(index);
                 SellMoneyUI.setImgWaitActive(false);
-                curModel.Find("imgSold").gameObject.SetActive(false);
+                curModel.Find("imgSold").gameObject.SetActive(true);
                 break;
         }
     }
