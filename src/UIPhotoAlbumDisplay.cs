@@ -62,7 +62,7 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
         btnBack.onClick.AddListener(OnBack);
         btnShare.onClick.AddListener(OnShare);
         
-        // The album opens on the first name after SortFiles.
+        // The album opens on the first name after SortFiles, loaded at the end of Start.
         curModel = Path.GetFileNameWithoutExtension(files[0]);
         // Event 100 carries the sale price in y. It is removed again in OnDestroy.
         qhEvent.GlobalEvent.subscribe<Vector2Int>(100, OnModelSold);
@@ -70,6 +70,7 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
         UIModelTN mModel = null;
         modelDict.TryGetValue(curModel, out mModel);
         mModel.ShowModel();
+        OnModelChange(this, curModel);
     }
 
     private void OnDestroy()
@@ -87,6 +88,8 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
             Texture2D imageTexture = GetScreenshotImage(item);
             Sprite imageSprite = Sprite.Create(imageTexture, new Rect(0, 0, imageTexture.width, imageTexture.height), new Vector2(0.5f, 0.5f));
             modelTN.init(str, imageSprite);
+            // A thumbnail tapped puts its piece on show: the auction and the share act on it.
+            modelTN.GetComponent<Button>().onClick.AddListener(() => OnModelChange(modelTN, str));
             modelTN.gameObject.SetActive(true);
             if (Singleton<CharInfo>.Instance.IsModelSold(str))
                 modelTN.btnSold.SetActive(true);
