@@ -67,6 +67,8 @@ namespace UnityEngine
         internal readonly IEnumerator mRoot;
         internal object mWait;
         internal int mYieldFrame;
+        /// <summary>Order of the last yield: as in Unity, routines resume in the order they last yielded.</summary>
+        internal long mYieldOrder;
         internal float mWaitUntil;
         internal bool mDone;
         internal string mMethodName;
@@ -84,6 +86,7 @@ namespace UnityEngine
         public enum Phase { Update, EndOfFrame }
 
         static readonly List<Coroutine> sRunning = new List<Coroutine>();
+        static long sYields;
 
         class InvokeEntry { public MonoBehaviour owner; public string method; public float due; public float repeat; public bool cancelled; }
         static readonly List<InvokeEntry> sInvokes = new List<InvokeEntry>();
@@ -131,6 +134,7 @@ namespace UnityEngine
                 }
                 c.mWait = y;
                 c.mYieldFrame = Time.frameCount;
+                c.mYieldOrder = ++sYields;
                 if (y is WaitForSeconds w) c.mWaitUntil = Time.time + w.mSeconds;
                 return;
             }
@@ -161,7 +165,7 @@ namespace UnityEngine
 
         public static void Resume(Phase phase)
         {
-            foreach (var c in sRunning.ToArray())
+            foreach (var c in sRunning.OrderBy(c => c.mYieldOrder).ToArray())
             {
                 if (c.mDone) continue;
                 if (!OwnerAlive(c)) { Finish(c); continue; }
