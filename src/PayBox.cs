@@ -51,7 +51,8 @@ public class PayBox : ModelController
     }
 
     /// <summary>
-    /// Payment result callback; any resultCode other than "0" is ignored.
+    /// Payment result callback: "0" verifies the payment and shows the success box, whose OK closes
+    /// this one; any other code only reports the result to the server.
     /// </summary>
     public override void injectPay(WB_PAY t)
     {
@@ -90,6 +91,12 @@ public class PayBox : ModelController
                 // count is a string on catalogue orders, so a non-numeric value throws here.
                 StatisticsUtils.FBFinishPayEvent(shoppingOrder.name, price, int.Parse(shoppingOrder.count));
             }
+        }
+        else
+        {
+            // Unpaid or failed: the server marks the order (UpdateOrder); the box stays open.
+            if (customizedOrder != null) CustomNotify(t);
+            if (shoppingOrder != null) ShopNotify(t);
         }
     }
 
