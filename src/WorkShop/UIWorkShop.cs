@@ -54,6 +54,7 @@ public class UIWorkShop : ModelController
     private Queue<UIWorkShopItem> mQuenePics = new Queue<UIWorkShopItem>();
     private int curItemId;
     private Dictionary<int, WorkShop.Item> mDictItem = new Dictionary<int, WorkShop.Item>();
+    private float rowHeight;
 
     private void Awake()
     {
@@ -86,6 +87,8 @@ public class UIWorkShop : ModelController
     void Start()
     {
         uiWorkShopItemDetail = pageDetail.GetComponent<UIWorkShopItemDetail>();
+        // The content starts one row tall; every list (re-sorted or filtered) is sized from that row.
+        rowHeight = transContect.gameObject.GetComponent<RectTransform>().sizeDelta.y;
         // Event ids 10300, 10301 and 10302 are fired by UIWorkShopItem (show detail, buy) and
         // UIWorkShopInfo (info submitted); they must match on both sides and are unsubscribed in
         // OnDestroy.
@@ -319,9 +322,7 @@ public class UIWorkShop : ModelController
         elementCount = (elementCount / 2) + (elementCount % 2);
         RectTransform transform = transContect.gameObject.GetComponent<RectTransform>();
         float curWidth = transform.sizeDelta.x;
-        // Multiplies by the current height, so it assumes the content starts one row tall; calling
-        // this again on an already resized list multiplies the height once more.
-        transform.sizeDelta = new Vector2(curWidth, elementCount * transform.sizeDelta.y);
+        transform.sizeDelta = new Vector2(curWidth, elementCount * rowHeight);
     }
 
     //显示具体商品的详细页面，并请求数据
