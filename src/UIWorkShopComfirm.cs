@@ -46,7 +46,7 @@ public class UIWorkShopComfirm : MonoBehaviour
         btnConfirm.GetComponent<Button>().onClick.AddListener(SubmitOrder);
         btnPlus.GetComponent<Button>().onClick.AddListener(OnBtnPlusClicked);
         btnMins.GetComponent<Button>().onClick.AddListener(OnBtnMinsClicked);
-        // Only grey at start; curNumber is not reset when init is called for another item.
+        // Grey at start; init greys it again when the page opens for another item.
         if (curNumber == 1)
             imgMins.GetComponentInParent<Image>().sprite = imgMinsGray;
     }
@@ -68,6 +68,11 @@ public class UIWorkShopComfirm : MonoBehaviour
         this.phoneNumber = phoneNumber;
         // Total for a quantity of 1; it only changes when the plus or minus button updates it.
         this.price = UIWorkShopItem.RoundToDollar(price);
+        // Each item starts again at one piece, so the quantity matches the total shown.
+        curNumber = 1;
+        txtNumber.text = curNumber.ToString();
+        imgMins.sprite = imgMinsGray;
+        imgPlus.sprite = imgPlusLight;
     }
 
     private IEnumerator LoadImg(string imgURL)
