@@ -76,7 +76,7 @@ public class CharInfo : Singleton<CharInfo>
             mOrderStars = new List<int>();
 		    mEverEnteredKnowledge = 0;
 		    mEverEnteredBurn = 0;
-		    mSavedOrder = null;
+		    mSavedOrder = new Order(string.Empty, string.Empty, false);
 			mEverEnteredSell = 0;
 			mEverEnteredIndex = 0;
 			mEverUserInfo = null;

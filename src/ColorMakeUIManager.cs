@@ -148,12 +148,12 @@ public class ColorMakeUIManager : ModelController {
         if (narrowTexturePanel.activeSelf)
         {
             textureButtonLang.setId(70);
-            GlobalEvent.fire<string>(ID.makeprocess_shownarrowtexturepanel, this, string.Empty);
+            GlobalEvent.fire<string>(ID.makeprocess_showmaintexturepanel, this, string.Empty);
         }
         else
         {
             textureButtonLang.setId(15);
-            GlobalEvent.fire<string>(ID.makeprocess_showmaintexturepanel, this, string.Empty);
+            GlobalEvent.fire<string>(ID.makeprocess_shownarrowtexturepanel, this, string.Empty);
         }
 
         // When the texture panel is already open, a second tap swaps the big and narrow panels

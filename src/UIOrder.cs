@@ -238,8 +238,8 @@ public class UIOrder :
     TextureDrawData[] orderedTextureList = texedMeshData.narrowTextures;
     for (int i = 0; i < lapeiTextureList.Length; i++)
     {
-      TextureDrawData lapeiTexture = lapeiTextureList[0];
-      TextureDrawData orderedTexture = orderedTextureList[0];
+      TextureDrawData lapeiTexture = lapeiTextureList[i];
+      TextureDrawData orderedTexture = orderedTextureList[i];
       if (
         (lapeiTexture.colorID != orderedTexture.colorID)
         || (lapeiTexture.textureID != orderedTexture.textureID)
