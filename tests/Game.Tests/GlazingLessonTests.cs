@@ -7,6 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using zenvino.sd.com.zenvino;
+using static TestWorld;
 
 /// <summary>The glazing lesson (MakeProcess2 scene): InitProcessScene and its step controllers.</summary>
 public class GlazingLessonTests : GameTest
@@ -232,7 +233,6 @@ public class GlazingLessonTests : GameTest
         Assert.False(c.gameObject.activeSelf, c.name + " rubbed to the end");
     }
     static void Until(System.Func<bool> cond, string what, float seconds = 10) { Assert.True(TestWorld.RunUntil(cond, seconds), what); }
-    static string Text(int id) { return LangManager.GetTextItem(id); }
     static string Shown(MultiLangText t) { return t.GetComponent<Text>().text; }
     static int FrontId(int step) { return step == 0 ? 62 : 65 + 2 * step; }
 

@@ -12,6 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 using zenvino.sd.com.zenvino;
 using Object = UnityEngine.Object;
+using static TestWorld;
 
 public class IndexTests : GameTest
 {
@@ -36,11 +37,9 @@ public class IndexTests : GameTest
     static T C<T>(GameObject parent, string path) where T : Component { return Obj(parent, path, typeof(T)).GetComponent<T>(); }
     static GameObject Btn(GameObject parent, string path) { return Obj(parent, path, typeof(Image), typeof(Button)); }
     static GameObject Hidden(GameObject go) { go.SetActive(false); return go; }
-    static void Press(GameObject button) { button.GetComponent<Button>().onClick.Invoke(); }
     static void Click(GameObject parent, string path) { Press(parent.transform.Find(path).gameObject); }
     static MultiLangText Label(GameObject parent, string path) { return Obj(parent, path, typeof(Text), typeof(MultiLangText)).GetComponent<MultiLangText>(); }
     static string Shown(MultiLangText t) { return t.GetComponent<Text>().text; }
-    static msgBox Box() { return Object.FindObjectOfType<msgBox>(); }
     static List<string> Toasts() { return Object.FindObjectsOfType<Toast>().Select(t => t.content.text).ToList(); }
     static CharInfo Char { get { return Singleton<CharInfo>.Instance; } }
 

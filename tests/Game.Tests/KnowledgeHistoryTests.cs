@@ -6,17 +6,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 public class KnowledgeHistoryTests : GameTest
 {
     static readonly Vector2 Centre = new Vector2(540, 960);
-
-    static GameObject Go(string name, Transform parent, params Type[] types)
-    {
-        var go = new GameObject(name, types);
-        if (parent != null) go.transform.SetParent(parent, false);
-        return go;
-    }
 
     static Transform Scene(bool ortho)
     {

@@ -6,11 +6,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using zenvino.sd.com.zenvino;
+using static TestWorld;
 
 public class MakeProcessTests : GameTest
 {
-    static string Text(int id) { return CF_Language_Text.GetLangStr(id, CharInfo.Instance.LangID); }
-    static string Saved(string dir, string file) { return File.ReadAllText(Path.Combine(Application.persistentDataPath, dir, file)); }
     static Color Swatch(int i) { return Resources.Load<Texture2D>("texture_test_with_alpha").GetPixel(64 * i + 1, 1); }
 
     [Fact]

@@ -7,6 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using zenvino.sd.com.zenvino;
+using static TestWorld;
 
 /// <summary>
 /// What the MakeProcess scene holds (the Order scene holds the same parts), wired as the scene would; objects by name in O.
@@ -14,13 +15,6 @@ using zenvino.sd.com.zenvino;
 /// </summary>
 public sealed class MakeScene
 {
-    public static GameObject Go(string name, Transform parent, params System.Type[] types)
-    {
-        var go = new GameObject(name, types);
-        if (parent != null) go.transform.SetParent(parent, false);
-        return go;
-    }
-
     public static Camera MainCamera(Vector3 at)
     {
         var cam = Go("Main Camera", null, typeof(Camera), typeof(CameraGyroController)).GetComponent<Camera>();

@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 public class OrderTests : GameTest
 {
@@ -51,8 +52,6 @@ public class OrderTests : GameTest
         });
     }
 
-    static string Text(int id) { return CF_Language_Text.GetLangStr(id, CharInfo.Instance.LangID); }
-    static string Saved(string dir, string file) { return File.ReadAllText(Path.Combine(Application.persistentDataPath, dir, file)); }
     static int Stars(MakeScene s) { Player.Frame(); var d = s.O["stars"].GetComponent<UIStarDisplay>(); Assert.Equal(d.currentDisplayedStars, d.stars.Count(o => o.activeSelf)); return d.currentDisplayedStars; }
     static bool Enabled(MakeScene s, string button) { return s.O[button].GetComponent<Button>().interactable; }
     static Vector2 At(MakeScene s, float y) { return s.Cam.WorldToScreenPoint(new Vector3(0, y, -1)); }

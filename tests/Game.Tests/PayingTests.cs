@@ -11,6 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 using zenvino.sd.com.zenvino;
 using Object = UnityEngine.Object;
+using static TestWorld;
 
 /// <summary>Real-money purchases: the customized order (J17) and the glaze shop (J32).</summary>
 public class PayingTests : GameTest
@@ -29,9 +30,7 @@ public class PayingTests : GameTest
     static T Add<T>(Transform parent, string name) where T : Component { return Add(parent, name, typeof(T)).GetComponent<T>(); }
     static Button Button(Transform parent, string name) { return Add(parent, name, typeof(Image), typeof(Button)).GetComponent<Button>(); }
     static GameObject Btn(Transform parent, string name) { return Button(parent, name).gameObject; }
-    static void Press(GameObject button) { button.GetComponent<Button>().onClick.Invoke(); }
     static GameObject Off(GameObject go) { go.SetActive(false); return go; }
-    static msgBox Box() { return Object.FindObjectOfType<msgBox>(); }
     static PayBox Pay() { return Object.FindObjectOfType<PayBox>(); }
 
     /// <summary>The server, the boot (its GameMain hands the native replies on), then a Canvas holding an inactive page.</summary>

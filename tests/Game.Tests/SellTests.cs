@@ -5,17 +5,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 public class SellTests : GameTest
 {
     static CharInfo Char { get { return Singleton<CharInfo>.Instance; } }
-    static string Text(int id) { return CF_Language_Text.GetLangStr(id, Char.LangID); }
-    static GameObject Go(string name, Transform parent, params System.Type[] types)
-    {
-        var go = new GameObject(name, types);
-        if (parent != null) go.transform.SetParent(parent, false);
-        return go;
-    }
     static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual); }
     static void Press(GameObject button) { button.GetComponent<Button>().onClick.Invoke(); Player.Frame(); }
 

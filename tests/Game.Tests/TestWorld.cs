@@ -112,7 +112,21 @@ public static class TestWorld
         }
     }
 
-    // ---------------- driving the game as a user ----------------
+    // ---------------- building a scene, driving the game as a user ----------------
+
+    /// <summary>A new object with the given components, placed under parent.</summary>
+    public static GameObject Go(string name, Transform parent, params Type[] types)
+    {
+        var go = new GameObject(name, types);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>Text id in the language now in use.</summary>
+    public static string Text(int id) { return dorlaTor.LangManager.GetTextItem(id); }
+    public static string Saved(string dir, string file) { return File.ReadAllText(Path.Combine(Application.persistentDataPath, dir, file)); }
+    public static void Press(GameObject button) { button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); }
+    public static dorlaTor.msgBox Box() { return UnityEngine.Object.FindObjectOfType<dorlaTor.msgBox>(); }
 
     public static T Find<T>(string path) where T : Component
     {
