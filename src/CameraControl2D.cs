@@ -106,6 +106,8 @@ public class CameraControl2D : ModelController
                 {
                     return node.name == hit_name;
                 });
+                // The phone app opens the picture's link.
+                if (hit_node != null) PluginInterface.SendMessageToPlugin(unity_event.UNITY_OPEN_URL, hit_node.link, string.Empty);
                 lastClickTime = Time.time;
             }
         }

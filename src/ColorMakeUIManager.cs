@@ -423,21 +423,21 @@ public class ColorMakeUIManager : ModelController {
 
                 msgBox.Show(title, content, new msgBox.ButtonArg[] { msgBox.ButtonArg.OK(() =>
                 {
+                    if (!ShowIncGold()) return;
                     HideAllPanel();
                     makeUtil.OnGlazeColorClick(id);
                     UpdateHistoryLight();
                     state = EditState.None;
-                    ShowIncGold();
                 }), msgBox.ButtonArg.Cancel() });
                 return true;
             }
         }
 
+        if (!ShowIncGold()) return true;
         HideAllPanel();
         makeUtil.OnGlazeColorClick(id);
         UpdateHistoryLight();
         state = EditState.None;
-        ShowIncGold();
         return true;
     }
     
@@ -448,13 +448,12 @@ public class ColorMakeUIManager : ModelController {
     }
     
     /// <summary>
-    /// A whole-surface texture is charged before it is applied. ShowIncGold's result is ignored
-    /// here, so the texture is set even when the charge fails.
+    /// A whole-surface texture is charged before it is applied; a refused charge leaves the piece as it was.
     /// </summary>
     bool OnMainTextureClick(object sender, int id)
     {
         CF_ModelTexture_DataEntry d = CF_ModelTexture.Instance.getItemByIdx(id);
-        ShowIncGold();
+        if (!ShowIncGold()) return true;
         makeUtil.SetMainTexture(d);
         UpdateHistoryLight();
         state = EditState.Big;
@@ -493,15 +492,15 @@ public class ColorMakeUIManager : ModelController {
 			// where the strip texture there differs, so repeat taps on the same spot are free.
 			if (result && hit.transform.name == "outer" && state == EditState.Narrow && !makeUtil.IsNarrowTextureSame(hit.point)) 
 			{
-				// Placing the alpha strip costs 1 coin and other strips cost the default 5. This
-				// charge is not checked, so the strip is set even when it fails.
+				// Placing the alpha strip costs 1 coin and other strips cost the default 5; a
+				// refused charge sets no strip.
 				if(makeUtil.IsCurrentNarrowAlpha())
 				{
-                    ShowIncGold(1);
+                    if (!ShowIncGold(1)) return;
 				} 
 				else
 				{
-                    ShowIncGold();
+                    if (!ShowIncGold()) return;
 				}
 				makeUtil.SetNarrowTexture (hit.point);
                 UpdateHistoryLight();
@@ -581,11 +580,11 @@ public class ColorMakeUIManager : ModelController {
 				{
 					if(makeUtil.IsCurrentNarrowAlpha())
 					{
-						ShowIncGold(1);
+						if (!ShowIncGold(1)) return;
 					} 
 					else 
 					{
-						ShowIncGold();
+						if (!ShowIncGold()) return;
 					}
 					makeUtil.SetNarrowTextureByDrag (floorIdx);
 					lastDragFloor = floorIdx;

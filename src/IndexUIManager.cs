@@ -217,8 +217,8 @@ public class IndexUIManager : MonoBehaviour {
 			r.DOAnchorPos(new Vector2(0, r.anchoredPosition.y), 0.7f);
 			i.DOFade(0, 0.7f);
 		}
-		// btnOrder is hidden in both directions, and nothing here shows it again.
-		btnOrder.SetActive(false);
+		// btnOrder is hidden while the display is open.
+		btnOrder.SetActive(!e);
 		// Customized is shown only while the display is closed and an order position exists.
 		btnCustomized.SetActive(!e && CharInfo.Instance.GetCurrentOrderModePosition()>=0);
 		panelDisplayModel.SetActive(e);

@@ -131,7 +131,8 @@ namespace qhInput
                 return;
             }
             ArgTouch last = drag[drag.Count - 1];
-            if (last.mPosition != position)
+            // The history ends at the release time, so a drag that rests before it lifts ends with no speed.
+            if (last.mPosition != position || last.mTimeStamp < Time.time)
             {
                 drag.Add(new ArgTouch { mFingureId = last.mFingureId, mPosition = position, mDeltaPosition = position - last.mPosition, mTimeStamp = Time.time });
             }

@@ -42,7 +42,8 @@ namespace zenvino.sd.com.zenvino
                     if (sOtherLogin != null) Reply("data.other_login^" + sOtherLogin);
                     break;
                 case "unity.get_photo_album":
-                    if (sPhotoPath != null) Reply("storage.photo_album^" + sPhotoPath);
+                    // At most the count asked for; an empty count sets no limit.
+                    if (sPhotoPath != null && (string.IsNullOrEmpty(param1) || int.Parse(param1) > 0)) Reply("storage.photo_album^" + sPhotoPath);
                     break;
                 case "microphone.start":
                     sMicrophoneOn = true;

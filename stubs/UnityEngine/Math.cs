@@ -199,10 +199,13 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
         }
 
-        /// <summary>Unity's order: rotate about z, then x, then y.</summary>
+        /// <summary>Unity's order: rotate about z, then x, then y (worked in double, so whole angles read back whole).</summary>
         public static Quaternion Euler(float ex, float ey, float ez)
         {
-            return AngleAxis(ey, Vector3.up) * AngleAxis(ex, Vector3.right) * AngleAxis(ez, Vector3.forward);
+            double hx = ex * Math.PI / 360, hy = ey * Math.PI / 360, hz = ez * Math.PI / 360;
+            double cx = Math.Cos(hx), sx = Math.Sin(hx), cy = Math.Cos(hy), sy = Math.Sin(hy), cz = Math.Cos(hz), sz = Math.Sin(hz);
+            return new Quaternion((float)(cy * sx * cz + sy * cx * sz), (float)(sy * cx * cz - cy * sx * sz),
+                (float)(cy * cx * sz - sy * sx * cz), (float)(cy * cx * cz + sy * sx * sz));
         }
         public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
 
@@ -211,31 +214,33 @@ namespace UnityEngine
             get
             {
                 // R = Ry * Rx * Rz; m12 = -sin(x)
-                float xx = x * x, yy = y * y, zz = z * z;
-                float m12 = 2f * (y * z - w * x);
-                float sx = Mathf.Clamp(-m12, -1f, 1f);
-                float ax, ay, az;
-                if (Math.Abs(sx) < 0.99999f)
+                double qx = x, qy = y, qz = z, qw = w;
+                double xx = qx * qx, yy = qy * qy, zz = qz * qz;
+                double sx = Math.Max(-1, Math.Min(1, -2 * (qy * qz - qw * qx)));
+                double ax, ay, az;
+                if (Math.Abs(sx) < 0.99999)
                 {
-                    ax = (float)Math.Asin(sx);
-                    float m02 = 2f * (x * z + w * y), m22 = 1f - 2f * (xx + yy);
-                    float m10 = 2f * (x * y + w * z), m11 = 1f - 2f * (xx + zz);
-                    ay = (float)Math.Atan2(m02, m22);
-                    az = (float)Math.Atan2(m10, m11);
+                    ax = Math.Asin(sx);
+                    ay = Math.Atan2(2 * (qx * qz + qw * qy), 1 - 2 * (xx + yy));
+                    az = Math.Atan2(2 * (qx * qy + qw * qz), 1 - 2 * (xx + zz));
                 }
                 else
                 {
-                    ax = (float)(Math.PI / 2 * Math.Sign(sx));
-                    float m01 = 2f * (x * y - w * z), m00 = 1f - 2f * (yy + zz);
+                    ax = Math.PI / 2 * Math.Sign(sx);
                     ay = 0;
-                    az = (float)Math.Atan2(-m01, m00);
+                    az = Math.Atan2(-2 * (qx * qy - qw * qz), 1 - 2 * (yy + zz));
                     if (sx < 0) az = -az;
                 }
-                return new Vector3(Norm(ax * Mathf.Rad2Deg), Norm(ay * Mathf.Rad2Deg), Norm(az * Mathf.Rad2Deg));
+                return new Vector3(Norm(ax), Norm(ay), Norm(az));
             }
             set { this = Euler(value); }
         }
-        static float Norm(float a) { a %= 360f; if (a < 0) a += 360f; if (a >= 359.9999f) a = 0; return a; }
+        static float Norm(double radians)
+        {
+            float a = (float)(radians * 180 / Math.PI) % 360f;
+            if (a < 0) a += 360f;
+            return a >= 359.9999f ? 0 : a + 0f;
+        }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
@@ -264,7 +269,14 @@ namespace UnityEngine
             float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
             return d > 0.999999f ? 0 : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
         }
-        public Quaternion normalized { get { float m = (float)Math.Sqrt(Dot(this, this)); return m < 1e-6f ? identity : new Quaternion(x / m, y / m, z / m, w / m); } }
+        public Quaternion normalized
+        {
+            get
+            {
+                double m = Math.Sqrt((double)x * x + (double)y * y + (double)z * z + (double)w * w);
+                return m < 1e-6 ? identity : new Quaternion((float)(x / m), (float)(y / m), (float)(z / m), (float)(w / m));
+            }
+        }
         public static Quaternion Normalize(Quaternion q) { return q.normalized; }
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)

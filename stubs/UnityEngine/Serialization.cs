@@ -144,6 +144,7 @@ namespace UnityEngine
         {
             foreach (var f in SerializedFields.Of(src.GetType()))
                 f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, 0));
+            if (src is Behaviour b) ((Behaviour)dst).mEnabled = b.mEnabled;
             src.AfterCopy(dst);
         }
 

@@ -233,6 +233,14 @@ public class IndexTests : GameTest
         Player.Frame();
         Box().btnList[0].onClick.Invoke();
         Assert.True(ui.pageCustomized.activeSelf);
+
+        // The Order button hides while the shelf's display is open and shows again once it closes.
+        Assert.True(TestWorld.RunUntil(() => IndexMain.modelsPrefab != null, 3f));
+        Player.Run(0.6f);
+        TestWorld.Tap(Centre);
+        Assert.False(ui.btnOrder.activeSelf);
+        Click(ui.panelDisplayModel, "btnBack");
+        Assert.True(ui.btnOrder.activeSelf);
         Assert.Empty(Player.Exceptions);
     }
 
@@ -345,6 +353,7 @@ public class IndexTests : GameTest
         Assert.False(ui.btnOrder.activeSelf);
         // A swipe to the left shows the next piece, then the shelf's own piece.
         TestWorld.Drag(new Vector2(900, 960), new Vector2(200, 960));
+        Assert.Equal(Quaternion.identity, shelf.transform.localRotation);
         Assert.Equal(1, shelf.CurModelIdx);
         Assert.Equal(1, Char.LastDisplayModelIdx);
         Assert.Equal(BuildWordsUtil.getName(56, 3), Shown(display.textBriefTitle));
@@ -483,7 +492,10 @@ public class IndexTests : GameTest
             f.btnAddImage.onClick.Invoke();
             Player.Frame();
         }
-        Assert.Equal(new[] { "3", "2", "1" }, TestWorld.Sent("unity.get_photo_album").Select(m => m.p1));
+        // With every slot taken the album is asked for none and gives none.
+        f.btnAddImage.onClick.Invoke();
+        Player.Frame();
+        Assert.Equal(new[] { "3", "2", "1", "0" }, TestWorld.Sent("unity.get_photo_album").Select(m => m.p1));
         Assert.Equal("3/3", f.txtPhotoCount.text);
         Assert.Equal(new[] { 8, 9, 10 }, f.displayPhotos.Select(p => p.sprite.texture.width));
         f.inputFeedback.Type("A crack after firing");

@@ -95,6 +95,9 @@ public class KnowledgeHistoryTests : GameTest
         k.Click("btnRight");
         Assert.Equal(0, k.Cur);
         Assert.Equal(Vector3.zero, k.Model("vase").transform.localPosition);
+        // a pinch while the models are shown side by side leaves the carousel's scale
+        TestWorld.Pinch(Centre, 200, 300);
+        Assert.Equal(Vector3.one, k.Root.transform.localScale);
 
         // a tap on the model splits it into its layers and shows the layer toggles
         TestWorld.Tap(Centre);
@@ -191,8 +194,7 @@ public class KnowledgeHistoryTests : GameTest
 
         Player.Run(1f);
         TestWorld.Tap(Centre);
-        Assert.Equal("http://history.example/pic_1",
-            CF_INT_Base<CF_ModelHyperLink_DataEntry>.Instance.Entries.Find(e => e.name == "pic_1").link);
+        Assert.Equal(("http://history.example/pic_1", ""), TestWorld.Sent("unity.open_url").Select(m => (m.p1, m.p2)).Single());
 
         TestWorld.Drag(new Vector2(800, 960), new Vector2(200, 960));
         float released = cam.position.x;
@@ -204,6 +206,11 @@ public class KnowledgeHistoryTests : GameTest
         Assert.Equal(stopped, cam.position.x);
         Assert.Equal(-cam.position.x * 2 * 0.5f, layers[2].position.x, 3);
         Assert.Equal(0f, layers[0].position.x);
+        // a drag that rests before it lifts leaves the camera where the finger left it
+        TestWorld.Drag(new Vector2(800, 960), new Vector2(500, 960), rest: 0.2f);
+        float rested = cam.position.x;
+        Player.Run(1f);
+        Assert.Equal(rested, cam.position.x);
 
         for (int i = 0; i < 5; i++) TestWorld.Drag(new Vector2(1000, 960), new Vector2(100, 960));
         Player.Run(1.5f);

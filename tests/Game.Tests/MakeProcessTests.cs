@@ -289,22 +289,30 @@ public class MakeProcessTests : GameTest
         s.Pick("modelContent", 4);
         Assert.Null(s.O["preModel"].GetComponentInChildren<ProModelMaker>());
 
-        // a glaze over stripes asks first; with 3 coins left the charge is refused with a message
+        // with 3 coins left a stripe tap is refused with a message: the piece and the gold stay as they were
         s.Click("btnDraw");
         s.Click("btnTexture");
         s.Pick("narrowTextureContent", 0);
         TestWorld.Tap(s.Cam.WorldToScreenPoint(new Vector3(0, 1.05f, -1)));
+        info.IncGold(3 - info.Gold);
+        var rings = s.Util.GetCurrentTexedData().narrowTextures.Select(r => r.textureID).ToArray();
+        TestWorld.Tap(s.Cam.WorldToScreenPoint(new Vector3(0, 0.55f, -1)));
+        Assert.Equal(Text(268), s.Shows);
+        s.Press(0);
+        Assert.Equal(rings, s.Util.GetCurrentTexedData().narrowTextures.Select(r => r.textureID));
+        Assert.Equal(3, info.Gold);
+
+        // a glaze over stripes asks first; on OK the refused charge leaves the stripes
         s.Click("btnColor");
         s.Pick("colorContent", 2);
         Assert.Equal(Text(131), s.Shows);
         s.Press(1);
         Assert.True(s.Util.HasTexture());
-        info.IncGold(3 - info.Gold);
         s.Pick("colorContent", 2);
         s.Press(0);
         Assert.Equal(Text(268), s.Shows);
         Assert.Equal(3, info.Gold);
-        Assert.False(s.Util.HasTexture());
+        Assert.True(s.Util.HasTexture());
         Assert.Empty(Player.Exceptions);
     }
 

@@ -146,8 +146,8 @@ public static class TestWorld
         Player.Frame();
     }
 
-    /// <summary>One finger from a to b in steps frames, then released.</summary>
-    public static void Drag(Vector2 from, Vector2 to, int steps = 10)
+    /// <summary>One finger from a to b in steps frames, resting there rest seconds, then released.</summary>
+    public static void Drag(Vector2 from, Vector2 to, int steps = 10, float rest = 0)
     {
         Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began });
         Player.Frame();
@@ -159,6 +159,8 @@ public static class TestWorld
             Player.Frame();
             last = p;
         }
+        Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Stationary });
+        Player.Run(rest);
         Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
         Player.Frame();
     }
