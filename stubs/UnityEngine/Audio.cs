@@ -75,7 +75,7 @@ namespace UnityEngine
         internal override void AfterCopy(Component copy)
         {
             var a = (AudioSource)copy;
-            a.clip = clip; a.volume = volume; a.pitch = pitch; a.loop = loop; a.mute = mute; a.playOnAwake = playOnAwake; a.mEnabled = mEnabled;
+            a.clip = clip; a.volume = volume; a.pitch = pitch; a.loop = loop; a.mute = mute; a.playOnAwake = playOnAwake;
         }
     }
 

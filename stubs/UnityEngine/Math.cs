@@ -239,7 +239,7 @@ namespace UnityEngine
         {
             float a = (float)(radians * 180 / Math.PI) % 360f;
             if (a < 0) a += 360f;
-            return a >= 359.9999f ? 0 : a + 0f;
+            return a >= 359.9999f ? 0 : a + 0f; // + 0f turns -0 into 0
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)

@@ -31,7 +31,8 @@ namespace UnityEngine
             {
                 if (sCache.TryGetValue(type, out var r)) return r;
                 var list = new List<FieldInfo>();
-                for (Type t = type; t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+                // Behaviour's enabled state is copied by Cloner.CopyFields for every Behaviour.
+                for (Type t = type; t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
                 {
                     foreach (var f in t.GetFields(Flags))
                     {
@@ -39,7 +40,6 @@ namespace UnityEngine
                         if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                         if (IsEngineType(t))
                         {
-                            if (t == typeof(Behaviour) && f.Name != "mEnabled") continue;
                             list.Add(f);
                             continue;
                         }

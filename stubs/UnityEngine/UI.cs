@@ -34,7 +34,7 @@ namespace UnityEngine
         internal override void AfterCopy(Component copy)
         {
             var c = (Canvas)copy;
-            c.renderMode = renderMode; c.worldCamera = worldCamera; c.sortingOrder = sortingOrder; c.overrideSorting = overrideSorting; c.mEnabled = mEnabled;
+            c.renderMode = renderMode; c.worldCamera = worldCamera; c.sortingOrder = sortingOrder; c.overrideSorting = overrideSorting;
         }
     }
 
@@ -47,7 +47,7 @@ namespace UnityEngine
         internal override void AfterCopy(Component copy)
         {
             var g = (CanvasGroup)copy;
-            g.alpha = alpha; g.interactable = interactable; g.blocksRaycasts = blocksRaycasts; g.ignoreParentGroups = ignoreParentGroups; g.mEnabled = mEnabled;
+            g.alpha = alpha; g.interactable = interactable; g.blocksRaycasts = blocksRaycasts; g.ignoreParentGroups = ignoreParentGroups;
         }
     }
 

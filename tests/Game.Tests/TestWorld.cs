@@ -159,8 +159,11 @@ public static class TestWorld
             Player.Frame();
             last = p;
         }
-        Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Stationary });
-        Player.Run(rest);
+        if (rest > 0)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Stationary });
+            Player.Run(rest);
+        }
         Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
         Player.Frame();
     }
