@@ -311,8 +311,8 @@ public class CharInfo : Singleton<CharInfo>
     {
         int[] temp = new int[2];
 
-        // A negative index yields {-1, 0}; an index past the end throws.
-        if (index < 0)
+        // A negative index, or one past the end of the sale lists, yields {-1, 0}.
+        if (index < 0 || index >= ModelSoldDate.Count)
         {
             temp[0] = -1;
             return temp;

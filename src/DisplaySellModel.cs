@@ -200,7 +200,7 @@ public class DisplaySellModel : MonoBehaviour
             curModel.name = i.ToString();
 
             //设置UI信息
-            curModel.GetComponent<SellModelMoneyDisplay>().setTxtMoney(mListMoney[i]);
+            if (i < mListMoney.Count) curModel.GetComponent<SellModelMoneyDisplay>().setTxtMoney(mListMoney[i]);
             string curModelName = mListModel[i];
             ColorMakeUtil colormaker = curModel.transform.Find("RTCamera/grid").GetComponent<ColorMakeUtil>();
             colormaker.SerializeIn(curModelName, 0);

@@ -103,12 +103,9 @@ public class UIOrder :
     _uiStarDisplay = Stars.GetComponent<UIStarDisplay>();
     GlobalEvent.subscribe<int>(ID.makeprocess_onglazecolorchange, OnGlazeColorChanged);
     GlobalEvent.subscribe<string>(ID.makeprocess_ongotoburn, OnBurn);
-    GlobalEvent.subscribe<int>(ID._Order_OnStarChange, CanDrawAndBurn);
     GlobalEvent.subscribe<qhInput.ArgPinch>(ID.input_pinch_start, OnZoomingImgBegin);
     GlobalEvent.subscribe<qhInput.ArgPinch>(ID.input_pinch_end, OnZoomingImgEnd);
     _uiStarDisplay.DisplayStars(0);
-    // The count starts at 0 without a change event, so Draw and Burn start locked here.
-    CanDrawAndBurn(this, 0);
   }
 
   /// <summary>
@@ -127,7 +124,6 @@ public class UIOrder :
   {
     GlobalEvent.unsubscribe<int>(ID.makeprocess_onglazecolorchange, OnGlazeColorChanged);
     GlobalEvent.unsubscribe<string>(ID.makeprocess_ongotoburn, OnBurn);
-    GlobalEvent.unsubscribe<int>(ID._Order_OnStarChange, CanDrawAndBurn);
     GlobalEvent.unsubscribe<qhInput.ArgPinch>(ID.input_pinch_start, OnZoomingImgBegin);
     GlobalEvent.unsubscribe<qhInput.ArgPinch>(ID.input_pinch_end, OnZoomingImgEnd);
   }

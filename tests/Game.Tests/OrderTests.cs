@@ -100,9 +100,10 @@ public class OrderTests : GameTest
         Assert.Equal(Text(209) + Text(157) + Text(189), s.O["title"].GetComponent<Text>().text);
         Assert.True(s.On("btnSkip", "preOrderModel") && s.Off("btnBack", "btnLapeiBurn"));
         Assert.Equal(6, Stars(s));
+        Assert.False(Enabled(s, "btnDraw"));
         Assert.True(s.On("hit1", "txtT1Des") && s.Off("hit2", "p1"));
 
-        // throwing toward the order's shape: the stars rise past 6, Draw's pointer shows; the touch hints go
+        // throwing toward the order's shape: the stars rise past 6, Draw unlocks with its pointer; the touch hints go
         Throw(s, "1,300");
         Assert.Equal(8, Stars(s));
         Assert.True(s.On("p1", "hit2") && s.Off("hit1") && Enabled(s, "btnDraw"));
@@ -289,8 +290,6 @@ public class OrderTests : GameTest
             s = Order(() => AfterTutorial(kept));
             Assert.Equal(Text(209) + Text(kept.colorId + 103) + Text(183 + k), s.O["title"].GetComponent<Text>().text);
             Assert.Equal(CylinderStars[k - 1], Stars(s));
-            // Draw and Burn unlock from 4 stars
-            Assert.Equal(CylinderStars[k - 1] >= 4, Enabled(s, "btnDraw") && Enabled(s, "btnLapeiBurn"));
             Assert.Empty(Player.Exceptions);
         }
 

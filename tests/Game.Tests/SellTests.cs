@@ -123,6 +123,21 @@ public class SellTests : GameTest
         Assert.Equal(new[] { waiting }, Char.GetModelSoldNames);
         Assert.Equal(new[] { 1 }, Char.SellModelStatus);
         Assert.Equal(new[] { 44 }, Char.SoldModelMoney);
+
+        // a piece auctioned in the photo album joins the sold names with no shelf entry; the shelf still opens and pays its own piece when ready
+        string auctioned = "mesh_2024-05-02-09-00-00";
+        SavePiece(auctioned, 0, 0);
+        var album = new Album().Page;
+        Press(album.btnAuction.gameObject);
+        Assert.True(TestWorld.RunUntil(() => !album.btnAuction.gameObject.activeSelf, 15f));
+        Player.Run(1f);
+        Press(album.btnBack.gameObject);
+        Assert.Equal(new[] { waiting, auctioned }, Char.GetModelSoldNames);
+        Char.ChangeSoldModelTime(0, Long);
+        gold = Char.Gold;
+        s = new Sell2();
+        s.Tap(0);
+        Assert.Equal(gold + 44, Char.Gold);
         Assert.Empty(Player.Exceptions);
     }
 
@@ -239,6 +254,14 @@ public class SellTests : GameTest
         // the share sends its picture
         Press(p.btnShare.gameObject);
         Assert.Equal(qhConsts.Path.ScreenShotPath + older + ".png", TestWorld.Sent("unity.sharePic").Single().p1);
+
+        // a piece photographed for the sale shelf is listed too; shown, it has no auction record
+        string shelved = OnSale(0, 108);
+        Player.Run(1f);
+        Press(p.btnBack.gameObject);
+        p = new Album().Page;
+        Press(p.contentRect.GetChild(1).gameObject);
+        Assert.Equal(shelved, p.displayedModel.GetComponent<ColorMakeUtil>().meshMaker.Name);
         Assert.Empty(Player.Exceptions);
     }
 }
