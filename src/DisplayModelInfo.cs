@@ -43,22 +43,21 @@ public class DisplayModelInfo : Singleton<DisplayModelInfo>
 	public Node CurModel
 	{
 		get { return Infos[CurModelIdx]; }
-		// Both setters call themselves, so any assignment recurses until the stack overflows.
-		set { CurModel = value; }
+		set { Infos[CurModelIdx] = value; }
 	}
 
 	// 上一个选中的模型
 	public Node PreModel
 	{
 		get { return CurModelIdx > 0 ? Infos[CurModelIdx - 1] : null; }
-		set { PreModel = value; }
+		set { Infos[CurModelIdx - 1] = value; }
 	}
 
 	// 下一个选中的模型
 	public Node NxtModel
 	{
 		get { return CurModelIdx < (Infos.Count - 1) ? Infos[CurModelIdx + 1] : null; }
-		set { NxtModel = value; }
+		set { Infos[CurModelIdx + 1] = value; }
 	}
 
 	private void Awake()
@@ -122,10 +121,16 @@ public class DisplayModelInfo : Singleton<DisplayModelInfo>
 	//当前订单完成后删除该订单
 	public Node RemoveCurrentNode()
 	{
-		// CurModelIdx is not moved, so afterwards CurModel is the next node; removing the last
-		// node leaves the index out of range and the read below throws.
+		// The event carries the removed node; afterwards CurModel is the next node, or the previous
+		// one when the last node was removed.
+		Node removed = CurModel;
 		Infos.RemoveAt(CurModelIdx);
-		qhEvent.GlobalEvent.fire(qhEvent.ID.display_model_remove, this, CurModel);
+		if (CurModelIdx == Infos.Count && CurModelIdx > 0)
+		{
+			CurModelIdx -= 1;
+			Singleton<CharInfo>.Instance.LastDisplayModelIdx = CurModelIdx;
+		}
+		qhEvent.GlobalEvent.fire(qhEvent.ID.display_model_remove, this, removed);
 		return CurModel;
 	}
 

@@ -177,9 +177,8 @@ public class DisplaySellModel : MonoBehaviour
     private void GenerateModels()
     {
         Debug.Log(GetOldestModel());
-        // Only one model is dropped, so this keeps the list within maxSlots only when at most one
-        // model has been added since the last visit.
-        if (mListModel.Count > maxSlots) ReplaceOldestModel();
+        // The oldest models are sold until the list fits in maxSlots.
+        while (mListModel.Count > maxSlots) ReplaceOldestModel();
         //逐一生成模型，并设置相关信息
         for (int i = 0; i < mListModel.Count; i++)
         {

@@ -417,10 +417,14 @@ public class IndexTests : GameTest
         Box().btnList[1].onClick.Invoke();
         Player.Run(1f);
         Assert.Equal(3, Shelf().Count);
+        var latest = Shelf().Infos[0];
+        DisplayModelInfo.Node removed = null;
+        qhEvent.GlobalEvent.subscribe<DisplayModelInfo.Node>(qhEvent.ID.display_model_remove, (o, n) => (removed = n) != null);
         Press(display.btnRemove);
         Player.Frame();
         Box().btnList[0].onClick.Invoke();
         Player.Run(1f);
+        Assert.Same(latest, removed);
         Assert.Equal(new[] { First }, Char.OrderModels);
         Assert.Equal(new[] { 56 }, Char.OrderColorID);
         Assert.Equal(2, Shelf().Count);

@@ -180,6 +180,16 @@ public class SellTests : GameTest
         Assert.Equal("MakeProcess", SceneManager.GetActiveScene().name);
         Assert.Equal(25, Char.GetModelSoldNames.Count);
         Assert.DoesNotContain(names[0], Char.GetModelSoldNames);
+
+        // three more since: 28, the two oldest are sold for their coins and the shelf holds 26
+        for (int i = 27; i < 30; i++) OnSale(i, 50);
+        Char.ChangeSoldModelTime(2, Long);
+        Char.ChangeSoldModelTime(3, "20190101000000");
+        gold = Char.Gold;
+        s = new Sell2();
+        Assert.Equal(gold + 13 + 14, Char.Gold);
+        Assert.Equal(26, Char.GetModelSoldNames.Count);
+        Assert.Equal(26, s.Shelf.slots.Count(slot => slot.transform.childCount == 1));
         Assert.Empty(Player.Exceptions);
     }
 
