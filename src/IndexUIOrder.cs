@@ -62,6 +62,8 @@ public class IndexUIOrder : ModelController
     /// LoadCache and SaveToCache.
     /// </summary>
     List<string> imgsFromCache = new List<string>();
+    Coroutine detailHeadLoading;
+    Coroutine detailPicsLoading;
 
     // ------------------------------------------
     void Start()
@@ -323,9 +325,12 @@ public class IndexUIOrder : ModelController
     // 加载缩略图
     void LoadThumbNailImage()
     {
-        // Returns null when the file does not exist, so Sprite.Create would then receive no
-        // texture.
+        // Without the snapshot file the thumbnail is left as it is.
         var tex = GetScreenshotImage(workImgPath);
+        if (tex == null)
+        {
+            return;
+        }
         Sprite sp = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
         imgThumbnail.sprite = sp;
     }
@@ -367,8 +372,14 @@ public class IndexUIOrder : ModelController
             }
         }
         textDetailTitle.text = studio.Name;
-        StartCoroutine(LoadImg(imgDetailThumbnail, studio.HeadPic));
-        StartCoroutine(LoadDetailImg(studio.PicList));
+        // The previous workshop's pictures stop loading, so they do not join this list.
+        if (detailPicsLoading != null)
+        {
+            StopCoroutine(detailHeadLoading);
+            StopCoroutine(detailPicsLoading);
+        }
+        detailHeadLoading = StartCoroutine(LoadImg(imgDetailThumbnail, studio.HeadPic));
+        detailPicsLoading = StartCoroutine(LoadDetailImg(studio.PicList));
         // A value of 1 scrolls a vertical scrollbar back to the top for the newly opened workshop.
         scrollbar.value = 1;
     }
@@ -494,21 +505,19 @@ public class IndexUIOrder : ModelController
 
             // 缓存中读
             var cacheName = GetFileNameFromURL(picList[i]);
-            if (imgsFromCache.Contains(cacheName))
+            // A cached file that is missing or fails the width check falls through to a download.
+            Texture2D cacheTex = imgsFromCache.Contains(cacheName) ? GetSavedImage(qhConsts.Path.OrderImagePathName + cacheName + ".png") : null;
+            if (cacheTex != null)
             {
-                Texture2D cacheTex = GetSavedImage(qhConsts.Path.OrderImagePathName + cacheName + ".png");
-                if (cacheTex != null)
-                {
-                    var cacheSp = Sprite.Create(cacheTex,
-                   new Rect(0, 0, cacheTex.width, cacheTex.height),
-                   new Vector2(0, 0));
-                    img.sprite = cacheSp;
-                    gameObject.transform.parent = detailContent.transform;
-                    gameObject.transform.localScale = Vector3.one;
-                    // Waits one frame per cached image so the list fills in step by step instead
-                    // of in a single frame.
-                    yield return null;
-                }
+                var cacheSp = Sprite.Create(cacheTex,
+               new Rect(0, 0, cacheTex.width, cacheTex.height),
+               new Vector2(0, 0));
+                img.sprite = cacheSp;
+                gameObject.transform.parent = detailContent.transform;
+                gameObject.transform.localScale = Vector3.one;
+                // Waits one frame per cached image so the list fills in step by step instead
+                // of in a single frame.
+                yield return null;
             }
             else
             {

@@ -143,6 +143,14 @@ public class PayingTests : GameTest
         o.tgToggles.transform.GetChild(1).Find("bg").GetComponent<Button>().onClick.Invoke();
         Player.Run(0.5f);
         Assert.Equal((2, fetched), (o.detailContent.transform.childCount, Server.Requests.Count(r => r.Path.StartsWith("/img/"))));
+        // The first studio left while its pictures load, the third opened: only the third's picture is listed.
+        o.btnBack.onClick.Invoke();
+        o.tgToggles.transform.GetChild(0).Find("bg").GetComponent<Button>().onClick.Invoke();
+        Assert.True(TestWorld.RunUntil(() => o.textDetailTitle.text == "青瓷窑工作室", 5f));
+        o.btnBack.onClick.Invoke();
+        o.tgToggles.transform.GetChild(2).Find("bg").GetComponent<Button>().onClick.Invoke();
+        Player.Run(2f);
+        Assert.Equal(("红泥小屋", 1), (o.textDetailTitle.text, o.detailContent.transform.childCount));
         o.btnBack.onClick.Invoke();
         Assert.False(o.sutdioDetail.activeSelf);
         Assert.True(o.gameObject.activeSelf);
@@ -210,6 +218,13 @@ public class PayingTests : GameTest
         Assert.Equal(uploads + 1, Server.Uploads.Count);
         var order = PayPal();
         Assert.Equal((Server.Accounts["pay-newcomer"].Id, 1, "Mei", "cancelled"), (order.UserId, order.ItemId, order.Buyer, order.State));
+
+        // Shown again once the piece's picture is gone: the studios are asked for again all the same.
+        o.gameObject.SetActive(false);
+        File.Delete(qhConsts.Path.ModelShotPath + "mesh_1.png");
+        int lists = Server.Requests.Count(r => r.Method == "GetStudioList");
+        o.gameObject.SetActive(true);
+        Assert.True(TestWorld.RunUntil(() => Server.Requests.Count(r => r.Method == "GetStudioList") > lists, 5f));
         Assert.Empty(Player.Exceptions);
     }
 
