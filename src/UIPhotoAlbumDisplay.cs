@@ -62,6 +62,8 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
         btnBack.onClick.AddListener(OnBack);
         btnShare.onClick.AddListener(OnShare);
         
+        // With no pieces photographed yet the album stays empty.
+        if (files.Length == 0) return;
         // The album opens on the first name after SortFiles, loaded at the end of Start.
         curModel = Path.GetFileNameWithoutExtension(files[0]);
         // Event 100 carries the sale price in y. It is removed again in OnDestroy.
@@ -151,7 +153,8 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
 
     public void OnAuction()
     {
-        if (!Singleton<CharInfo>.Instance.IsModelSold(curModel))
+        // An empty album has no piece on show to auction.
+        if (curModel != string.Empty && !Singleton<CharInfo>.Instance.IsModelSold(curModel))
         {
             // The model is marked as sold before anything else, so a second tap during the
             // animation finds it sold and does nothing.

@@ -274,4 +274,19 @@ public class SellTests : GameTest
         Assert.Equal(shelved, p.displayedModel.GetComponent<ColorMakeUtil>().meshMaker.Name);
         Assert.Empty(Player.Exceptions);
     }
+
+    [Fact]
+    public void J29_PhotoAlbum_NoPieceYet_EmptyAuctionPaysNothing_Back()
+    {
+        System.IO.Directory.CreateDirectory(qhConsts.Path.ModelShotPath);
+        int gold = Char.Gold;
+        var p = new Album().Page;
+        Assert.Equal(0, p.contentRect.transform.childCount);
+        Press(p.btnAuction.gameObject);
+        Assert.Equal(gold, Char.Gold);
+        Assert.Empty(Char.GetModelSoldNames);
+        Press(p.btnBack.gameObject);
+        Assert.Equal("MakeProcess", SceneManager.GetActiveScene().name);
+        Assert.Empty(Player.Exceptions);
+    }
 }
