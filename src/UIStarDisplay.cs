@@ -40,7 +40,7 @@ public class UIStarDisplay : MonoBehaviour
   public void AddStar(int number)
   {
     if (currentDisplayedStars < 10)
-      DisplayStars(currentDisplayedStars + number);
+      DisplayStars(Mathf.Min(currentDisplayedStars + number, 10));
   }
 
   public void RemoveStar()

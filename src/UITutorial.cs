@@ -66,7 +66,7 @@ public class UITutorial : ModelController
 
   /// <summary>
   /// Releasing after an up/down touch moves to left/right, and releasing after a left/right touch
-  /// moves to the zoom step.
+  /// moves to the zoom step and shows the zoom hand.
   /// </summary>
   override public void injectTouchEnd(List<ArgTouch> tl)
   {
@@ -77,6 +77,7 @@ public class UITutorial : ModelController
     }
     else if (state == TutorialState.ShowLeftAndRight)
     {
+      tutorialHits[0].SetActive(true);
       state = TutorialState.ShowZoomHand;
     }
   }

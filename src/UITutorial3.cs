@@ -283,7 +283,7 @@ public class UITutorial3 : MonoBehaviour
         {
             return scaleH;
         }
-        else if (scaleH > scaleW)
+        else if (scaleH < scaleW)
         {
             return scaleW;
         }

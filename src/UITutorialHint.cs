@@ -22,21 +22,22 @@ public class UITutorialHint : MonoBehaviour
         // where the loop starts.
         Vector2 initPos = ImageRect.anchoredPosition;
         Vector2 movepos = Vector2.zero;
-        // Only exact rotations of 0, 90, 180 and 270 degrees map to a direction; any other angle
-        // leaves movepos at zero and the arrow moves toward the anchor origin.
-        if (ImageRect.eulerAngles.z == 00)
+        // Rotations of 0, 90, 180 and 270 degrees, to the nearest degree, map to a direction; any
+        // other angle leaves movepos at zero and the arrow moves toward the anchor origin.
+        float angle = Mathf.Round(ImageRect.eulerAngles.z) % 360;
+        if (angle == 00)
         {
             movepos = new Vector2(0, offset) + initPos;
         }
-        else if (ImageRect.eulerAngles.z == 90)
+        else if (angle == 90)
         {
             movepos = new Vector2(-offset, 0) + initPos;
         }
-        else if (ImageRect.eulerAngles.z == 180)
+        else if (angle == 180)
         {
             movepos = new Vector2(0, -offset) + initPos;
         }
-        else if (ImageRect.eulerAngles.z == 270)
+        else if (angle == 270)
         {
             movepos = new Vector2(offset, 0) + initPos;
         }

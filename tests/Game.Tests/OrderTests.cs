@@ -108,7 +108,7 @@ public class OrderTests : GameTest
         Assert.Equal(8, Stars(s));
         Assert.True(s.On("p1", "hit2") && s.Off("hit1") && Enabled(s, "btnDraw"));
         Throw(s, "1,300");
-        Assert.True(s.Off("hit2", "txtT1Des"));
+        Assert.True(s.Off("hit2", "txtT1Des") && s.On("hit0"));
 
         // Draw: decorating, the order model hides; the pointers lead on to the stripe and the kiln
         s.Click("btnDraw");
@@ -317,6 +317,27 @@ public class OrderTests : GameTest
         s.Pick("narrowTextureContent", 2);
         TestWorld.Tap(At(s, 1.05f));
         Assert.Equal(0, Stars(s));
+
+        // stars added several at once stop at ten
+        var shown = s.O["stars"].GetComponent<UIStarDisplay>();
+        shown.DisplayStars(9);
+        shown.AddStar(3);
+        Assert.Equal(10, shown.currentDisplayedStars);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void J20_SecondTutorial_StripePointerOnAWideScreen()
+    {
+        // a 3:4 screen against the 1080x1920 reference: the pointer is placed by the larger ratio, 4/3
+        var s = Order(() => { CharInfo.Instance.IncCurrentTutorialProgress(); Screen.SetResolution(1440, 1920, true); });
+        s.Press(0);
+        Throw(s, "0.6,300;1.6,-300");
+        s.Click("btnDraw");
+        s.Click("btnColor");
+        s.Pick("colorContent", 1);
+        s.Click("btnTexture");
+        Assert.Equal(new Vector2(432, 1500), s.O["p2"].GetComponent<RectTransform>().anchoredPosition);
         Assert.Empty(Player.Exceptions);
     }
 }

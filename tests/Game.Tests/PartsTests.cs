@@ -313,6 +313,7 @@ public class PartsTests : GameTest
         var fifo = Part<ImageFiFo>(c => c.Duration = new Vector3(0.5f, 1, 0.5f), typeof(RectTransform), typeof(Image));
         var hint = Part<UITutorialHint>(c => c.GetComponent<RectTransform>().anchoredPosition = new Vector2(5, 0), typeof(RectTransform));
         var sideways = Part<UITutorialHint>(c => { var r = c.GetComponent<RectTransform>(); r.anchoredPosition = new Vector2(5, 0); r.localEulerAngles = new Vector3(0, 0, 90); }, typeof(RectTransform));
+        var turned = Part<UITutorialHint>(c => { var r = c.GetComponent<RectTransform>(); r.anchoredPosition = new Vector2(5, 0); r.Rotate(0, 0, 30); r.Rotate(0, 0, 60); }, typeof(RectTransform));
         var star = Part<UIStarAnimation>(null, typeof(RectTransform));
         Assert.Equal(new Vector3(2, 2, 0), star.transform.localScale);
         var typer = Part<Typewriter>(c => { c.autoWrite = true; c.GetComponent<Text>().text = "abc"; }, typeof(RectTransform), typeof(Text));
@@ -341,6 +342,9 @@ public class PartsTests : GameTest
         // a hint turned 90 degrees bobs sideways, towards (-5, 0)
         Assert.Equal(0f, sideways.GetComponent<RectTransform>().anchoredPosition.y);
         Assert.InRange(sideways.GetComponent<RectTransform>().anchoredPosition.x, -4.5f, -0.5f);
+        // turned in two steps, its angle reads 90.00001: it bobs sideways all the same
+        Assert.Equal(0f, turned.GetComponent<RectTransform>().anchoredPosition.y);
+        Assert.InRange(turned.GetComponent<RectTransform>().anchoredPosition.x, -4.5f, -0.5f);
         hint.gameObject.SetActive(false);
         Vector2 hintAt = hint.GetComponent<RectTransform>().anchoredPosition;
         Player.Run(0.5f);
