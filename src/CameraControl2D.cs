@@ -96,7 +96,8 @@ public class CameraControl2D : ModelController
         // something.
         if (Time.time - lastClickTime > 0.5f)
         {
-            RaycastHit2D rayInfo = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(t.mPosition), Vector2.up);
+            // A ray of no length finds only a collider under the tap point.
+            RaycastHit2D rayInfo = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(t.mPosition), Vector2.up, 0);
             if (rayInfo.transform != null)
             {
                 // The hit collider's parent name is used as the key into the hyperlink table.

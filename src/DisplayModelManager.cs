@@ -95,7 +95,9 @@ public class DisplayModelManager : ModelController
     {
         DisplayModelInfo.Node prev = Singleton<DisplayModelInfo>.Instance.CurModel;
         // StartCoroutine runs the first movement step immediately. isRemoving is set afterwards
-        // and cleared only when the animation ends.
+        // and cleared only when the animation ends. A running snap-back is stopped first, so two
+        // animations never push the same models.
+        StopAllCoroutines();
         StartCoroutine(modelPosAnimBack());
         isRemoving = true;
         

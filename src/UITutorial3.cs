@@ -92,9 +92,10 @@ public class UITutorial3 : MonoBehaviour
         {
             if (Time.time - mStartime > 5)
             {
-                currentGameobject.GetComponent<Image>().DOFade(0, 0.5f).OnComplete(() =>
+                GameObject fading = currentGameobject;
+                fading.GetComponent<Image>().DOFade(0, 0.5f).OnComplete(() =>
                 {
-                    currentGameobject.SetActive(false);
+                    fading.SetActive(false);
                 });
                 // Cleared right after starting the fade so the tween is launched only once per
                 // hint.
