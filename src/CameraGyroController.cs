@@ -41,14 +41,14 @@ public class CameraGyroController : MonoBehaviour
         rotation -= firstRotation;
 
         // Wraps a raw angle difference crossing 0/360. Example: 359 minus 1 gives 358, folded to
-        // 2.
+        // -2.
         if (rotation.x > 180)
         {
-            rotation.x = 360 - rotation.x;
+            rotation.x = rotation.x - 360;
         }
         if (rotation.y > 180)
         {
-            rotation.y = 360 - rotation.y;
+            rotation.y = rotation.y - 360;
         }
 
         if (rotation.x<-180)

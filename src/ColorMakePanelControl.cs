@@ -468,10 +468,11 @@ public class ColorMakePanelControl : MonoBehaviour
     /// <returns></returns>
     private bool UnlockTexturePanelItem(object sender, int index)
 	{
-        // Returns false until one of the texture panels has been built.
-        if (textureIcons == null)
+        // Nothing to show until the panel holding this entry has been built; true keeps this
+        // handler subscribed, since GlobalEvent drops a handler that returns false.
+        if (textureIcons == null || textureIcons[index] == null)
         {
-            return false;
+            return true;
         }
         GameObject icon = textureIcons[index];
 		GameObject text = icon.transform.Find("Text").gameObject;

@@ -133,7 +133,7 @@ public class ColorMakeUIManager : ModelController {
             // Only the colour panel opening slides the bar back, and only when it is currently
             // displaced (upOrDown == 1).
             OnPanelButtonClick(2);
-            if (upOrDown == 1)
+            if (upOrDown == 1 && (upDownLock == false))
                 StartCoroutine(MoveMoneyAndButton());
         }
     }
@@ -182,8 +182,8 @@ public class ColorMakeUIManager : ModelController {
 
     IEnumerator SwtichPanelAnim()
     {
-        // The texture button stays disabled during the swap so a second tap can't start an
-        // overlapping animation.
+        // The texture button stays disabled during the swap, and after it while the bar still
+        // slides, so a second tap can't start an overlapping animation.
         setTextureButton.GetComponent<Button>().enabled = false;
 
         GameObject view1 = null, view2 = null;
@@ -249,7 +249,7 @@ public class ColorMakeUIManager : ModelController {
         }
         
         view2.SetActive(false);
-        setTextureButton.GetComponent<Button>().enabled = true;
+        setTextureButton.GetComponent<Button>().enabled = !upDownLock;
         yield return null;
     }
 
@@ -276,7 +276,7 @@ public class ColorMakeUIManager : ModelController {
         float bookPos_y = bookPos.y;
 
         // This yields for a single frame and then continues, so it only delays the slide. Callers
-        // check upDownLock themselves before starting it.
+        // check upDownLock, or keep the texture button disabled, before starting it.
         if (upDownLock)
             yield return null;
 
@@ -540,6 +540,7 @@ public class ColorMakeUIManager : ModelController {
                     // In Narrow mode a history entry is recorded when the touch begins on the
                     // model, so a whole drag stroke undoes as one step.
                     makeUtil.AddTexHistory();
+                    lastDragFloor = -1;
                 }
             }
             else

@@ -165,6 +165,7 @@ public class ColorMakeUtil : MonoBehaviour
         bigTextureScale = 1;
         mainMaterial.SetFloat("_BigTex_Offset_X", FormatOffsetToUV(-bigTextureOffset.x));
         mainMaterial.SetFloat("_BigTex_Offset_Y", FormatOffsetToUV(-bigTextureOffset.y));
+        mainMaterial.SetFloat("_BigTex_Scale", bigTextureScale);
         mainMaterial.SetTexture("_BigTex", t);                                                                           // 设置    
 
     }
@@ -580,6 +581,8 @@ public class ColorMakeUtil : MonoBehaviour
                 // main
                 currentTexedData.mainTexture.textureID = entry.ID;
                 currentTexedData.mainTexture.colorID = colorIndex;
+                currentTexedData.mainTextureOffset = bigTextureOffset;
+                currentTexedData.mainTextureScale = bigTextureScale;
                 break;
             case 3:
                 currentTexedData.glazeColorID = entry.ID;
@@ -936,6 +939,8 @@ public class ColorMakeUtil : MonoBehaviour
         AddTexHistory();
         currentTexedData.mainTexture.textureID = -1;
         currentTexedData.maintexturePath = path;
+        currentTexedData.mainTextureOffset = bigTextureOffset;
+        currentTexedData.mainTextureScale = bigTextureScale;
     }
 
     public void SetMainTextureByPhotoPath(string path)

@@ -214,6 +214,7 @@ public class Lapei : ModelController
     //=================
     public void ResetShape()
     {
+        mfTargetHeight = cMeshInitHeight;
         this.mOutter.createFromSimpleMesh(mDefaultShape);
     }
 

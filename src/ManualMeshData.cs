@@ -50,7 +50,7 @@ public class TexedManualMeshData
 
     /// <summary>
     /// Writes the object as UTF-8 JSON and records the name only after the write finishes. On any
-    /// exception the partly written file is erased and false is returned.
+    /// exception the file is closed and false is returned.
     /// </summary>
     public static bool SerializeOut(TexedManualMeshData d, int type = 0)
     {
@@ -59,10 +59,11 @@ public class TexedManualMeshData
 
         try
         {
-            FileStream files = new FileStream(path, FileMode.Create);
-            byte[] stringbyte = new UTF8Encoding().GetBytes(d_str);
-            files.Write(stringbyte, 0, stringbyte.Length);
-            files.Close();
+            using (FileStream files = new FileStream(path, FileMode.Create))
+            {
+                byte[] stringbyte = new UTF8Encoding().GetBytes(d_str);
+                files.Write(stringbyte, 0, stringbyte.Length);
+            }
 
             SerializeConfig.RecordTexed(d.mName);
             return true;
@@ -76,8 +77,7 @@ public class TexedManualMeshData
         return false;
     }
     /// <summary>
-    /// Returns null on any failure, and a file that fails to read or parse is erased. This means a
-    /// corrupt save is deleted rather than kept for a later retry.
+    /// Returns null on any failure; a file that fails to read or parse stays on disk.
     /// </summary>
     public static TexedManualMeshData SerializeIn(string filename, int type = 0)
     {

@@ -76,7 +76,7 @@ public class MeshBase : MonoBehaviour
     public virtual int whichFloor(Vector3 p)
     {
         var local = transform.InverseTransformPoint(p); // world to local
-        float h = FloorHeight;
+        float h = FloorHeight / FloorCnt;
         // Truncation toward zero makes points just below the base give floor 0 as well.
         int lvl = (int)((local.y / h));
         return lvl;

@@ -220,7 +220,7 @@ public class MeshInner : MonoBehaviour
         {
             // The seam pair is averaged so both copies of the duplicated vertex get one normal.
             idx = i * CyclotomicCnt;
-            Vector2 uv = normals[idx] + normals[idx + circleVertices];
+            Vector3 uv = normals[idx] + normals[idx + circleVertices];
             uv *= 0.5f;
             normals[idx] = uv;
             normals[idx + circleVertices] = uv;

@@ -245,9 +245,9 @@ public class MeshMaker : MeshBase
     public override int hitFloor(Ray ray)
     {
         RaycastHit hitInfo;
-        // mMakerCollider is tried first when set, and the mesh collider only if it misses.
+        // mMakerCollider is tried first when set, and the mesh collider, when set, only if it misses.
         if ((mMakerCollider != null && mMakerCollider.Raycast(ray, out hitInfo, 1000f)) ||
-            mMeshCollider.Raycast(ray, out hitInfo, 1000f))
+            (mMeshCollider != null && mMeshCollider.Raycast(ray, out hitInfo, 1000f)))
         {
             int lvl = whichFloor(hitInfo.point);
             if (isValidIndex(lvl))

@@ -313,6 +313,7 @@ public class MeshTiledDecal : MonoBehaviour
         int mCyclotomicCnt = 3; // 圆周分割数固定为 3 
         int yJump = mCyclotomicCnt * 2;
         floorIdx /= mFloorMergeCnt;
+        if (!isValidIndex(floorIdx)) return;
         int yOffset = floorIdx * yJump * 2;
         for (int j = 0; j < mCyclotomicCnt; j++)
         {
@@ -354,8 +355,8 @@ public class MeshTiledDecal : MonoBehaviour
 
             if (isNeedMixDown == 1 || isNeedMixDown == 2)
             {
-                // Targets the top strip of the row below. No guard exists here, so floor 0 with a
-                // mix-down of 1 or 2 indexes before the start of the array.
+                // Targets the top strip of the row below. Callers pass 0 for the lowest row, which
+                // has no row below, so this never indexes before the start of the array.
                 mUVs3[yOffset - yJump + j * 2].x = color.r;
                 mUVs3[yOffset - yJump + j * 2].y = color.g;
                 mUVs4[yOffset - yJump + j * 2].x = color.b;

@@ -20,8 +20,7 @@ public class SerializeConfig
     public const string mExt = ".txt";
 
     /// <summary>
-    /// Each MeshBase Awake calls this, and the name lists only ever grow, so a second call adds
-    /// every file name again.
+    /// Each MeshBase Awake calls this; a name already listed is not added again.
     /// </summary>
     public static void Init()
     {
@@ -35,14 +34,14 @@ public class SerializeConfig
         for (int i = 0; i < fileNames.Length; i++)
         {
             string file = Path.GetFileNameWithoutExtension(fileNames[i]);
-            mSimpleFilenames.Add(file);
+            RecordSimple(file);
         }
 
         string[] fileNames2 = Directory.GetFiles(SerializeConfig.mTexedManualMeshPath, "*" + mExt);
         for (int i = 0; i < fileNames2.Length; i++)
         {
             string file = Path.GetFileNameWithoutExtension(fileNames2[i]);
-            mTexedFilenames.Add(file);
+            RecordTexed(file);
         }
     }
 
@@ -80,7 +79,7 @@ public class SerializeConfig
     {
         if (bEraseFile)
         {
-            Directory.Delete(path);
+            File.Delete(path);
         }
         for (int i = 0; i < mSimpleFilenames.Count; i++)
         {
@@ -163,10 +162,11 @@ public class SimpleManualMeshData
         string sPath = SerializeConfig.MakeSimplePath(d.mName, type);
         try
         {
-            FileStream stream = new FileStream(sPath, FileMode.Create);
-            byte[] bytes = new UTF8Encoding().GetBytes(s);
-            stream.Write(bytes, 0, bytes.Length);
-            stream.Close();
+            using (FileStream stream = new FileStream(sPath, FileMode.Create))
+            {
+                byte[] bytes = new UTF8Encoding().GetBytes(s);
+                stream.Write(bytes, 0, bytes.Length);
+            }
             SerializeConfig.RecordSimple(d.mName);
             return true;
         }
@@ -196,7 +196,7 @@ public class SimpleManualMeshData
             Debug.LogErrorFormat("[unity]: SimpleManualMeshData SerializeIn Error, {0}", e.ToString());
             // A file that fails to read or parse is dropped from the lists, but the file stays on
             // disk.
-            SerializeConfig.Erase(sPath, false);
+            SerializeConfig.Erase(filename, false);
         }
         return null;
     }

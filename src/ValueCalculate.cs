@@ -146,7 +146,7 @@ class ValueCalculate : Singleton<ValueCalculate>
         float result = 0;
         for (int i = 0; i < data.narrowTextures.Length; i++)
         {
-            if (data.narrowTextures[i].textureID != 0)
+            if (data.narrowTextures[i].textureID != 0 && data.narrowTextures[i].textureID != -1)
             {
                 result += CF_INT_Base<CF_ModelTexture_DataEntry>.Instance.getItem(data.narrowTextures[i].textureID).base_price;
             }
