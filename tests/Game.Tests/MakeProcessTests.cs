@@ -55,6 +55,16 @@ public class MakeProcessTests : GameTest
         var saved = JsonUtility.FromJson<SimpleManualMeshData>(Saved("SimpleManualMesh", maker.Name + ".txt"));
         Assert.Equal(maker.FloorHeight, saved.mFloorHeight, 3);
         Assert.Equal(maker.FloorRadius[mid], saved.mFloorRadius[mid], 3);
+
+        // a reset brings back the first shape, and its height stays
+        lapei.ResetShape();
+        Player.Run(1f);
+        Assert.Equal(Lapei.cMeshInitHeight, maker.FloorHeight, 3);
+        // with no mesh collider, a drag off the touch area shapes nothing
+        maker.mMeshCollider = null;
+        Vector2 above = cam.WorldToScreenPoint(new Vector3(0, 5.8f, 0));
+        TestWorld.Drag(above, above + new Vector2(300, 0));
+        Assert.All(maker.FloorRadius, r => Assert.Equal(1f, r));
         Assert.Empty(Player.Exceptions);
     }
 
@@ -153,6 +163,11 @@ public class MakeProcessTests : GameTest
         Assert.Equal(-0.2f, s.Mat.GetFloat("_BigTex_Offset_X"), 3);
         TestWorld.Pinch(mid, 200, 400, 1);
         Assert.Equal(0.5f, s.Mat.GetFloat("_BigTex_Scale"), 3);
+        // a picture picked anew starts unpanned and unzoomed, on screen and in the saved data
+        s.Pick("mainTextureContent", 1);
+        var data = s.Util.GetCurrentTexedData();
+        Assert.Equal((1f, 1f, Vector2.zero), (s.Mat.GetFloat("_BigTex_Scale"), data.mainTextureScale, data.mainTextureOffset));
+        TestWorld.Pinch(mid, 200, 400, 1);
 
         // the album photo becomes the picture, free
         string photo = Path.Combine(TestWorld.DataDir, "photo.png");
@@ -162,7 +177,7 @@ public class MakeProcessTests : GameTest
         Player.Run(0.2f);
         Assert.Single(TestWorld.Sent("unity.get_photo_album"));
         Assert.Equal(6, s.Mat.GetTexture("_BigTex").width);
-        Assert.Equal(gold - 35, info.Gold);
+        Assert.Equal((1f, gold - 40), (s.Util.GetCurrentTexedData().mainTextureScale, info.Gold));
 
         // a swipe left on the history bar undoes the last step
         int steps = s.Util.GetHistoryCount();
@@ -180,6 +195,43 @@ public class MakeProcessTests : GameTest
         Assert.False(s.Util.HasTexture());
         Assert.Equal(0, s.Util.GetCurrentColorID());
         Assert.Equal("defaultBackTexture", s.Mat.GetTexture("_BackTex").name);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void J23_Decorating_UnbuiltUnlockTapsWhileTheBarSlidesRedragAndTopRings()
+    {
+        // 20 rings in rows of 3: the top 2 rings have no decal row
+        var s = new MakeScene(more: m => m.Lapei.cMeshFloorCnt = 20);
+        s.Click("btnDraw");
+        // an unlock for a stripe whose panel is not built yet shows nothing
+        s.Click("btnColor");
+        qhEvent.GlobalEvent.fire(10108, null, 0);
+
+        // taps while the money bar slides back start no second slide: it ends where it began
+        var bar = s.O["money"].transform;
+        float y0 = bar.position.y;
+        s.Click("btnTexture");
+        Player.Run(0.5f);
+        s.Click("btnTexture");
+        Player.Run(0.1f);
+        s.O["btnTexture"].GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        s.Click("btnColor");
+        Player.Run(0.5f);
+        Assert.Equal(y0, bar.position.y, 1);
+
+        // a new drag on the ring where the last one ended paints it in the new colour
+        s.Pick("narrowTextureContent", 2);
+        s.Pick("narrowColorContent", 5);
+        Vector2 ring = s.Cam.WorldToScreenPoint(new Vector3(0, 1.05f, -1));
+        TestWorld.Drag(ring, ring + new Vector2(60, 0), 3);
+        s.Pick("narrowColorContent", 6);
+        TestWorld.Drag(ring, ring + new Vector2(60, 0), 3);
+        var rings = s.Util.GetCurrentTexedData().narrowTextures;
+        Assert.Equal((3, 6), (rings[9].textureID, rings[9].colorID));
+        // a top ring takes the stripe though no decal row shows it
+        TestWorld.Tap(s.Cam.WorldToScreenPoint(new Vector3(0, 1.95f, -1)));
+        Assert.Equal(3, rings[18].textureID);
         Assert.Empty(Player.Exceptions);
     }
 
@@ -339,6 +391,10 @@ public class MakeProcessTests : GameTest
         Player.Frame();
         Assert.Equal(4f, s.Cam.transform.eulerAngles.x, 2);
         Assert.Equal(2f / 6, s.Sw.backUICamera.transform.position.x, 3);
+        // a tilt back across 0/360 turns it back the short way
+        Input.gyro.attitude = Quaternion.Euler(10, 358, 0);
+        Player.Frame();
+        Assert.Equal(359.6f, s.Cam.transform.eulerAngles.x, 2);
 
         // decorating: the thrown shape is saved and copied onto the decorated model; the gyro stops
         s.Click("btnDraw");
