@@ -33,9 +33,10 @@ public class CSVParser
             {
                 // Throws KeyNotFoundException when a field has no column of that name.
                 int index = fields[field.Name];
-                // Convert.ChangeType parses the text for the field type, e.g. "12" into int 12;
-                // text that does not parse throws FormatException.
-                field.SetValue(entry, Convert.ChangeType(record[index], field.FieldType));
+                // Convert.ChangeType parses the text for the field type, e.g. "12" into int 12 and
+                // "0.08" into 0.08 whatever the device's culture; text that does not parse throws
+                // FormatException.
+                field.SetValue(entry, Convert.ChangeType(record[index], field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
             }
 
             entries.Add(entry);

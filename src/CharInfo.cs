@@ -714,12 +714,10 @@ public class CharInfo : Singleton<CharInfo>
 		try {
 			var bytes = qhUtil.Misc.ReadStringFromFile(msFilename);
 
-			// An empty or bad file can leave the data null without an exception, in which case
-			// this still returns true.
 			var data = JsonUtility.FromJson<SerializeData>(bytes);
 			mData = data;
 
-			return true;
+			return data != null;
 		} catch (Exception e) {
 			Debug.LogWarningFormat ("[unity]: CharInfo Load Failed: {0}", e.ToString());
 		}

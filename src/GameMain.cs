@@ -94,9 +94,8 @@ public class WB_Microphone
     public int read(string[] param, int seek_offset)
     {
         string volume = param[seek_offset++];
-        // float.Parse uses the current culture, so a comma decimal separator changes how the
-        // volume text is read.
-        mVolume=float.Parse(volume);
+        // The plugin writes the volume with a decimal point, whatever the device's culture.
+        mVolume=float.Parse(volume, System.Globalization.CultureInfo.InvariantCulture);
         
         return seek_offset;
     }

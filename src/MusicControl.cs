@@ -40,6 +40,8 @@ public class MusicControl : MonoBehaviour
 		}
 	}
 	private AudioClip mainBGM;
+	// The fade now running; a new fade stops it, so two never pull the volume against each other.
+	private Coroutine fade;
 
 
 	/// <summary>
@@ -61,7 +63,8 @@ public class MusicControl : MonoBehaviour
 	public void PlayFadeIn()
 	{
 		_audioSource.Play();
-		StartCoroutine(FadeIn(_audioSource, 2,0.7f));
+		if (fade != null) StopCoroutine(fade);
+		fade = StartCoroutine(FadeIn(_audioSource, 2,0.7f));
 	}
 	//停止
 	public void Stop()
@@ -71,7 +74,8 @@ public class MusicControl : MonoBehaviour
 	//淡出暂停（渐变）
 	public void Pause()
 	{
-		StartCoroutine(FadeOut(_audioSource, 2, 0));
+		if (fade != null) StopCoroutine(fade);
+		fade = StartCoroutine(FadeOut(_audioSource, 2, 0));
 	}
 	//暂停（立即）
 	public void PauseUnFade()
@@ -80,17 +84,20 @@ public class MusicControl : MonoBehaviour
 	}
 	public void Pause(float fadeTime , float finalVolume)
 	{
-		StartCoroutine(FadeOut(_audioSource, fadeTime, finalVolume));
+		if (fade != null) StopCoroutine(fade);
+		fade = StartCoroutine(FadeOut(_audioSource, fadeTime, finalVolume));
 	}
 	//继续播放（带渐变）
 	public void UnPause()
 	{
-		StartCoroutine(FadeIn(_audioSource, 2, 0.7f));
+		if (fade != null) StopCoroutine(fade);
+		fade = StartCoroutine(FadeIn(_audioSource, 2, 0.7f));
 		
 	}
 	public void UnPause(float fadeTime, float finalVolume)
 	{
-		StartCoroutine(FadeIn(_audioSource, fadeTime, finalVolume));
+		if (fade != null) StopCoroutine(fade);
+		fade = StartCoroutine(FadeIn(_audioSource, fadeTime, finalVolume));
 	}
 	//播放一次
 	public void PlayClip(AudioClip clip)

@@ -108,8 +108,9 @@ public class PasswordBox : MonoBehaviour {
         HttpUtils.Post<BaseModel>(context, "https://api.shop.example/handler/User/UserHandler.ashx?method=UpdatePassword", param,
             (model) =>
             {
-                // Success closes the box; failures are left to HttpUtils.
+                // Success closes the box and tells the caller; failures are left to HttpUtils.
                 if (regSuccessAction != null) regSuccessAction();
+                if (loginSuccessAction != null) loginSuccessAction();
             });
     }
 }

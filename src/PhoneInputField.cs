@@ -15,7 +15,7 @@ public class PhoneInputField : InputField
 
                 if (!Regex.IsMatch(c.ToString(), @"[+-]|\s") && !char.IsNumber(c))
                 {
-                    text = text.Remove(i);
+                    text = text.Remove(i, 1);
                     break;
                 }
             }

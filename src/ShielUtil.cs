@@ -70,8 +70,11 @@ public class ShielUtil
                         (nfine - nEnd) > filter_deep+1
                         )
                     {
-                        NoBreak = false;
-                        break;
+                        // Too far apart: look again from the next place of the word's first character.
+                        nEnd = nStart;
+                        nStart = -1;
+                        i = -1;
+                        continue;
                     }
 
                     nEnd = nfine;

@@ -122,10 +122,8 @@ public class UIWorkShopItemDetail : MonoBehaviour
         else//图片从服务器加载
         {
             #region 主页图
-            StartCoroutine(LoadImg(itemHomepagePicURL, imgHomePage));
-            // LoadImg assigns www before its first yield, so the field is already set when this
-            // wait begins.
-            yield return new WaitUntil(() => www.isDone);
+            // Waits for LoadImg itself, so www is read before it is disposed or replaced.
+            yield return StartCoroutine(LoadImg(itemHomepagePicURL, imgHomePage));
             #endregion
         }
 
@@ -147,8 +145,7 @@ public class UIWorkShopItemDetail : MonoBehaviour
             }
             else//图片从服务器加载
             {
-                StartCoroutine(LoadImg(URL, picSprite));
-                yield return new WaitUntil(() => www.isDone);
+                yield return StartCoroutine(LoadImg(URL, picSprite));
             }
 
             if (www != null)

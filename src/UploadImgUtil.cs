@@ -89,6 +89,8 @@ public class UploadImgUtil
         yield return www;
         if (www.error != null)
         {
+            // Without a token no photo is uploaded: this one error ends them all.
+            photoNum = 1;
             CallError(www.error);
             Debug.LogError(www.error);
         }

@@ -132,6 +132,9 @@ public class feedbackController : ModelController
     public void Send()
     {
         if(photos.Count != 0){
+            // Replies of an earlier, unfinished send do not count towards this one.
+            photoRecieveCount = 0;
+            rePicUrls = "[";
             var deviceOs = SystemInfo.operatingSystem;
             //产品Code
             string srcCode = "4";
@@ -161,13 +164,14 @@ public class feedbackController : ModelController
         if (www.error != null)
         {
             mContent = "error :" + www.error;
+            // No token, no uploads: the feedback and photos stay for another try.
+            Toast.Show(dorlaTor.LangManager.GetTextItem(177));
+            yield break;
         }
         else
         {
             mContent = www.text;
         }
-        // On a network error mContent holds the "error :" text rather than JSON, so the token
-        // parse does not yield usable data.
         qhFeedback.Token token =  JsonUtility.FromJson<qhFeedback.Token>(mContent);
         qhFeedback.Data d = token.data;
         // One upload coroutine per photo runs in parallel, so replies may arrive in any order.
@@ -206,6 +210,9 @@ public class feedbackController : ModelController
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
+            // The reply holds no picture urls; this send ends here and can be tried again.
+            Toast.Show(dorlaTor.LangManager.GetTextItem(177));
+            yield break;
         }
         else
         {
@@ -267,13 +274,15 @@ public class feedbackController : ModelController
         if (www.error != null)
         {
             mContent = "error :" + www.error;
+            // Not sent: no thanks, and the feedback stays for another try.
+            Toast.Show(dorlaTor.LangManager.GetTextItem(177));
+            yield break;
         }
         else
         {
             mContent = www.text;
         }
         print(mContent);
-        // Clearing runs after the reply whether or not the request succeeded.
         Clear();
         // The confirmation box is shown once the feedback post is answered: its OK hides this page,
         // which would stop the token request, the uploads and the post still running.

@@ -65,7 +65,9 @@ public class BootTests : GameTest
     [Fact]
     public void J4_Languages_SwitchLangChangesTextsSavesAndTellsNative()
     {
-        new GameObject("config").AddComponent<ConfigManager>();
+        // The tables read the same under a device culture with a decimal comma.
+        TestWorld.InCulture("de-DE", () => new GameObject("config").AddComponent<ConfigManager>());
+        Assert.Equal(0.08f, CF_INT_Base<CF_ModelShop_DataEntry>.Instance.getItem(1).high);
         var label = new GameObject("label", typeof(Text));
         label.SetActive(false);
         label.AddComponent<MultiLangText>().LangItemId = 177;
@@ -100,6 +102,11 @@ public class BootTests : GameTest
         Assert.Equal(gold + 250, next.Gold);
         Assert.Equal(2, next.GetCurrentTutorial());
         Assert.True(next.IsModelBought(3));
+
+        // A save file found empty starts fresh data.
+        TestWorld.Restart();
+        System.IO.File.WriteAllText(Application.persistentDataPath + "/char_info.json", "");
+        Assert.Equal(1, Singleton<CharInfo>.Instance.GetCurrentTutorial());
     }
 
     [Fact]

@@ -512,6 +512,42 @@ public class IndexTests : GameTest
         Assert.Empty(Player.Exceptions);
     }
 
+    [Fact]
+    public void J18_Feedback_NetworkOrUploadError_WarnsAndKeepsIt_ThenSends()
+    {
+        var server = TestWorld.Server;
+        int before = server.Feedbacks.Count;
+        var f = BuildFeedback();
+        string good = Path.Combine(Application.persistentDataPath, "good.png"), empty = Path.Combine(Application.persistentDataPath, "empty.png");
+        File.WriteAllBytes(good, new Texture2D(8, 8).EncodeToPNG());
+        File.WriteAllBytes(empty, new byte[0]);
+        void Attach(string photo) { AndroidMessageCenter.SetChosenPhoto(photo); f.btnAddImage.onClick.Invoke(); Player.Frame(); }
+        void SendWarned()
+        {
+            f.btnSubmit.onClick.Invoke();
+            Assert.True(TestWorld.RunUntil(() => Toasts().Contains(LangManager.GetTextItem(177)), 3f));
+            Player.Run(3.5f);
+            Assert.Null(Box());
+        }
+        f.inputFeedback.Type("The glaze ran");
+        Player.Frame();
+        // No network: the post, or with a photo the upload token, fails; then an upload the server
+        // refuses (an empty file). Each time the feedback and its photos stay.
+        TestWorld.Offline(() => { SendWarned(); Attach(good); SendWarned(); });
+        Attach(empty);
+        SendWarned();
+        Assert.Equal(("The glaze ran", "2/3", before), (f.inputFeedback.text, f.txtPhotoCount.text, server.Feedbacks.Count));
+        // Back drops the photos; sent again with one, the feedback goes with that one.
+        f.btnBack.onClick.Invoke();
+        f.gameObject.SetActive(true);
+        f.inputFeedback.Type("The glaze ran");
+        Attach(good);
+        f.btnSubmit.onClick.Invoke();
+        Assert.True(TestWorld.RunUntil(() => Box() != null, 3f));
+        Assert.Single(server.Feedbacks[before].Pictures);
+        Assert.Empty(Player.Exceptions);
+    }
+
     // ---------------------------------------------------------------- J19 personal page
 
     static UIPagePersonal BuildPersonal()
@@ -575,6 +611,11 @@ public class IndexTests : GameTest
         box.btnRegist.onClick.Invoke();
         Assert.True(TestWorld.RunUntil(() => box == null, 3f));
         Assert.Equal(1, server.Accounts["wheelwright"].PasswordChanges);
+        // The caller's callback hears of the change.
+        bool told = false;
+        box = PasswordBox.Show(() => told = true);
+        Submit(box.btnRegist, (box.inputRegisterName, "newpass"), (box.inputRegisterPwd, "third3"), (box.inputRegisterPwdRe, "third3"));
+        Assert.True(TestWorld.RunUntil(() => told, 3f));
         Assert.Empty(Player.Exceptions);
     }
 

@@ -49,6 +49,8 @@ public class InputTests : GameTest
 
         bridge.MessageFromPlugin("input.microphone^70");
         Assert.Equal(70f, ctrl.Microphone.mVolume);
+        TestWorld.InCulture("de-DE", () => bridge.MessageFromPlugin("input.microphone^12.5"));
+        Assert.Equal(12.5f, ctrl.Microphone.mVolume);
 
         bridge.MessageFromPlugin("view.resize^0^0^720^1280");
         var input = Object.FindObjectOfType<InputMgr>();

@@ -370,6 +370,12 @@ public class PartsTests : GameTest
         Player.Run(0.7f);
         Assert.False(fade.gameObject.activeSelf || title.gameObject.activeSelf);
         Assert.True(music.volume == 0.2f && music.isPlaying);
+        // unpaused during a fade-out, the fade-in alone sets the volume
+        music.Pause();
+        Player.Run(0.5f);
+        music.UnPause();
+        Player.Run(3f);
+        Assert.Equal(0.7f, music.volume);
 
         // at once: opaque pages hide the 3D scene while any is open
         var cam = new GameObject("cam").AddComponent<Camera>();
@@ -406,7 +412,7 @@ public class PartsTests : GameTest
         field.Type("ab中cd");
         Assert.Equal("ab中", field.text);
         phone.text = "+86 138-0a99";
-        Assert.Equal("+86 138-0", phone.text);
+        Assert.Equal("+86 138-099", phone.text);
         // about page comes back to its top; the coin label follows gold; a click sounds after half a second
         content.position += Vector3.up * 300;
         about.gameObject.SetActive(false);

@@ -135,6 +135,24 @@ public static class TestWorld
         return go.GetComponent<T>();
     }
 
+    /// <summary>Runs a under the device culture name (e.g. de-DE, with a decimal comma).</summary>
+    public static void InCulture(string name, Action a)
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(name);
+        try { a(); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
+    /// <summary>Runs a with no game server: every web request fails as a network error.</summary>
+    public static void Offline(Action a)
+    {
+        string address = Environment.GetEnvironmentVariable("GAME_SERVER");
+        Environment.SetEnvironmentVariable("GAME_SERVER", null);
+        try { a(); }
+        finally { Environment.SetEnvironmentVariable("GAME_SERVER", address); }
+    }
+
     public static bool RunUntil(Func<bool> condition, float maxSeconds = 30f) { return Player.Run(condition, maxSeconds); }
 
     /// <summary>A short press and release at one point (a tap).</summary>

@@ -137,6 +137,10 @@ public class WelcomeTests : GameTest
         Assert.Contains(LangManager.GetTextItem(274), Toasts());
         Assert.Equal("", box.inputRegisterName.text);
         Assert.False(box.btnRegist.interactable);
+        // A banned word after an earlier letter of it is refused too.
+        box.inputRegisterName.Type("pi_idiot");
+        box.btnRegist.onClick.Invoke();
+        Assert.Equal("", box.inputRegisterName.text);
 
         Player.Run(1f);
         Assert.Equal(sent, Requests("Register"));
