@@ -45,6 +45,7 @@ public class AssetMgr : Singleton<AssetMgr> {
 
 	private void OnDestroy() {
 		StopAllCoroutines ();
+		SceneManager.sceneUnloaded -= onSceneUnload;
 
 		if (mWaitingLoadTasks != null) {
 			mWaitingLoadTasks.Clear ();

@@ -15,6 +15,7 @@ public class Splash : MonoBehaviour
                 // The channel is read from the UMENG_CHANNEL meta-data in the Android manifest.
                 // Unlisted channels keep the sprite already on imgStart.
                 string str = jc2.CallStatic<string>("getAppMetaData", jo, "UMENG_CHANNEL");
+                jc2.Dispose();
                 switch (str)
                 {
                     case "yc-yyb":

@@ -84,11 +84,10 @@ namespace dorlaTor
             for (int i=0; i<btnList.Length; ++i) {
                 EnableButton(i, false);
             }
-            // CompleteAll finishes every running tween in the game, not only this box's, before
-            // the fade starts.
-            DOTween.CompleteAll();
+            // Only this box's own fade is finished; other boxes' fades and other tweens run on.
+            DOTween.Complete(canvasGrop);
             canvasGrop.alpha = 1;
-            DOTween.To(() => canvasGrop.alpha, x => canvasGrop.alpha = x, 0, 0.5f).OnComplete(() =>
+            DOTween.To(() => canvasGrop.alpha, x => canvasGrop.alpha = x, 0, 0.5f).SetTarget(canvasGrop).OnComplete(() =>
             {
                 GameObject.Destroy(gameObject);
             });

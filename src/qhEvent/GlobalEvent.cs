@@ -239,7 +239,8 @@ namespace qhEvent
 					bool continueToInvoke = fullPtr(sender, arg);
 					if (!continueToInvoke)
 					{
-						// unsubscribe the delegate
+						// unsubscribe the delegate from the listeners as they are now, which a listener may have changed
+						m_Delegates.TryGetValue(evnt, out handle);
 						Delegate currentDel = Delegate.Remove(handle, fullPtr);
 						handle = currentDel;
 
