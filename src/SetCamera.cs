@@ -66,8 +66,8 @@ public class SetCamera : MonoBehaviour
         targetRot = Quaternion.LookRotation(focusPoint - transform.position);
 
         curTime += Time.deltaTime;
-        // Heads to posOffset itself, not focus position plus posOffset as AdjustOnce does.
-        transform.position = Vector3.Slerp(initPos, posOffset, curTime / cFinishTime);
+        // Heads to the focus position plus posOffset, as AdjustOnce does.
+        transform.position = Vector3.Slerp(initPos, focusTrans.position + posOffset, curTime / cFinishTime);
         transform.rotation = Quaternion.Slerp(initRot, targetRot, curTime / cFinishTime);
         // Unclamped, so the size keeps extrapolating past camSize if the stop test below is not
         // met after one second.
@@ -75,9 +75,9 @@ public class SetCamera : MonoBehaviour
 
 
         // Stops only when both angle and position are close, then snaps exactly and disables.
-        if (Quaternion.Angle(transform.rotation, targetRot) <= cMinAngle && Vector3.Distance(transform.position, posOffset) <= cMinDistance)
+        if (Quaternion.Angle(transform.rotation, targetRot) <= cMinAngle && Vector3.Distance(transform.position, focusTrans.position + posOffset) <= cMinDistance)
         {
-            transform.position = posOffset;
+            transform.position = focusTrans.position + posOffset;
             transform.LookAt(focusPoint);
             enabled = false;
         }

@@ -74,7 +74,8 @@ public class StoneRotCtrl : ModelController
             // sets the spin.
             int turningPoint = Misc.GetFinalTurningPoint(tl, cTouchBackTraceTime);
             ArgTouch tTP = tl[turningPoint];
-            Vector2 deltaPosition = tail.mPosition - tTP.mPosition;
+            // Flipped like the drag deltas, so the spin goes the way the drag turned it.
+            Vector2 deltaPosition = (tail.mPosition - tTP.mPosition) * (mNegtiveY ? -1f : 1f);
             float dTimestamp = tail.mTimeStamp - tTP.mTimeStamp;
 
             // Skips near-zero time spans that would blow up the speed division.

@@ -81,7 +81,7 @@ public class ToolLimitedMoveCtrl : ModelController {
 				deltaPos = maxPos;
 			}
 			//记录当前移动的距离
-			curDistance += Mathf.Abs(deltaPos - movTrans.position.y);
+			curDistance += Mathf.Abs(deltaPos - movTrans.localPosition.y);
 			//改变Y轴位置
 			movTrans.localPosition = new Vector3(movTrans.localPosition.x, deltaPos, movTrans.localPosition.z);
 			//判断距离到达成功标准,完成处理

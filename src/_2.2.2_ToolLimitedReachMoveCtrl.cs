@@ -122,6 +122,7 @@ public class ToolLimitedReachMoveCtrl : ModelController {
 	private void OnEnable() {
 		//清空当前穿刺次数
 		curTimes = 0;
+		state = 0;
 		//重置动画播放起始时间
 		animStartTime = 0;
 		isEnter = false;
@@ -145,7 +146,7 @@ public class ToolLimitedReachMoveCtrl : ModelController {
 			if(!isDown) {
 				isDown = true;
 				movTrans.GetChild(0).localRotation = startRot;
-				startY = movTrans.position.y;
+				startY = movTrans.localPosition.y;
 			}
 			UpdatePos(movTrans.localPosition.y - cMoveSpeed * Time.deltaTime);
 		}
@@ -182,7 +183,7 @@ public class ToolLimitedReachMoveCtrl : ModelController {
 					if(t.mDeltaPosition.y > 0) {
 						isDown = true;
 						movTrans.GetChild(0).localRotation = startRot;
-						startY = movTrans.position.y;
+						startY = movTrans.localPosition.y;
 					}
 				}
 				else {
@@ -267,6 +268,7 @@ public class ToolLimitedReachMoveCtrl : ModelController {
 			}
 			if(!isPlaying) {
 				if(pos >= animStartPos && pos <= animEndPos) {
+					StopAllCoroutines();
 					anim.Play();
 					animStartTime = Time.time;
 					isPlaying = true;

@@ -244,6 +244,7 @@ public class ToolLimitedReachTimeMoveCtrl : ModelController {
 			//判断是否该播放特效
 			if(!isPlaying) {
 				if(pos >= animStartPos && pos <= animEndPos) {
+					StopAllCoroutines();
 					anim.Play();
 					animStartTime = Time.time;
 					isPlaying = true;

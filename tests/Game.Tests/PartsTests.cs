@@ -77,9 +77,9 @@ public class PartsTests : GameTest
         Near(new Vector3(5f * 1080 / 1920, 1, 0), sticker.transform.position);
         sticker.enabled = false;
 
-        // limited move: distance rubbed up and down drives the blend to 1
+        // limited move: distance rubbed up and down (in its raised parent's space) drives the blend to 1
         var stone = new GameObject("stone", typeof(MeshRenderer)).transform;
-        var rub = Part<ToolLimitedMoveCtrl>(c => { c.movTrans = c.transform; c.animTrans = stone; c.minPos = 0; c.maxPos = 2; c.finishDisMultiple = 1.5f; });
+        var rub = Part<ToolLimitedMoveCtrl>(c => { c.transform.position = Vector3.up * 5; c.movTrans = new GameObject("rubber").transform; c.movTrans.SetParent(c.transform, false); c.animTrans = stone; c.minPos = 0; c.maxPos = 2; c.finishDisMultiple = 1.5f; });
         var mat = stone.GetComponent<MeshRenderer>().material;
         TestWorld.Drag(Mid, Mid - new Vector2(0, 2 * Px));
         Assert.Equal(2f / 3, mat.GetFloat("_MixValue"), 3);
@@ -124,6 +124,11 @@ public class PartsTests : GameTest
         Hold(0.5f);
         Assert.Equal(0f, fade.color.a, 3);
         Assert.False(stab.enabled);
+        // enabled again, it waits for a press
+        stab.enabled = true;
+        Player.Run(0.2f);
+        Assert.Equal(0f, fade.color.a, 3);
+        stab.enabled = false;
 
         // limited reach time: time held at the bottom fills the bar; the model changes there
         var needle2 = new GameObject("needle2").transform;
@@ -175,6 +180,11 @@ public class PartsTests : GameTest
         var body = rot.GetComponent<Rigidbody>();
         Assert.True(!body.isKinematic && body.angularVelocity.y > 0 && body.angularVelocity.x == 0);
         rot.enabled = false;
+        // with its negative-Y flag both the drag and the release spin go the other way
+        var flip = Part<StoneRotCtrl>(c => { c.mNegtiveY = true; c.gameObject.AddComponent<Rigidbody>(); });
+        TestWorld.Drag(Mid, right, 3);
+        Assert.True(flip.transform.forward.x < 0 && flip.GetComponent<Rigidbody>().angularVelocity.y < 0);
+        flip.enabled = false;
         // stone rotate: the same drag turns it the other way
         var rotate = Part<StoneRotateCtrl>();
         TestWorld.Drag(Mid, right, 3);
@@ -239,7 +249,7 @@ public class PartsTests : GameTest
         Assert.Equal(Quaternion.identity, back.transform.rotation);
         Assert.False(back.enabled);
 
-        // set camera: one adjustment, then a one-second move to the offset that ends facing the focus
+        // set camera: one adjustment, then a one-second move to the focus plus the offset that ends facing the focus
         var focus = new GameObject("focus").transform;
         focus.position = new Vector3(2, 0, 0);
         var move = cam.gameObject.AddComponent<SetCamera>();
@@ -249,13 +259,14 @@ public class PartsTests : GameTest
         Near(new Vector3(2, 5, -10), cam.transform.position);
         Near((new Vector3(2, 1, 0) - cam.transform.position).normalized, cam.transform.forward);
         cam.orthographicSize = 5;
+        cam.transform.position = new Vector3(0, 5, -10);
         move.enabled = true;
         Player.Run(0.5f);
         Near(new Vector3(1, 5, -10), cam.transform.position);
         Assert.Equal(4f, cam.orthographicSize, 1);
         Player.Run(0.6f);
         Assert.False(move.enabled);
-        Near(new Vector3(0, 5, -10), cam.transform.position);
+        Near(new Vector3(2, 5, -10), cam.transform.position);
         Near((new Vector3(2, 1, 0) - cam.transform.position).normalized, cam.transform.forward);
         Assert.Equal(3f, cam.orthographicSize, 1);
         Assert.Empty(Player.Exceptions);
