@@ -110,17 +110,23 @@ public class PartsTests : GameTest
         Assert.False(xy.enabled);
         Finger(TouchPhase.Ended, Mid);
 
-        // limited reach: each press stabs to the bottom; finishTimes stabs finish
+        // limited reach: each press stabs to the bottom, tilting on the way (in its raised parent's space); finishTimes stabs finish
         var needle = new GameObject("needle").transform;
         new GameObject("tip").transform.SetParent(needle);
-        needle.position = new Vector3(0, 10, 0);
+        needle.SetParent(new GameObject("holder").transform);
+        needle.parent.position = Vector3.up * 5;
+        needle.localPosition = new Vector3(0, 10, 0);
         var fade = new GameObject("fade").AddComponent<SpriteRenderer>();
         var stab = Part<ToolLimitedReachMoveCtrl>(c => { c.movTrans = needle; c.minPos = 0; c.maxPos = 10; c.finishTimes = 2; c.fadeSprite = fade; c.bottomRot = new Vector3(30, 0, 0); });
-        Hold(0.5f);
+        Finger(TouchPhase.Began, Mid);
+        Player.Run(0.15f);
+        Assert.InRange(needle.GetChild(0).localEulerAngles.x - 3 * (10 - needle.localPosition.y), -1f, 1f);
+        Player.Run(0.35f);
+        Finger(TouchPhase.Ended, Mid);
         Assert.Equal(0.5f, fade.color.a, 3);
         Assert.Equal(30f, needle.GetChild(0).localEulerAngles.x, 1);
         Player.Run(0.5f);
-        Assert.Equal(10f, needle.position.y);
+        Assert.Equal(10f, needle.localPosition.y);
         Hold(0.5f);
         Assert.Equal(0f, fade.color.a, 3);
         Assert.False(stab.enabled);
