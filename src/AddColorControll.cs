@@ -80,9 +80,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
         }
         if (!onThePot)
         {
-            // Kills every DOTween tween in the scene, not only this object's, before the move to
-            // the vat.
-            DOTween.KillAll();
+            transform.DOKill();
             transform.DOMove(startTrans.position, 1);
             transform.DORotate(startTrans.rotation.eulerAngles, 1).OnComplete(() => { });
             InitProcessScene.Instance.SetCameraPos(3, () =>

@@ -68,7 +68,7 @@ public class BrushMoistureControll : MonoBehaviour,IPointerClickHandler,IDragHan
         }
         if (!onThePot)
         {
-            DOTween.KillAll();
+            transform.DOKill();
             transform.DOMove(brushStartPos.position, 1);
             transform.DORotate(brushStartPos.rotation.eulerAngles, 1).OnComplete(()=> {
                 onThePot = true;

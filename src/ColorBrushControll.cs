@@ -64,7 +64,7 @@ public class ColorBrushControll : MonoBehaviour, IPointerClickHandler, IDragHand
         }
         if (!onThePot)
         {
-            DOTween.KillAll();
+            transform.DOKill();
             //将笔刷移到锅的上方
             transform.DOMove(brushStartPos.position, 1f);
             transform.DORotate(brushStartPos.rotation.eulerAngles, 1).OnComplete(() =>

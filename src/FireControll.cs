@@ -87,7 +87,7 @@ public class FireControll : MonoBehaviour
     public void Init()
     {
         fireBackGround.enabled = false;
-        blowSound.enabled = false;
+        blowSound.enabled = true;
         // Must be unsubscribed when the fire finishes, as FirePot does, or input keeps arriving.
         qhEvent.GlobalEvent.subscribe<WB_Microphone>(qhEvent.ID.input_microphone, onMicroPhoneInput);
         qhUtil.Misc.EnableMicrophone();
@@ -175,8 +175,10 @@ public class FireControll : MonoBehaviour
             {
                 changeMat.SetFloat("_Fire_Power", sliderValue);
                 progressBar.value = sliderValue;
-                // noiseScript is used here without the null check made in Init.
-                noiseScript.DistortStrength = sliderValue / 100;
+                if (noiseScript != null)
+                {
+                    noiseScript.DistortStrength = sliderValue / 100;
+                }
             }
 
             yield return null;
@@ -209,7 +211,10 @@ public class FireControll : MonoBehaviour
 
         //停止火焰特效
         fireEffect.gameObject.SetActive(false);
-        noiseScript.enabled = false;//关闭失真特效
+        if (noiseScript != null)
+        {
+            noiseScript.enabled = false;//关闭失真特效
+        }
         blowSound.Stop();
         //滚动字幕消失
         Destroy(sliderObj);

@@ -50,7 +50,10 @@ public class HandRemind : MonoBehaviour
     {
         _canvasGrop.alpha = 1;
         yield return new WaitForSeconds(stayTime);
-        // The onComplete argument is never called from Hide.
-        DOTween.To(() => { return _canvasGrop.alpha; }, x => { _canvasGrop.alpha = x; }, 0, disappearTime);
+        DOTween.To(() => { return _canvasGrop.alpha; }, x => { _canvasGrop.alpha = x; }, 0, disappearTime).OnComplete(() =>
+          {
+              if (onComplete != null)
+                  onComplete();
+          });
     }
 }

@@ -70,7 +70,7 @@ public class NetControll : MonoBehaviour,IPointerClickHandler,IDragHandler,IEndD
       }
       if (!onThePot)
       {
-         DOTween.KillAll();
+         this.transform.DOKill();
          this.transform.DOMove(startTrans.position, 1f);
          this.transform.DORotate(startTrans.rotation.eulerAngles, 1).OnComplete(() =>
          {
@@ -133,8 +133,10 @@ public class NetControll : MonoBehaviour,IPointerClickHandler,IDragHandler,IEndD
          this.transform.rotation = Quaternion.Euler(0f,0f,0f);
          if (dirtOnNET.activeSelf)
          {
-            // Stops finishCheck so that goToNextStep is invoked only once from this path.
+            // Stops finishCheck and drops a call left by an earlier release, so goToNextStep runs
+            // only once.
             StopAllCoroutines();
+            CancelInvoke("goToNextStep");
             Invoke("goToNextStep",1f);
          }
       }

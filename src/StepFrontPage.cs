@@ -33,7 +33,7 @@ public class StepFrontPage : MonoBehaviour {
     }
     
     /// <summary>
-    /// Unlike PotMsg, this fade leaves other tweens running.
+    /// Like PotMsg, this fade leaves other tweens running.
     /// </summary>
     IEnumerator Show(UnityAction onComplete = null)
     {

@@ -73,9 +73,7 @@ public class cleanFeetControll : MonoBehaviour, IPointerClickHandler, IDragHandl
         }
         if (!onThePot)
         {
-            // Kills every running tween in the game, including camera and panel fades, not only
-            // this brush's.
-            DOTween.KillAll();
+            transform.parent.DOKill();
             //将笔刷移到锅的上方
             Debug.Log("on the pot");
             Debug.Log("brush start pos:" + brushStartPos.position.ToString());

@@ -74,9 +74,7 @@ public class mometerControll : MonoBehaviour,IPointerClickHandler,IDragHandler,I
       if (onTheDesk )
       {
          onTheDesk = false;
-         // Kills every running DOTween tween in the scene, including UI fades, not only this
-         // object's.
-         DOTween.KillAll();
+         this.transform.DOKill();
          this.transform.DOMove(startTrans.position, 1f);
          this.transform.DORotate(startTrans.rotation.eulerAngles, 1).OnComplete(() =>
          {

@@ -92,13 +92,13 @@ public class unbreallaControll : MonoBehaviour,IPointerClickHandler
    {
       while (true)
       {
-         // Each cycle gives three flashes of 0.1 s, then a three-second pause; with no wait after
-         // SetActive(false), the flashes join into one 0.3 s flash.
+         // Each cycle gives three flashes of 0.1 s, 0.1 s apart, then a three-second pause.
          for (int i = 0; i < 3; i++)
          {
             thunder.SetActive(true);
             yield return new WaitForSeconds(0.1f);
             thunder.SetActive(false);
+            yield return new WaitForSeconds(0.1f);
          }
          yield return new WaitForSeconds(3);
       }
@@ -143,11 +143,15 @@ public class unbreallaControll : MonoBehaviour,IPointerClickHandler
       audioSource0.clip = audioClipsArr[3];
       audioSource0.loop = false;
       audioSource0.Play();
-      // Lerp gets close to 100 but never quite reaches it, so the loop runs until the value rounds
-      // to 100 or the coroutine is stopped.
+      // Lerp alone would stop just short of 100, so the last hundredth is taken in one step and
+      // the loop ends.
       while(shapeWeight<100f)
       {
          shapeWeight = Mathf.Lerp(shapeWeight, 100f, Time.deltaTime*speed);
+         if (100f - shapeWeight < 0.01f)
+         {
+            shapeWeight = 100f;
+         }
          skinMesh.SetBlendShapeWeight(0, shapeWeight);
          // Rain sound changes once the weight passes 99; the isPlaying check keeps it from
          // restarting each frame.
@@ -189,8 +193,8 @@ public class unbreallaControll : MonoBehaviour,IPointerClickHandler
                openUnbrella.SetActive(false);
                skinMesh.SetBlendShapeWeight(0,0f);
                rainEffect.gameObject.SetActive(false);
-               // Ends the flash loop and the umbrella loop before the scene changes for the next
-               // step; this stops the sound fade as well, so it is started again to finish.
+               // Ends the flash loop before the scene changes for the next step; this stops the
+               // sound fade as well, so it is started again to finish.
                StopAllCoroutines();
                StartCoroutine(dieOutVoice());
                thunder.SetActive(false);

@@ -345,6 +345,9 @@ public class GlazingLessonTests : GameTest
         Drag(l.net, 0, 3000);
         Assert.True(l.net.dirtOnNET.activeSelf && !l.net.dirty.activeSelf);
         ((IEndDragHandler)l.net).OnEndDrag(Ev());
+        // a second dip and release within the second still leads on once
+        Drag(l.net, 0, -3000);
+        ((IEndDragHandler)l.net).OnEndDrag(Ev());
         ReadTip(l, 4);
         Front(l, 5);
         AtPose(l, 5);
@@ -381,7 +384,10 @@ public class GlazingLessonTests : GameTest
         Assert.True(u.openUnbrella.activeSelf && !u._collider.enabled);
         ReadTip(l, 6);
         Assert.True(u.skinMesh.GetBlendShapeWeight(0) > 99);
+        Until(() => u.skinMesh.GetBlendShapeWeight(0) == 100, "umbrella fully open");
         Front(l, 7);
+        // the foot brush tapped while the camera flies leaves the flight alone
+        if (blow) { Until(() => l.cam.position != l.poses[6].position, "camera leaves pose 6"); Tap(l.feet); }
         AtPose(l, 7);
         Assert.False(u.rainEffect.gameObject.activeSelf || u.thunder.activeSelf || u.openUnbrella.activeSelf);
         Assert.Equal(l.umbrella.cleanFeetPotPos.position, l.dip.transform.position);
@@ -406,6 +412,7 @@ public class GlazingLessonTests : GameTest
         if (blow)
         {
             Until(() => bar.value > 0.5f, "blowing raises the fire");
+            Assert.True(l.fire.blowSound.isPlaying);
             Assert.Equal(bar.value / 100, noise.DistortStrength, 4);
             Assert.Equal(bar.value, l.fire.changeMat.GetFloat("_Fire_Power"), 4);
         }
@@ -433,6 +440,7 @@ public class GlazingLessonTests : GameTest
     public void J27_GlazingLesson_RunsToFinish_RestartPutsEveryStepBack()
     {
         var l = Boot();
+        int acks = TestWorld.Server.ClickAcks.Count;
         Assert.Equal(LanguageID.ChineseSimplified, LangSetting.Current);
         Assert.Equal("[zh-Hans] Step 1: Choose a good pot", Text(62));
         Assert.StartsWith("　\n　\n[\nz\nh\n", l.scene.panelStepTitle.textTitle.text);
@@ -456,8 +464,30 @@ public class GlazingLessonTests : GameTest
         Player.Frame();
         Assert.True(Singleton<CharInfo>.Instance.IsTaskFinished(1));
         Assert.Equal("Index", SceneManager.GetActiveScene().name);
-        Assert.Equal(2, TestWorld.Server.ClickAcks.Count(a => a.Event == "enter_tech_stove"));
-        Assert.Equal(2, TestWorld.Server.ClickAcks.Count(a => a.Event == "success_tech_stove"));
+        Assert.Equal(2, TestWorld.Server.ClickAcks.Skip(acks).Count(a => a.Event == "enter_tech_stove"));
+        Assert.Equal(2, TestWorld.Server.ClickAcks.Skip(acks).Count(a => a.Event == "success_tech_stove"));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void J27_PagesLeaveOtherFadesAlone_FireRunsWithoutDistortion()
+    {
+        var l = Boot();
+        // a banner shown while the first page fades out leaves that fade to end and go on
+        var front = l.scene.panelStepTitle._canvasGrop;
+        Until(() => front.alpha > 0 && front.alpha < 1, "first page fading");
+        l.scene.potMsg.gameObject.SetActive(true);
+        l.scene.potMsg.ShowPage();
+        Until(() => front.alpha == 0 && !front.blocksRaycasts && l.scene.potMsg._canvasGrop.alpha == 1, "first page gone, banner shown");
+        // the hand hint calls back once it has faded out
+        bool hidden = false;
+        l.scene.HandTip.HidePage(() => hidden = true);
+        Until(() => hidden && l.scene.HandTip._canvasGrop.alpha == 0, "hand hidden, then called back");
+        // a camera without the distortion effect
+        UnityEngine.Object.DestroyImmediate(l.cam.GetComponent<DistortionScript>());
+        AndroidMessageCenter.SetMicrophoneLevel(70);
+        l.fire.Init();
+        Until(() => l.scene.panelFinish.gameObject.activeSelf, "finish panel");
         Assert.Empty(Player.Exceptions);
     }
 
