@@ -176,14 +176,11 @@ public class WelcomeTests : GameTest
         w.btnLogin.onClick.Invoke();
         Assert.True(TestWorld.RunUntil(() => Toasts().Any(t => t.Contains("wrong")), 5f));
 
-        string address = Environment.GetEnvironmentVariable("GAME_SERVER");
-        Environment.SetEnvironmentVariable("GAME_SERVER", null);
-        try
+        TestWorld.Offline(() =>
         {
             w.btnLogin.onClick.Invoke();
             Assert.True(TestWorld.RunUntil(() => Toasts().Contains(LangManager.GetTextItem(177)), 5f));
-        }
-        finally { Environment.SetEnvironmentVariable("GAME_SERVER", address); }
+        });
         Assert.Null(UserStore.GetCurrentUser());
         Assert.True(w.panelName.activeSelf);
         Assert.Null(Object.FindObjectOfType<Loading>());
