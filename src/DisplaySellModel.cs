@@ -148,12 +148,12 @@ public class DisplaySellModel : MonoBehaviour
 
         // 10401 carries the slot index that was tapped, and 100 carries the new gold total in
         // money.x.
-        GlobalEvent.subscribe<int>(10401, OnModelChange);
-        GlobalEvent.subscribe<Vector2Int>(100, OnMoneyInc);
+        GlobalEvent.subscribe<int>(ID._Sell_OnModelClick, OnModelChange);
+        GlobalEvent.subscribe<Vector2Int>(ID.charinfo_gold_changed, OnMoneyInc);
 
         // Fires slot 0 once so that OnModelChange consumes its initState pass before any real tap
         // arrives.
-        GlobalEvent.fire(10401, gameObject, 0);
+        GlobalEvent.fire(ID._Sell_OnModelClick, gameObject, 0);
 
 
 
@@ -167,8 +167,8 @@ public class DisplaySellModel : MonoBehaviour
 
     private void OnDestroy()
     {
-        GlobalEvent.unsubscribe<int>(10401, OnModelChange);
-        GlobalEvent.unsubscribe<Vector2Int>(100, OnMoneyInc);
+        GlobalEvent.unsubscribe<int>(ID._Sell_OnModelClick, OnModelChange);
+        GlobalEvent.unsubscribe<Vector2Int>(ID.charinfo_gold_changed, OnMoneyInc);
     }
 
     /// <summary>

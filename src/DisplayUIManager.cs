@@ -50,8 +50,8 @@ public class DisplayUIManager : MonoBehaviour
         btnRemove.GetComponent<Button>().onClick.AddListener(OnBtnRemoveClicked);
         btnShare.GetComponent<Button>().onClick.AddListener(OnBtnShareClick);
         btnOrder.GetComponent<Button>().onClick.AddListener(OnBtnOrderClick);
-        GlobalEvent.subscribe<DisplayModelInfo.Node>(10011, onDisplayModelChanged);
-        GlobalEvent.subscribe<bool>(10012, onFreeOpMode);
+        GlobalEvent.subscribe<DisplayModelInfo.Node>(ID.display_model_change, onDisplayModelChanged);
+        GlobalEvent.subscribe<bool>(ID.display_model_freemode, onFreeOpMode);
     }
 
     private void OnEnable()
@@ -61,8 +61,8 @@ public class DisplayUIManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        GlobalEvent.unsubscribe<DisplayModelInfo.Node>(10011, onDisplayModelChanged);
-        GlobalEvent.unsubscribe<bool>(10012, onFreeOpMode);
+        GlobalEvent.unsubscribe<DisplayModelInfo.Node>(ID.display_model_change, onDisplayModelChanged);
+        GlobalEvent.unsubscribe<bool>(ID.display_model_freemode, onFreeOpMode);
     }
 
     /// <summary>
@@ -116,7 +116,7 @@ public class DisplayUIManager : MonoBehaviour
         Transform transform = base.transform;
         transform.Find("btnBack").GetComponent<Button>().onClick.AddListener(delegate
         {
-            GlobalEvent.fire(10010, this, false);
+            GlobalEvent.fire(ID.display_model_activate, this, false);
         });
         transform = pageBrief.transform;
         transform.Find("btnShowDetail").GetComponent<Button>().onClick.AddListener(delegate

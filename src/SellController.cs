@@ -39,7 +39,7 @@ public class SellController : ModelController
 
         if (Physics.Raycast(ray, out hit, Mathf.Infinity, LayerMask.GetMask("ModelDisplay")))
         {
-            GlobalEvent.fire(10401, gameObject, int.Parse(hit.transform.gameObject.name));
+            GlobalEvent.fire(ID._Sell_OnModelClick, gameObject, int.Parse(hit.transform.gameObject.name));
             print("点击到了第" + hit.transform.gameObject.name + "瓶子");
 
         }

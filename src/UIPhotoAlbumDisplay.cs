@@ -67,7 +67,7 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
         // The album opens on the first name after SortFiles, loaded at the end of Start.
         curModel = Path.GetFileNameWithoutExtension(files[0]);
         // Event 100 carries the sale price in y. It is removed again in OnDestroy.
-        qhEvent.GlobalEvent.subscribe<Vector2Int>(100, OnModelSold);
+        qhEvent.GlobalEvent.subscribe<Vector2Int>(qhEvent.ID.charinfo_gold_changed, OnModelSold);
 
         UIModelTN mModel = null;
         modelDict.TryGetValue(curModel, out mModel);
@@ -77,7 +77,7 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
 
     private void OnDestroy()
     {
-        qhEvent.GlobalEvent.unsubscribe<Vector2Int>(100, OnModelSold);
+        qhEvent.GlobalEvent.unsubscribe<Vector2Int>(qhEvent.ID.charinfo_gold_changed, OnModelSold);
     }
 
     private void GenerateModels()
