@@ -68,7 +68,7 @@ public class CameraControl2D : ModelController
     public override void injectTouchMove(ArgTouch t)
     {
         // 0.01 world units per pixel, and the camera moves opposite to the finger.
-        Vector3 pos = cam.localPosition - t.mDeltaPosition.x * Vector3.right * 0.01f;
+        Vector3 pos = cam.localPosition - t.mDeltaPosition.x * Vector3.right * cSpeed;
         updateCameraPos(pos);
     }
 
@@ -78,14 +78,14 @@ public class CameraControl2D : ModelController
         ArgTouch lastTouch = tl[lastIndex];
         // Fling speed is measured over about the last 0.1 s of the touch, so an early slow drag
         // does not dampen it.
-        int startIndex = Misc.FindDurationTouchPoint(tl, 0.1f);
+        int startIndex = Misc.FindDurationTouchPoint(tl, cTouchBackTraceTime);
         ArgTouch startTouch = tl[startIndex];
         Vector2 delta = lastTouch.mPosition - startTouch.mPosition;
         float duration = lastTouch.mTimeStamp - startTouch.mTimeStamp;
         // Skips very short spans so speed is not divided by a value near zero.
         if (duration > 0.01f)
         {
-            float initSpeed = (0f - delta.x) * 0.01f / duration;
+            float initSpeed = (0f - delta.x) * cSpeed / duration;
             StartCoroutine(StopMove(initSpeed));
         }
     }
@@ -94,7 +94,7 @@ public class CameraControl2D : ModelController
     {
         // Taps closer than 0.5 s together are ignored; the time is updated only when the ray hits
         // something.
-        if (Time.time - lastClickTime > 0.5f)
+        if (Time.time - lastClickTime > cMinClickInterval)
         {
             // A ray of no length finds only a collider under the tap point.
             RaycastHit2D rayInfo = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(t.mPosition), Vector2.up, 0);
@@ -124,11 +124,11 @@ public class CameraControl2D : ModelController
         do
         {
             curTime += Time.deltaTime;
-            Vector3 nextPos = cam.localPosition + Vector3.right * Mathf.SmoothStep(initSpeed, 0f, curTime / 1f) * Time.deltaTime;
+            Vector3 nextPos = cam.localPosition + Vector3.right * Mathf.SmoothStep(initSpeed, 0f, curTime / cStopTime) * Time.deltaTime;
             updateCameraPos(nextPos);
             yield return null;
         }
-        while (curTime < 1f);
+        while (curTime < cStopTime);
     }
 
     private void updateCameraPos(Vector3 pos)

@@ -81,11 +81,11 @@ public class DisplayUIManager : MonoBehaviour
         {
             curAnimTime += Time.deltaTime;
             // Time passing 0.7 s is clamped by Lerp, and the last frame lands exactly on 1.
-            rectDetail.anchorMax = new Vector2(1f, Mathf.Lerp(0f, 1f, curAnimTime / 0.7f));
+            rectDetail.anchorMax = new Vector2(1f, Mathf.Lerp(0f, 1f, curAnimTime / cAnimationTime));
             rectDetail.anchorMin = rectDetail.anchorMax - Vector2.one;
             yield return null;
         }
-        while (curAnimTime <= 0.7f);
+        while (curAnimTime <= cAnimationTime);
     }
 
     /// <summary>
@@ -99,15 +99,15 @@ public class DisplayUIManager : MonoBehaviour
         do
         {
             curAnimTime += Time.deltaTime;
-            rectDetail.anchorMax = new Vector2(1f, Mathf.Lerp(1f, 0f, curAnimTime / 0.7f));
+            rectDetail.anchorMax = new Vector2(1f, Mathf.Lerp(1f, 0f, curAnimTime / cAnimationTime));
             rectDetail.anchorMin = rectDetail.anchorMax - Vector2.one;
             yield return null;
         }
-        while (curAnimTime <= 0.7f);
+        while (curAnimTime <= cAnimationTime);
         pageBriefBg.SetActive(true);
         Image imgBriefBg = pageBriefBg.GetComponent<Image>();
         imgBriefBg.color = new Color(0f, 0f, 0f, 0f);
-        imgBriefBg.DOFade(203f/255f, 0.7f);
+        imgBriefBg.DOFade(203f/255f, cAnimationTime);
         Misc.OneHideOneShow(pageDetail, pageBrief, true);
     }
 
