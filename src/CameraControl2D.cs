@@ -140,7 +140,7 @@ public class CameraControl2D : ModelController
         float offset = (cam.localPosition.x - initCamPos.x) * parallaxScale;
         for (int i = 0; i < layers.Count; i++)
         {
-            float layerX = initLayerX[i] - offset * ((float)i * reductionFactor);
+            float layerX = initLayerX[i] - offset * (i * reductionFactor);
             layers[i].position = new Vector3(layerX, layers[i].position.y, layers[i].position.z);
         }
     }

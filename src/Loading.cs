@@ -12,8 +12,7 @@ public class Loading : MonoBehaviour
         {
             var res = Singleton<AssetMgr>.Instance.LoadAsset<GameObject>("Assets/Prefabs/shared/loading.prefab");
             GameObject copy = Instantiate(res,  go.transform);
-            Loading loading = copy.GetComponent<Loading>();
-            return loading;
+            return copy.GetComponent<Loading>();
         }
 
         return null;

@@ -71,8 +71,7 @@ public class OrderInfo : Singleton<OrderInfo>
     {
         // The first tutorial order's name key is "t2", and it is made with the extra false
         // argument.
-        Order order = new Order("t2", LangManager.GetTextItem(184), false);
-        return order;
+        return new Order("t2", LangManager.GetTextItem(184), false);
     }
 
     private Order GetTutorialTwo()

@@ -31,15 +31,13 @@ public class UIOrderZoom : ModelController
     // 1.5 × 1.6 = 2.4, clamped to 2.
     mCurrentScale = mCurrentScale * t.mScale;
     mCurrentScale = Mathf.Clamp(mCurrentScale, fMinScale, fMaxScale);
-    float scale = mCurrentScale;
-    image.localScale = new Vector3(scale, scale);
+    image.localScale = new Vector3(mCurrentScale, mCurrentScale);
   }
 
   public override void injectZoomEnd(ArgPinch t)
   {
     mCurrentScale = mCurrentScale * t.mScale;
     mCurrentScale = Mathf.Clamp(mCurrentScale, fMinScale, fMaxScale);
-    float scale = mCurrentScale;
-    image.localScale = new Vector3(scale, scale);
+    image.localScale = new Vector3(mCurrentScale, mCurrentScale);
   }
 }

@@ -278,8 +278,8 @@ public class UITutorial3 : MonoBehaviour
     /// </summary>
     private float GetScaleFactorShrink()
     {
-        var scaleW = Screen.width / (float)referenceResolution.x;
-        var scaleH = Screen.height / (float)referenceResolution.y;
+        var scaleW = Screen.width / referenceResolution.x;
+        var scaleH = Screen.height / referenceResolution.y;
         if (scaleW < scaleH)
         {
             return scaleH;

@@ -25,7 +25,7 @@ public class UITutorialHint : MonoBehaviour
         // Rotations of 0, 90, 180 and 270 degrees, to the nearest degree, map to a direction; any
         // other angle leaves movepos at zero and the arrow moves toward the anchor origin.
         float angle = Mathf.Round(ImageRect.eulerAngles.z) % 360;
-        if (angle == 00)
+        if (angle == 0)
         {
             movepos = new Vector2(0, offset) + initPos;
         }
