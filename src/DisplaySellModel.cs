@@ -280,22 +280,22 @@ public class DisplaySellModel : MonoBehaviour
 
     private int GetOldestModel()
     {
-        int currentSlotIndex = 0;
+        int oldestIndex = 0;
 
         // The yyyyMMddHHmmss stamps sort by time when compared as integers, so the smallest value
         // is the oldest. Ties keep the first index found.
-        string curNecessaryInfoTime = mListTime[currentSlotIndex];
+        string oldestTime = mListTime[oldestIndex];
         for (int i = 0; i < mListTime.Count; i++)
         {
             //获取最久以前的模型
-            if (Int64.Parse(mListTime[i]) < Int64.Parse(curNecessaryInfoTime))
+            if (Int64.Parse(mListTime[i]) < Int64.Parse(oldestTime))
             {
-                currentSlotIndex = i;
-                curNecessaryInfoTime = mListTime[i];
+                oldestIndex = i;
+                oldestTime = mListTime[i];
             }
         }
 
-        return currentSlotIndex;
+        return oldestIndex;
     }
 
     public bool OnModelChange(object sender, int index)

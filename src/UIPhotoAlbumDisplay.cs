@@ -84,16 +84,16 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
     {
         foreach (var item in files)
         {
-            string str = Path.GetFileNameWithoutExtension(item);
+            string modelName = Path.GetFileNameWithoutExtension(item);
             UIModelTN modelTN = Instantiate(element, contentRect).GetComponent<UIModelTN>();
-            modelDict.Add(str, modelTN);
+            modelDict.Add(modelName, modelTN);
             Texture2D imageTexture = GetScreenshotImage(item);
             Sprite imageSprite = Sprite.Create(imageTexture, new Rect(0, 0, imageTexture.width, imageTexture.height), new Vector2(0.5f, 0.5f));
-            modelTN.init(str, imageSprite);
+            modelTN.init(modelName, imageSprite);
             // A thumbnail tapped puts its piece on show: the auction and the share act on it.
-            modelTN.GetComponent<Button>().onClick.AddListener(() => OnModelChange(modelTN, str));
+            modelTN.GetComponent<Button>().onClick.AddListener(() => OnModelChange(modelTN, modelName));
             modelTN.gameObject.SetActive(true);
-            if (Singleton<CharInfo>.Instance.IsModelSold(str))
+            if (Singleton<CharInfo>.Instance.IsModelSold(modelName))
                 modelTN.btnSold.SetActive(true);
         }
     }
@@ -116,20 +116,20 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
     public void ApplyDateTime(int date)
     {
         string mdate = date.ToString();
-        string mon = mdate.Substring(0, 4);
-        string day = mdate.Substring(4, 2);
-        string time = mdate.Substring(6, 2);
+        string year = mdate.Substring(0, 4);
+        string month = mdate.Substring(4, 2);
+        string day = mdate.Substring(6, 2);
         List<Transform> mListTrans = new List<Transform>(6);
         // Date needs at least six child Text objects. The first three and the last three each get
         // the same three parts.
         foreach (Transform item in Date.transform)
             mListTrans.Add(item);
-        mListTrans[0].gameObject.GetComponent<Text>().text = mon;
-        mListTrans[1].gameObject.GetComponent<Text>().text = day;
-        mListTrans[2].gameObject.GetComponent<Text>().text = time;
-        mListTrans[3].gameObject.GetComponent<Text>().text = mon;
-        mListTrans[4].gameObject.GetComponent<Text>().text = day;
-        mListTrans[5].gameObject.GetComponent<Text>().text = time;
+        mListTrans[0].gameObject.GetComponent<Text>().text = year;
+        mListTrans[1].gameObject.GetComponent<Text>().text = month;
+        mListTrans[2].gameObject.GetComponent<Text>().text = day;
+        mListTrans[3].gameObject.GetComponent<Text>().text = year;
+        mListTrans[4].gameObject.GetComponent<Text>().text = month;
+        mListTrans[5].gameObject.GetComponent<Text>().text = day;
     }
 
     public bool OnModelSold(System.Object sender, Vector2Int money)
