@@ -114,7 +114,7 @@ public class UIOrder :
   /// </summary>
   void Update()
   {
-    _uiStarDisplay.DisplayStars(SimilaityToStar(CompareModel()) + CompareColor());
+    _uiStarDisplay.DisplayStars(SimilarityToStar(CompareModel()) + CompareColor());
   }
 
   /// <summary>
@@ -303,16 +303,16 @@ public class UIOrder :
     float result = 0.0f;
 
     float[] originRadiuses = meshMaker.FloorRadius;
-    float[] othorRadiuses = simpleMeshData.mFloorRadius;
+    float[] otherRadiuses = simpleMeshData.mFloorRadius;
 
     float[] originUnitVector;
     GetNormalized(originRadiuses, out originUnitVector);
-    float[] othorUnitVector;
-    GetNormalized(othorRadiuses, out othorUnitVector);
+    float[] otherUnitVector;
+    GetNormalized(otherRadiuses, out otherUnitVector);
 
     for (int i = 0; i < originUnitVector.Length; i++)
     {
-      result += Mathf.Pow(originUnitVector[i] - othorUnitVector[i], 2.0f);
+      result += Mathf.Pow(originUnitVector[i] - otherUnitVector[i], 2.0f);
     }
 
     result /= originUnitVector.Length;
@@ -346,7 +346,7 @@ public class UIOrder :
   /// Maps the shape distance to stars, where a smaller distance earns more. For example, 140 gives
   /// 6 and 300 gives 2.
   /// </summary>
-  int SimilaityToStar(float similarity)
+  int SimilarityToStar(float similarity)
   {
     if (similarity < 120)
     {
@@ -674,19 +674,19 @@ public class UIOrder :
   {
     CanvasScaler canvScaler = gameObject.GetComponent<CanvasScaler>();
     Vector2 referenceRes = canvScaler.referenceResolution;
-    float heightRatio = Screen.width / referenceRes.x;
-    float widthRatio = Screen.height / referenceRes.y;
+    float widthRatio = Screen.width / referenceRes.x;
+    float heightRatio = Screen.height / referenceRes.y;
     float min = 0.0f;
-    if (heightRatio < widthRatio)
+    if (widthRatio < heightRatio)
     {
-      min = widthRatio;
+      min = heightRatio;
     }
     else
     {
-      if (widthRatio > heightRatio)
-        min = heightRatio;
-      else
+      if (heightRatio > widthRatio)
         min = widthRatio;
+      else
+        min = heightRatio;
     }
     return new Vector2(Screen.width / min, Screen.height / min);
   }
