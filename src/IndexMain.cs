@@ -29,10 +29,10 @@ public class IndexMain : MonoBehaviour
         // until loading completes.
         int assetId = Singleton<AssetMgr>.Instance.LoadAsset<GameObject>("Assets/Prefabs/Index/shang.prefab", delegate (UnityEngine.Object obj)
         {
-            GameObject di = GameObject.Instantiate(obj) as GameObject;
+            GameObject models = GameObject.Instantiate(obj) as GameObject;
 
-            modelsPrefab = di;
-            AddOrderModel(di);
+            modelsPrefab = models;
+            AddOrderModel(models);
         }, null);
     }
 
@@ -43,30 +43,30 @@ public class IndexMain : MonoBehaviour
     void AddOrderModel(GameObject go)
     {
         DisplayModelInfo dim = go.GetComponent<DisplayModelInfo>();
-        List<string> Path = Singleton<CharInfo>.Instance.OrderModels;
+        List<string> modelNames = Singleton<CharInfo>.Instance.OrderModels;
         List<int> colorArray = Singleton<CharInfo>.Instance.OrderColorID;
         List<int> modelArray = Singleton<CharInfo>.Instance.OrderShapeID;
         List<int> starArray = Singleton<CharInfo>.Instance.OrderStars;
         // Each node is inserted at index 0 and also moved to the first sibling, so the list order
         // and child order match. The last order ends up first.
-        for (int i = 0; i < Path.Count; i++)
+        for (int i = 0; i < modelNames.Count; i++)
         {
             UnityEngine.Object obj = UnityEngine.Resources.Load("IndexOrderModel", typeof(GameObject));
-            GameObject go1 = GameObject.Instantiate(obj, go.transform) as GameObject;
-            ColorMakeUtil colorMake = go1.transform.Find("RTCamera").Find("grid").GetComponent<ColorMakeUtil>();
-            colorMake.SerializeIn(Path[i], 0);
+            GameObject model = GameObject.Instantiate(obj, go.transform) as GameObject;
+            ColorMakeUtil colorMake = model.transform.Find("RTCamera").Find("grid").GetComponent<ColorMakeUtil>();
+            colorMake.SerializeIn(modelNames[i], 0);
             // A shape ID of -1 marks a sell item, which carries no title or description.
             if (modelArray[i] == -1)
             {
                 DisplayModelInfo.SellNode sellnode = new DisplayModelInfo.SellNode();
-                sellnode.model = go1;
-                go1.transform.SetAsFirstSibling();
+                sellnode.model = model;
+                model.transform.SetAsFirstSibling();
                 dim.Infos.Insert(0, sellnode);
             }
             else
             {
-                string title = modelNameToDate(Path[i]);
-                string Main = BuildWordsUtil.getName(colorArray[i], modelArray[i]);
+                string title = modelNameToDate(modelNames[i]);
+                string name = BuildWordsUtil.getName(colorArray[i], modelArray[i]);
                 string detail = BuildWordsUtil.getDetail(title, colorArray[i], modelArray[i]);
                 DisplayModelInfo.OrderNode ordernode = new DisplayModelInfo.OrderNode();
                 ordernode.id1 = starArray[i];
@@ -74,8 +74,8 @@ public class IndexMain : MonoBehaviour
                 ordernode.id3 = modelArray[i];
                 ordernode.title = title;
                 ordernode.content = detail;
-                ordernode.model = go1;
-                go1.transform.SetAsFirstSibling();
+                ordernode.model = model;
+                model.transform.SetAsFirstSibling();
                 dim.Infos.Insert(0, ordernode);
             }
         }

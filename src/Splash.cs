@@ -14,9 +14,9 @@ public class Splash : MonoBehaviour
                 AndroidJavaClass jc2 = new AndroidJavaClass("com.sdo.rendadex.lib.AppUtils");
                 // The channel is read from the UMENG_CHANNEL meta-data in the Android manifest.
                 // Unlisted channels keep the sprite already on imgStart.
-                string str = jc2.CallStatic<string>("getAppMetaData", jo, "UMENG_CHANNEL");
+                string channel = jc2.CallStatic<string>("getAppMetaData", jo, "UMENG_CHANNEL");
                 jc2.Dispose();
-                switch (str)
+                switch (channel)
                 {
                     case "yc-yyb":
                         LoadSplashImg("StartPage_yyb");

@@ -41,7 +41,7 @@ public class UIPagePersonal : MonoBehaviour
     void Start()
     {
         btnSignUp.GetComponent<Button>().onClick.AddListener(OnBtnSignUpClick);
-        btnPassword.GetComponent<Button>().onClick.AddListener(OnBtnPassworkClick);
+        btnPassword.GetComponent<Button>().onClick.AddListener(OnBtnPasswordClick);
         btnSave.GetComponent<Button>().onClick.AddListener(OnBtnSaveClick);
 
         
@@ -126,7 +126,7 @@ public class UIPagePersonal : MonoBehaviour
         });
     }
     //修改密码按钮
-    private void OnBtnPassworkClick()
+    private void OnBtnPasswordClick()
     {
         //修改密码界面
         PasswordBox.Show(() =>
@@ -139,18 +139,17 @@ public class UIPagePersonal : MonoBehaviour
         buyerName = txtName.text;
         buyerContact = txtContact.text;
         buyerAddress = txtAddress.text;
-        // The arguments are passed in as buyer, phone and address, despite the parameter names of
-        // SaveInfo.
+        // The arguments are passed in as buyer, phone and address.
         SaveInfo(buyerName, buyerContact, buyerAddress);
     }
 
-    public void SaveInfo(string oldPassword,string password,string confirmPwd)
+    public void SaveInfo(string buyer,string phone,string address)
     {
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("uid", UserStore.GetUserId().ToString());
-        dic.Add("buyer", oldPassword);
-        dic.Add("phone", password);
-        dic.Add("address", confirmPwd);
+        dic.Add("buyer", buyer);
+        dic.Add("phone", phone);
+        dic.Add("address", address);
         dic.Add("token", UserStore.GetToken());
         HttpUtils.Post<BaseModel>(this, "https://accounts.studio.example/handler/User/UserHandler.ashx?method=UpdateBuyerInfo", dic, (BaseModel models) =>
         {
