@@ -27,14 +27,14 @@ public class UIAbout : MonoBehaviour
     {
         if (rectTeam2.anchoredPosition.y >= 0f && !currentMovable)
         {
-            rectTeam1.anchoredPosition = new Vector2(rectTeam1.anchoredPosition.x, (0f - rectTeam1.sizeDelta.y) * 1f);
+            rectTeam1.anchoredPosition = new Vector2(rectTeam1.anchoredPosition.x, -rectTeam1.sizeDelta.y);
             currentMovable = true;
         }
         if (rectTeam1.anchoredPosition.y >= 0f && currentMovable)
         {
             // Uses rectTeam1's height for both panels, so the two are assumed to be the same
             // height.
-            rectTeam2.anchoredPosition = new Vector2(rectTeam2.anchoredPosition.x, (0f - rectTeam1.sizeDelta.y) * 1f);
+            rectTeam2.anchoredPosition = new Vector2(rectTeam2.anchoredPosition.x, -rectTeam1.sizeDelta.y);
             currentMovable = false;
         }
         rectTeam1.localPosition += Vector3.up * Time.deltaTime * speed;
