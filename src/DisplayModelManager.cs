@@ -34,7 +34,7 @@ public class DisplayModelManager : ModelController
     /// Multiplies the finger's horizontal pixel delta, so a model moves twice as far on screen as
     /// the finger did.
     /// </summary>
-    static float cPageTurnCriticalPercent = 2;
+    static float cDragScale = 2;
     /// <summary>
     /// The snap-back stops once the current model is within this many world units of x = 0, then
     /// the remaining offset is set directly.
@@ -212,7 +212,7 @@ public class DisplayModelManager : ModelController
 
             // Moves the model in screen space and converts the result back to world space, so the
             // drag follows the finger in pixels whatever the camera size.
-            Vector3 currModelNewWorldPos = Camera.main.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(currModelCurWorldPos) + Vector3.right * t.mDeltaPosition.x * cPageTurnCriticalPercent);
+            Vector3 currModelNewWorldPos = Camera.main.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(currModelCurWorldPos) + Vector3.right * t.mDeltaPosition.x * cDragScale);
             curr.model.transform.localPosition = currModelNewWorldPos;
             if (prev != null)
             {

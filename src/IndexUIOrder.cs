@@ -72,7 +72,7 @@ public class IndexUIOrder : ModelController
         StatisticsUtils.UMEnterCustomized();
         Singleton<CharInfo>.Instance.MarkGuideCustomized();
         LoadCache();
-        InitLinstener();
+        InitListener();
     }
 
     /// <summary>
@@ -148,7 +148,7 @@ public class IndexUIOrder : ModelController
         }
     }
 
-    void InitLinstener()
+    void InitListener()
     {
         inputName.onValueChanged.AddListener(CheckData);
         inputPhone.onValueChanged.AddListener(CheckData);
@@ -219,7 +219,7 @@ public class IndexUIOrder : ModelController
             }
             num++;
             textNum.text = num.ToString();
-            SetTotleMoney();
+            SetTotalMoney();
         });
         btnReduceNum.onClick.AddListener(() =>
         {
@@ -229,7 +229,7 @@ public class IndexUIOrder : ModelController
             }
             num--;
             textNum.text = num.ToString();
-            SetTotleMoney();
+            SetTotalMoney();
 
         });
         // The lambda parameter shadows the field, so the field is assigned explicitly through
@@ -289,7 +289,7 @@ public class IndexUIOrder : ModelController
                 studioId = studio.Id;
                 priceMin = Convert.ToDecimal(studio.PriceMin);
                 priceMax = Convert.ToDecimal(studio.PriceMax);
-                SetTotleMoney();
+                SetTotalMoney();
             }
             // Each closure captures its own studio, because the variable is declared inside the
             // loop body.
@@ -300,7 +300,7 @@ public class IndexUIOrder : ModelController
                     studioId = studio.Id;
                     priceMin = Convert.ToDecimal(studio.PriceMin);
                     priceMax = Convert.ToDecimal(studio.PriceMax);
-                    SetTotleMoney();
+                    SetTotalMoney();
                     CheckData(null);
                 }
             });
@@ -317,7 +317,7 @@ public class IndexUIOrder : ModelController
     /// Shows the minimum price times the quantity, e.g. priceMin 120 and num 3 give "￥360 +";
     /// priceMax is not shown.
     /// </summary>
-    private void SetTotleMoney()
+    private void SetTotalMoney()
     {
         textTotalMoney.text = "￥" + (priceMin * num) + "<size=50> +</size>";
     }

@@ -234,10 +234,10 @@ public class KnowledgeModelManager : ModelController
         {
             // The end direction is measured from the last turning point, not from where the touch
             // began.
-            int finialTPIdx = Misc.GetFinalTurningPoint(tl, cTouchBackTraceTime);
-            ArgTouch finialTP = tl[finialTPIdx];
+            int finalTPIdx = Misc.GetFinalTurningPoint(tl, cTouchBackTraceTime);
+            ArgTouch finalTP = tl[finalTPIdx];
 
-            Vector2 aftMoveVec = tl[tl.Count-1].mPosition - finialTP.mPosition;
+            Vector2 aftMoveVec = tl[tl.Count-1].mPosition - finalTP.mPosition;
             // A mostly downward stroke leaves the models where they are; any other stroke snaps
             // them back.
             if (aftMoveVec.y < 0 && Mathf.Abs(aftMoveVec.y) >= Mathf.Abs(aftMoveVec.x))
@@ -255,10 +255,10 @@ public class KnowledgeModelManager : ModelController
         }
         else if (showMode == ShowMode.ModelFreeOp)
         {            
-            int finialTPIdx = Misc.GetFinalTurningPoint(tl, cTouchBackTraceTime);
-            ArgTouch finialTP = tl[finialTPIdx];
+            int finalTPIdx = Misc.GetFinalTurningPoint(tl, cTouchBackTraceTime);
+            ArgTouch finalTP = tl[finalTPIdx];
             
-            Vector2 aftMoveVec = tl[tl.Count-1].mPosition - finialTP.mPosition;
+            Vector2 aftMoveVec = tl[tl.Count-1].mPosition - finalTP.mPosition;
             // This branch does nothing for now.
             if (aftMoveVec.y > 0 && Mathf.Abs(aftMoveVec.y) >= Mathf.Abs(aftMoveVec.x))
             {
@@ -395,8 +395,8 @@ public class KnowledgeModelManager : ModelController
     SplitController getSplitController()
     {
         // Assumes child order under this transform matches the model index in KnowledgeModelInfo.
-        int curAtlasIdx = KnowledgeModelInfo.Instance.CurModelIdx; 
-        GameObject model = transform.GetChild(curAtlasIdx).gameObject;
+        int curModelIdx = KnowledgeModelInfo.Instance.CurModelIdx; 
+        GameObject model = transform.GetChild(curModelIdx).gameObject;
 
         return model.GetComponent<SplitController>();
     }

@@ -12,8 +12,8 @@ public class SellModelMoneyDisplay : MonoBehaviour
     GameObject imgMoneyIcon;
     GameObject imgWait;
     GameObject imgRedPocket;
-    float attackTimer;
-    float attackTime;
+    float bobTimer;
+    float bobInterval;
 
     // Use this for initialization
     void Awake()
@@ -29,10 +29,10 @@ public class SellModelMoneyDisplay : MonoBehaviour
 
     private void Start()
     {
-        attackTimer = 0;
+        bobTimer = 0;
         // The red packet bobs once every 2 seconds: it moves up 10 units over 0.4 s, then back
         // down.
-        attackTime = 2f;
+        bobInterval = 2f;
     }
 
     // Update is called once per frame
@@ -40,12 +40,12 @@ public class SellModelMoneyDisplay : MonoBehaviour
     {
         moneyObj.transform.position = Camera.main.WorldToScreenPoint(transform.position);
 
-        if (attackTimer > 0)
-            attackTimer -= Time.deltaTime;
-        if (attackTimer < 0)
-            attackTimer = 0;
+        if (bobTimer > 0)
+            bobTimer -= Time.deltaTime;
+        if (bobTimer < 0)
+            bobTimer = 0;
         // Clamping to exactly 0 above is what makes this equality check reliable.
-        if (attackTimer == 0)
+        if (bobTimer == 0)
         {
             if (imgRedPocket.activeSelf)
             {
@@ -58,7 +58,7 @@ public class SellModelMoneyDisplay : MonoBehaviour
                        rectRedPocket.DOAnchorPos(endPostion - new Vector2(0, 10), 0.4f);
                    });
             }
-            attackTimer = attackTime;
+            bobTimer = bobInterval;
         }
     }
 
@@ -85,16 +85,16 @@ public class SellModelMoneyDisplay : MonoBehaviour
         imgMoneyIcon.GetComponent<Image>().sprite = imgPlus;
         //向上移动1.5秒后消失
         RectTransform rectMoneyIcon = imgMoneyIcon.GetComponent<RectTransform>();
-        RectTransform recttxtMoneyIcon = txtMoney.GetComponent<RectTransform>();
+        RectTransform rectTxtMoney = txtMoney.GetComponent<RectTransform>();
         Vector2 rectIconposition = rectMoneyIcon.anchoredPosition;
-        Vector2 recttxtMoneyposition = recttxtMoneyIcon.anchoredPosition;
+        Vector2 rectTxtMoneyPosition = rectTxtMoney.anchoredPosition;
         Vector2 endPostion = Vector2.zero;
         // The icon and the text both rise 30 units; when the text tween finishes, the whole label
         // is hidden.
         endPostion = new Vector2(0, 30) + rectIconposition;
         rectMoneyIcon.DOAnchorPos(endPostion, 1.5f);
-        endPostion = new Vector2(0, 30) + recttxtMoneyposition;
-        recttxtMoneyIcon.DOAnchorPos(endPostion, 1.5f).OnComplete(() =>
+        endPostion = new Vector2(0, 30) + rectTxtMoneyPosition;
+        rectTxtMoney.DOAnchorPos(endPostion, 1.5f).OnComplete(() =>
          {
              moneyObj.SetActive(false);
          });

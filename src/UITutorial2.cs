@@ -80,7 +80,7 @@ public class UITutorial2 : MonoBehaviour, IPointerDownHandler
   /// Runs on any glaze change, including the colour-0 reset sent by Draw. This only has an effect
   /// after TriggerHint.
   /// </summary>
-  bool DisableImgPointer1(object sender, int star)
+  bool DisableImgPointer1(object sender, int colorId)
   {
     if (state == TutorialState.ShowPointer2)
     {
@@ -91,7 +91,7 @@ public class UITutorial2 : MonoBehaviour, IPointerDownHandler
     }
     return true;
   }
-  bool DisableImgPointer2(object sender, string star)
+  bool DisableImgPointer2(object sender, string s)
   {
     if (state == TutorialState.ShowPointer3)
     {
@@ -104,7 +104,7 @@ public class UITutorial2 : MonoBehaviour, IPointerDownHandler
   /// <summary>
   /// The state stays at ShowPointer4 here, so repeated eraser events repeat this step.
   /// </summary>
-  bool DisableImgPointer3(object sender, int star)
+  bool DisableImgPointer3(object sender, int s)
   {
     if (state == TutorialState.ShowPointer4)
     {
@@ -117,7 +117,7 @@ public class UITutorial2 : MonoBehaviour, IPointerDownHandler
   /// <summary>
   /// Burning hides the last pointer, whatever the state.
   /// </summary>
-  bool DisableImgPointer4(object sender, string star)
+  bool DisableImgPointer4(object sender, string s)
   {
     imgPointer4.SetActive(false);
     return true;

@@ -118,7 +118,7 @@ public class UITutorial3 : MonoBehaviour
         return true;
     }
 
-    private bool OnBtnDrawClick(object sender, int star)
+    private bool OnBtnDrawClick(object sender, int panelState)
     {
 
         if (mState == TutorialState.ShowPointerToGlaze)
@@ -134,7 +134,7 @@ public class UITutorial3 : MonoBehaviour
         return true;
     }
 
-    private bool OnBtnGlazeClick(object sender, string star)
+    private bool OnBtnGlazeClick(object sender, string s)
     {
 
         if (mState == TutorialState.ShowPointerToColor)
@@ -147,7 +147,7 @@ public class UITutorial3 : MonoBehaviour
         return true;
     }
 
-    private bool OnBtnColorClick(object sender, int star)
+    private bool OnBtnColorClick(object sender, int colorId)
     {
 
         if (mState == TutorialState.ShowPointer1)
