@@ -6,7 +6,7 @@ public class DisplayRotateController : ModelController
 {
     public float mRotateSpeed = 300;
 
-    private bool canAutoRoate = true;
+    private bool canAutoRotate = true;
 
 
 
@@ -16,7 +16,7 @@ public class DisplayRotateController : ModelController
         {
             // Auto spin pauses only when the touch starts in the middle band of the screen; any
             // touch end resumes it.
-            canAutoRoate = false;
+            canAutoRotate = false;
         }
     }
     public override void injectTouchMove(qhInput.ArgTouch t)
@@ -32,7 +32,7 @@ public class DisplayRotateController : ModelController
     {
         if (enabled)
         {
-            canAutoRoate = true;
+            canAutoRotate = true;
         }
     }
 
@@ -63,7 +63,7 @@ public class DisplayRotateController : ModelController
 
     private void Update()
     {
-        if (canAutoRoate)
+        if (canAutoRotate)
         {
             // Spins at mRotateSpeed degrees per second.
             transform.Rotate(Vector3.up, Time.deltaTime * mRotateSpeed, Space.Self);

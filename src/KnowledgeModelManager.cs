@@ -57,7 +57,7 @@ public class KnowledgeModelManager : ModelController
 
         GlobalEvent.subscribe<object>(ID.display_model_last, onShowLastModel);
         GlobalEvent.subscribe<object>(ID.display_model_next, onShowNextModel);
-        GlobalEvent.subscribe<bool[]>(ID.display_model_layout_toggle, onToggerState);
+        GlobalEvent.subscribe<bool[]>(ID.display_model_layout_toggle, onToggleState);
     }
 
     void OnDestroy()
@@ -66,7 +66,7 @@ public class KnowledgeModelManager : ModelController
         
         GlobalEvent.unsubscribe<object>(ID.display_model_last, onShowLastModel);
         GlobalEvent.unsubscribe<object>(ID.display_model_next, onShowNextModel);
-        GlobalEvent.unsubscribe<bool[]>(ID.display_model_layout_toggle, onToggerState);
+        GlobalEvent.unsubscribe<bool[]>(ID.display_model_layout_toggle, onToggleState);
     }
 
     void Start()
@@ -75,7 +75,7 @@ public class KnowledgeModelManager : ModelController
         // during a swipe.
         resetCurrent3ModelPos();
 
-        setLayoutToggerVisible();
+        setLayoutToggleVisible();
     }
 
     void resetCurrent3ModelPos()
@@ -112,9 +112,9 @@ public class KnowledgeModelManager : ModelController
 
     /// <summary>
     /// Tells the layer toggles which of the four layers this model has; the order (tai, xiacai,
-    /// you, shangcai) must match the order used by ShowLayout in onToggerState.
+    /// you, shangcai) must match the order used by ShowLayout in onToggleState.
     /// </summary>
-    void setLayoutToggerVisible()
+    void setLayoutToggleVisible()
     {
         SplitController sc = getSplitController();
         bool[] visible = new bool[4]
@@ -191,7 +191,7 @@ public class KnowledgeModelManager : ModelController
                         prv.model.SetActive(false);
 
                     KnowledgeModelInfo.Instance.SwitchNext();
-                    setLayoutToggerVisible();
+                    setLayoutToggleVisible();
 
                     KnowledgeModelInfo.Node newNxt = KnowledgeModelInfo.Instance.NxtModel;
                     if (newNxt != null)
@@ -215,7 +215,7 @@ public class KnowledgeModelManager : ModelController
                         nxt.model.SetActive(false);
 
                     KnowledgeModelInfo.Instance.SwitchPrev();
-                    setLayoutToggerVisible();
+                    setLayoutToggleVisible();
 
                     KnowledgeModelInfo.Node newPrv = KnowledgeModelInfo.Instance.PreModel;
                     if (newPrv != null)
@@ -424,7 +424,7 @@ public class KnowledgeModelManager : ModelController
         // Switching first leaves the new current model off centre, so modelPosAnimBack slides it
         // in at the faster speed 60.
         KnowledgeModelInfo.Instance.SwitchNext();
-        setLayoutToggerVisible();
+        setLayoutToggleVisible();
         
         isRunAnim = true;
         StopAllCoroutines();
@@ -439,7 +439,7 @@ public class KnowledgeModelManager : ModelController
             return true;
 
         KnowledgeModelInfo.Instance.SwitchPrev();
-        setLayoutToggerVisible();
+        setLayoutToggleVisible();
 
         isRunAnim = true;
         StopAllCoroutines();
@@ -448,7 +448,7 @@ public class KnowledgeModelManager : ModelController
         return true;
     }
 
-    bool onToggerState(object sender, bool[] states)
+    bool onToggleState(object sender, bool[] states)
     {
         SplitController sc = getSplitController();
 

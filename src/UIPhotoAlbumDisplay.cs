@@ -208,7 +208,7 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
 
         yield return new WaitForSeconds(1);
         MusicControl._instance.PlayClipDelayed(audioSuccess, 0.5f);
-        ImgSucessAnimation();
+        ImgSuccessAnimation();
 
         yield return null;
         canvasGroup.interactable = true;
@@ -283,7 +283,7 @@ public class UIPhotoAlbumDisplay : MonoBehaviour
         }, mOldScore, newScore, 0.5f));
     }
 
-    private void ImgSucessAnimation()
+    private void ImgSuccessAnimation()
     {
         imgSuccess.GetComponent<RectTransform>().localScale = new Vector3(5, 5, 0);
         imgSuccess.SetActive(true);

@@ -23,7 +23,7 @@ public class UITutorial3 : MonoBehaviour
     public GameObject btnBurn;
     public GameObject btnDraw;
     private string initTxt;
-    private float mStartime;
+    private float mStartTime;
     private bool isStartShowingHint = false;
     private Text mTxtDes;
     private Vector2 referenceResolution;
@@ -83,14 +83,14 @@ public class UITutorial3 : MonoBehaviour
 
     
     /// <summary>
-    /// Pointers 2 to 5 auto-hide: 5 seconds after mStartime the current pointer fades over 0.5 s
+    /// Pointers 2 to 5 auto-hide: 5 seconds after mStartTime the current pointer fades over 0.5 s
     /// and is then deactivated.
     /// </summary>
     void Update()
     {
         if (isStartShowingHint)
         {
-            if (Time.time - mStartime > 5)
+            if (Time.time - mStartTime > 5)
             {
                 GameObject fading = currentGameobject;
                 fading.GetComponent<Image>().DOFade(0, 0.5f).OnComplete(() =>
@@ -179,7 +179,7 @@ public class UITutorial3 : MonoBehaviour
     {
         if (mState == TutorialState.ShowPointer2)
         {
-            mStartime = Time.time;
+            mStartTime = Time.time;
             isStartShowingHint = true;
             currentGameobject = imgPointer2;
             imgPointer1.SetActive(false);
@@ -204,7 +204,7 @@ public class UITutorial3 : MonoBehaviour
     {
         if (mState == TutorialState.ShowPointer3)
         {
-            mStartime = Time.time;
+            mStartTime = Time.time;
             isStartShowingHint = true;
             currentGameobject = imgPointer3;
             imgPointer2.SetActive(false);
@@ -223,7 +223,7 @@ public class UITutorial3 : MonoBehaviour
     {
         if (mState == TutorialState.ShowPointer4)
         {
-            mStartime = Time.time;
+            mStartTime = Time.time;
             isStartShowingHint = true;
             currentGameobject = imgPointer4;
             imgPointer3.SetActive(false);
@@ -238,7 +238,7 @@ public class UITutorial3 : MonoBehaviour
     {
         if (mState == TutorialState.ShowPointer5)
         {
-            mStartime = Time.time;
+            mStartTime = Time.time;
             isStartShowingHint = true;
             currentGameobject = imgPointer5;
             imgPointer4.SetActive(false);
