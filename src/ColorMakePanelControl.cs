@@ -58,10 +58,10 @@ public class ColorMakePanelControl : MonoBehaviour
 	{
 		// Handlers are registered in Start and removed in OnDestroy with the same ids and
 		// delegates, so the global event table never keeps pointing at a destroyed panel.
-		GlobalEvent.subscribe<Color>(10106, RefreshNarrowColor);
-		GlobalEvent.subscribe<int>(10107, ShowChoosedBack);
-		GlobalEvent.subscribe<int>(10108, UnlockTexturePanelItem);
-		GlobalEvent.subscribe<int>(10110, ChangePanelShowState);
+		GlobalEvent.subscribe<Color>(ID.makeprocess_getnarrowcolor, RefreshNarrowColor);
+		GlobalEvent.subscribe<int>(ID.makeprocess_showchoosedback, ShowChoosedBack);
+		GlobalEvent.subscribe<int>(ID.makeprocess_unlocktexture, UnlockTexturePanelItem);
+		GlobalEvent.subscribe<int>(ID.makeprocess_changepanelstate, ChangePanelShowState);
 
         if (setModelButton != null)
         {
@@ -79,10 +79,10 @@ public class ColorMakePanelControl : MonoBehaviour
 
     private void OnDestroy()
 	{
-		GlobalEvent.unsubscribe<Color>(10106, RefreshNarrowColor);
-		GlobalEvent.unsubscribe<int>(10107, ShowChoosedBack);
-		GlobalEvent.unsubscribe<int>(10108, UnlockTexturePanelItem);
-		GlobalEvent.unsubscribe<int>(10110, ChangePanelShowState);
+		GlobalEvent.unsubscribe<Color>(ID.makeprocess_getnarrowcolor, RefreshNarrowColor);
+		GlobalEvent.unsubscribe<int>(ID.makeprocess_showchoosedback, ShowChoosedBack);
+		GlobalEvent.unsubscribe<int>(ID.makeprocess_unlocktexture, UnlockTexturePanelItem);
+		GlobalEvent.unsubscribe<int>(ID.makeprocess_changepanelstate, ChangePanelShowState);
     }
 
 	/// <summary>
@@ -133,7 +133,7 @@ public class ColorMakePanelControl : MonoBehaviour
             int j = i;
             colorButton.GetComponent<Button>().onClick.AddListener(() =>
             {
-                GlobalEvent.fire<int>(10100, null, j);
+                GlobalEvent.fire<int>(ID.makeprocess_glazecolor_onclick, null, j);
             });
             // idx counts only type 3 entries, so it lines up with colorIconList. For example, if
             // entries 4, 7 and 9 are type 3, they use sprites 0, 1 and 2.
@@ -190,7 +190,7 @@ public class ColorMakePanelControl : MonoBehaviour
             textureIcons [i] = maskPanel;
             colorButton.GetComponent<Button>().onClick.AddListener(() =>
             {
-                GlobalEvent.fire<int>(10101, null, j);
+                GlobalEvent.fire<int>(ID.makeprocess_narrowtexture_onclick, null, j);
             });
 
             maskPanel.transform.SetParent(narrowTextureContent.transform);
@@ -237,7 +237,7 @@ public class ColorMakePanelControl : MonoBehaviour
             int j = i;
             colorButton.GetComponent<Button>().onClick.AddListener(() =>
             {
-                GlobalEvent.fire<int>(10103, null, j);
+                GlobalEvent.fire<int>(ID.makeprocess_maintexture_onclick, null, j);
             });
 
             GameObject colorImage = maskPanel.transform.Find("Image").gameObject;
@@ -270,7 +270,7 @@ public class ColorMakePanelControl : MonoBehaviour
             {
                 // Unlike the other panels, this fires the entry's atlas_index and not its table
                 // index.
-                GlobalEvent.fire<int>(10102, null, item[j].atlas_index);
+                GlobalEvent.fire<int>(ID.makeprocess_narrowcolor_onclick, null, item[j].atlas_index);
             });
 
             colorText.SetActive(false);
@@ -423,7 +423,7 @@ public class ColorMakePanelControl : MonoBehaviour
     //显示图书界面
 	private void ShowBook()
 	{
-		GlobalEvent.fire<object>(10119, null, null);
+		GlobalEvent.fire<object>(ID.makeprocess_showbook, null, null);
 		preModelPanel.SetActive(false);
 	}
     /// <summary>

@@ -121,7 +121,7 @@ public class ColorMakeUtil : MonoBehaviour
             SetGlazeColor(item.res_name);
         }
 
-        qhEvent.GlobalEvent.fire<int>(10117, this, entry.ID);                                                           //窄贴图启用烧制类型
+        qhEvent.GlobalEvent.fire<int>(qhEvent.ID.makeprocess_onglazecolorchange, this, entry.ID);                                                           //窄贴图启用烧制类型
     }
 
 
@@ -268,7 +268,7 @@ public class ColorMakeUtil : MonoBehaviour
             index = colorIndex;
         }
         colorIndex = index;
-        qhEvent.GlobalEvent.fire(10106, null, GetTextureColor(index));                                                      // 通知返回按钮 设置按钮颜色
+        qhEvent.GlobalEvent.fire(qhEvent.ID.makeprocess_getnarrowcolor, null, GetTextureColor(index));                                                      // 通知返回按钮 设置按钮颜色
     }
 
     int GetVilidFloorIdx(int floorIdx)
@@ -356,7 +356,7 @@ public class ColorMakeUtil : MonoBehaviour
         meshDecal.SetTextureColor(color, floorIdx, isNeedMixColor(narrowIndex, floorIdx, meshDecal.mFloorMergeCnt), isNeedMixColor(narrowIndex, floorIdx, -meshDecal.mFloorMergeCnt));
 
         //更新主面板颜色
-        qhEvent.GlobalEvent.fire(10116, null, colorIndex);
+        qhEvent.GlobalEvent.fire(qhEvent.ID.makeprocess_setnarrowtexture_success, null, colorIndex);
 
         //储存
         AddTexHistory();

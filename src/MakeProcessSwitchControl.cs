@@ -102,8 +102,8 @@ public class MakeProcessSwitchControl : MonoBehaviour {
         }
 	    // These subscriptions are matched by unsubscribes in OnDestroy, so the handlers never
 	    // outlive this object.
-	    GlobalEvent.subscribe<bool>(10115, SetTurntableMaterial);
-	    GlobalEvent.subscribe<object>(10119, ShowBook);
+	    GlobalEvent.subscribe<bool>(ID.makeprocess_changeturntable, SetTurntableMaterial);
+	    GlobalEvent.subscribe<object>(ID.makeprocess_showbook, ShowBook);
         // Shaping is always the starting stage; this also resets the turntable and model materials
         // to the unfired look.
         gotoLapei();
@@ -168,8 +168,8 @@ public class MakeProcessSwitchControl : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		GlobalEvent.unsubscribe<bool>(10115, SetTurntableMaterial);
-        GlobalEvent.unsubscribe<object>(10119, ShowBook);
+		GlobalEvent.unsubscribe<bool>(ID.makeprocess_changeturntable, SetTurntableMaterial);
+        GlobalEvent.unsubscribe<object>(ID.makeprocess_showbook, ShowBook);
 	}
 
     /// <summary>
@@ -221,7 +221,7 @@ public class MakeProcessSwitchControl : MonoBehaviour {
         HideScrollPanel();
 
         // Event 10111 is fired with no sender and a default payload as it enters decorating.
-        GlobalEvent.fire<int>(10111, null, default(int));
+        GlobalEvent.fire<int>(ID.makeprocess_resetbutton, null, default(int));
         colorMakeUIManager.isTouchEnable = true;
     }
 
@@ -232,7 +232,7 @@ public class MakeProcessSwitchControl : MonoBehaviour {
     void gotoBurn()
     {
         StatisticsUtils.GLogEnterMakeStove(this);
-        GlobalEvent.fire<string>(10118, this, string.Empty);
+        GlobalEvent.fire<string>(ID.makeprocess_ongotoburn, this, string.Empty);
         if (backUICamera != null)
         {
             Camera.main.GetComponent<CameraGyroController>().StopGyro();
@@ -358,7 +358,7 @@ public class MakeProcessSwitchControl : MonoBehaviour {
 
     void HideScrollPanel()
     {
-        GlobalEvent.fire<int>(10110, null, default(int));
+        GlobalEvent.fire<int>(ID.makeprocess_changepanelstate, null, default(int));
     }
 
     /// <summary>

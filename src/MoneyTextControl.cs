@@ -13,7 +13,7 @@ public class MoneyTextControl : MonoBehaviour
 
 	void Start()
 	{
-	    GlobalEvent.subscribe<Vector2Int>(100, UpdateMoney);
+	    GlobalEvent.subscribe<Vector2Int>(ID.charinfo_gold_changed, UpdateMoney);
         money.text = Singleton<CharInfo>.Instance.Gold.ToString();
     }
 
@@ -21,7 +21,7 @@ public class MoneyTextControl : MonoBehaviour
     
 	void OnDestroy()
 	{
-	    GlobalEvent.unsubscribe<Vector2Int>(100, UpdateMoney);
+	    GlobalEvent.unsubscribe<Vector2Int>(ID.charinfo_gold_changed, UpdateMoney);
 	}
 
     private bool UpdateMoney(object sender, Vector2Int moneyValue)
