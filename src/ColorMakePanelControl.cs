@@ -181,9 +181,9 @@ public class ColorMakePanelControl : MonoBehaviour
             int j = i;
             GameObject colorImage = maskPanel.transform.Find("Image").gameObject;
             colorImage.SetActive(true);
-            Sprite spriteSoll= iconAtlas.GetSprite(item[i].icon_path);
+            Sprite iconSprite= iconAtlas.GetSprite(item[i].icon_path);
             Image image = colorImage.GetComponent<Image>();
-            image.sprite = spriteSoll;
+            image.sprite = iconSprite;
             // A default tint, kept until the 10106 event recolours every image in iconImages.
             image.color = new Color(130f / 255, 190f / 255, 190f / 255);
             iconImages.Add(image);
@@ -207,17 +207,17 @@ public class ColorMakePanelControl : MonoBehaviour
             textureIcons = new GameObject[item.Count];
         }
         // The album item is added before the loop, so it is always the first cell in the grid.
-        GameObject maskPanel0 = GameObject.Instantiate(colorItem);
-        GameObject colorText0 = maskPanel0.transform.Find("Text").gameObject;
-        GameObject colorButton0 = maskPanel0.transform.Find("Button").gameObject;
-        colorText0.GetComponent<Text>().text = LangManager.GetTextItem(135);
+        GameObject albumPanel = GameObject.Instantiate(colorItem);
+        GameObject albumText = albumPanel.transform.Find("Text").gameObject;
+        GameObject albumButton = albumPanel.transform.Find("Button").gameObject;
+        albumText.GetComponent<Text>().text = LangManager.GetTextItem(135);
         Sprite sprite = Sprite.Create(photoAlbumSprite, new Rect(0, 0, photoAlbumSprite.width, photoAlbumSprite.height), new Vector2(0.5f, 0.5f));
-        colorButton0.GetComponent<Image>().sprite = sprite;
-        colorButton0.GetComponent<Button>().onClick.AddListener(() =>
+        albumButton.GetComponent<Image>().sprite = sprite;
+        albumButton.GetComponent<Button>().onClick.AddListener(() =>
         {
             OpenAlbum();
         });
-        maskPanel0.transform.SetParent(mainTextureContent.transform);
+        albumPanel.transform.SetParent(mainTextureContent.transform);
 
         for (int i = 0; i < item.Count; i++)
         {
@@ -242,9 +242,9 @@ public class ColorMakePanelControl : MonoBehaviour
 
             GameObject colorImage = maskPanel.transform.Find("Image").gameObject;
 
-            Sprite sprite1 = iconAtlas.GetSprite(item[i].icon_path);
+            Sprite iconSprite = iconAtlas.GetSprite(item[i].icon_path);
             Image image = colorButton.GetComponent<Image>();
-            image.sprite = sprite1;
+            image.sprite = iconSprite;
             textureIcons [i] = maskPanel;
             maskPanel.transform.SetParent(mainTextureContent.transform);
 

@@ -202,11 +202,11 @@ public class ColorMakeUIManager : ModelController {
 
         float totalTime = 0;
 
-        Vector2 colorPos = view1.transform.position;
-        Vector2 texturePos = view2.transform.position;
+        Vector2 view1Pos = view1.transform.position;
+        Vector2 view2Pos = view2.transform.position;
 
-        float color_y = colorPos.y;
-        float texture_y = texturePos.y;
+        float view1_y = view1Pos.y;
+        float view2_y = view2Pos.y;
 
         float deltaY = 0;
         // Each panel moves about 1000 units per second for 0.05 s, then moves back. After 0.1 s
@@ -219,30 +219,30 @@ public class ColorMakeUIManager : ModelController {
             deltaY = Time.deltaTime * 1000;
             if (totalTime < 0.05f)
             {
-                colorPos.y += deltaY;
-                view1.transform.position = colorPos;
+                view1Pos.y += deltaY;
+                view1.transform.position = view1Pos;
 
                 
-                texturePos.y -= deltaY;
-                view2.transform.position = texturePos;
+                view2Pos.y -= deltaY;
+                view2.transform.position = view2Pos;
             }
             else if (totalTime >= 0.05)
             { 
                 view1.transform.SetAsFirstSibling();
-                colorPos.y -= deltaY;
-                view1.transform.position = colorPos;
+                view1Pos.y -= deltaY;
+                view1.transform.position = view1Pos;
 
-                texturePos.y += deltaY;
-                view2.transform.position = texturePos;
+                view2Pos.y += deltaY;
+                view2.transform.position = view2Pos;
             }
             
             if (totalTime > 0.1)
             {
-                colorPos.y = color_y;
-                texturePos.y = texture_y;
+                view1Pos.y = view1_y;
+                view2Pos.y = view2_y;
 
-                view1.transform.position = colorPos;
-                view2.transform.position = texturePos;
+                view1.transform.position = view1Pos;
+                view2.transform.position = view2Pos;
                 break;
             }
             yield return null;
@@ -268,7 +268,7 @@ public class ColorMakeUIManager : ModelController {
         Vector2 bookPos = bookButton.transform.position;
         // The slide distance is 12% of the camera's pixel height. At 1920 px that is about 230
         // units, reached in roughly 0.23 s at 1000 units per second.
-        float screenHeight = 0.12f * Camera.main.pixelHeight;
+        float slideDistance = 0.12f * Camera.main.pixelHeight;
 
         float moneyPos_y = moneyPos.y;
         float setColorPos_y = setColorPos.y;
@@ -294,13 +294,13 @@ public class ColorMakeUIManager : ModelController {
 
             // The final step is clamped to exactly start + distance × direction, so repeated
             // slides never accumulate error.
-            if (Math.Abs(moneyPos.y-moneyPos_y) > screenHeight)
+            if (Math.Abs(moneyPos.y-moneyPos_y) > slideDistance)
             {
 
-                moneyPos.y = moneyPos_y + screenHeight*upOrDown;
-                setColorPos.y = setColorPos_y + screenHeight*upOrDown;
-                setTexturePos.y = setTexturePos_y+screenHeight*upOrDown;
-                bookPos.y = bookPos_y + screenHeight*upOrDown;
+                moneyPos.y = moneyPos_y + slideDistance*upOrDown;
+                setColorPos.y = setColorPos_y + slideDistance*upOrDown;
+                setTexturePos.y = setTexturePos_y+slideDistance*upOrDown;
+                bookPos.y = bookPos_y + slideDistance*upOrDown;
                 
                 moneyPanel.transform.position = moneyPos;
 
@@ -464,10 +464,10 @@ public class ColorMakeUIManager : ModelController {
     /// Choosing a strip texture only arms Narrow mode and charges nothing. Coins are taken per
     /// placement in injectClick and injectTouchMove.
     /// </summary>
-    public bool OnNarrowTextureClick(object sender, int temp)
+    public bool OnNarrowTextureClick(object sender, int id)
     {
-        CF_ModelTexture_DataEntry d = CF_ModelTexture.Instance.getItemByIdx(temp);
-        GlobalEvent.fire(ID.makeprocess_showchoosedback, null, temp);
+        CF_ModelTexture_DataEntry d = CF_ModelTexture.Instance.getItemByIdx(id);
+        GlobalEvent.fire(ID.makeprocess_showchoosedback, null, id);
         makeUtil.OnTextureClick(d);
         state = EditState.Narrow;
 

@@ -24,7 +24,7 @@ public class GoodPots : MonoBehaviour, IPointerClickHandler
     /// Only the chosen pot gets reset by Restart, and clearing choosed here lets a pot be picked
     /// again.
     /// </summary>
-    public void Reset(int x, string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
         transform.position = originalTrans;
         GetComponent<MeshRenderer>().material = origMat;

@@ -261,9 +261,9 @@ public class MakeProcessSwitchControl : MonoBehaviour {
 
     void pageLapei_onBack()
     {
-        string order_words3 = LangManager.GetTextItem(130);
-        string order_words4 = LangManager.GetTextItem(132);
-        msgBox.Show(order_words3, order_words4, new msgBox.ButtonArg[]{
+        string title = LangManager.GetTextItem(130);
+        string content = LangManager.GetTextItem(132);
+        msgBox.Show(title, content, new msgBox.ButtonArg[]{
                        msgBox.ButtonArg.OK(
                            () => 
                            {
@@ -342,11 +342,11 @@ public class MakeProcessSwitchControl : MonoBehaviour {
         imgBookHand.SetActive(false);
         book.SetActive(true);
 
-        string order_words = LangManager.GetTextItem(265);
+        string content = LangManager.GetTextItem(265);
 
         if (!Singleton<CharInfo>.Instance.EverEnterBook)
         {
-            msgBox.Show(string.Empty, order_words, new msgBox.ButtonArg[]{
+            msgBox.Show(string.Empty, content, new msgBox.ButtonArg[]{
                            msgBox.ButtonArg.Ack(
                             () => Singleton<CharInfo>.Instance.MarkEnterBook())
                        });

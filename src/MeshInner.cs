@@ -203,27 +203,27 @@ public class MeshInner : MonoBehaviour
     void AdjustNormalAtSeam(ManualMeshGeometryData o2i, Mesh m)
     {
         var normals = m.normals;
-        int CyclotomicCnt = o2i.CyclotomicCnt + 1;
+        int cVert = o2i.CyclotomicCnt + 1;
         // The last ring is the outer rim edge; it takes the outer mesh's top normals so the outer
         // wall and rim shade without a crease.
-        int idx = normals.Length - CyclotomicCnt;
-        for (int qi = 0; qi < CyclotomicCnt; qi++)
+        int idx = normals.Length - cVert;
+        for (int qi = 0; qi < cVert; qi++)
         {
             normals[idx + qi] = o2i.TopVertexNormal[qi];
         }
 
         // ~20 lines: https://answers.unity.com/questions/1153547/seam-in-spherical-reconstructed-mesh.html
         int FloorCnt = o2i.FloorCnt;
-        int circleVertices = o2i.CyclotomicCnt;
+        int CyclotomicCnt = o2i.CyclotomicCnt;
 
         for (int i = 0; i < FloorCnt + 1; i++)
         {
             // The seam pair is averaged so both copies of the duplicated vertex get one normal.
-            idx = i * CyclotomicCnt;
-            Vector3 uv = normals[idx] + normals[idx + circleVertices];
-            uv *= 0.5f;
-            normals[idx] = uv;
-            normals[idx + circleVertices] = uv;
+            idx = i * cVert;
+            Vector3 normal = normals[idx] + normals[idx + CyclotomicCnt];
+            normal *= 0.5f;
+            normals[idx] = normal;
+            normals[idx + CyclotomicCnt] = normal;
         }
         m.normals = normals;
     }

@@ -159,10 +159,10 @@ public class MeshMaker : MeshBase
         m.normals = normals;
 
         // record the last line
-        int idx1 = FloorCnt * cVert;
+        int topRingOffset = FloorCnt * cVert;
         for (int i = 0; i < cVert; i++)
         {
-            mGD.TopVertexNormal[i] = normals[idx1 + i];
+            mGD.TopVertexNormal[i] = normals[topRingOffset + i];
         }
     }
 
@@ -198,11 +198,11 @@ public class MeshMaker : MeshBase
 
         for (int i = 0; i < FloorCnt + 1; i++)
         {
-            var off1 = i * cVert;
+            var ringOffset = i * cVert;
             for (int j = 0; j < cVert; j++)
             {
-                mVertices[off1 + j].x = mGD.FloorRadius[i] * mScc.cos[j];
-                mVertices[off1 + j].z = mGD.FloorRadius[i] * mScc.sin[j];
+                mVertices[ringOffset + j].x = mGD.FloorRadius[i] * mScc.cos[j];
+                mVertices[ringOffset + j].z = mGD.FloorRadius[i] * mScc.sin[j];
             }
         }
     }
@@ -215,12 +215,12 @@ public class MeshMaker : MeshBase
 
         for (int i = 0; i < FloorCnt + 1; i++)
         {
-            var off2 = i * cVert;
+            var ringOffset = i * cVert;
             // Ring i sits at i * UnitFloorHeight, so the top ring is at the full height.
             float H = h * i;
             for (int j = 0; j < cVert; j++)
             {
-                mVertices[off2 + j].y = H;
+                mVertices[ringOffset + j].y = H;
             }
         }
     }

@@ -45,11 +45,11 @@ public class ScreenShot : MonoBehaviour
 		screenShotCamera.SetActive(true);
 
 		//Give the texture we just took a unique filename, for gallery purposes (date and time)
-		string timeStapm = colorMaker.meshMaker.Name;
-		string picSavePath = "/ScreenShot/" + timeStapm + ".png";
+		string modelName = colorMaker.meshMaker.Name;
+		string picSavePath = "/ScreenShot/" + modelName + ".png";
 		//记录已售出
-		Singleton<CharInfo>.Instance.MarkModelSold(timeStapm);
-		Singleton<CharInfo>.Instance.AddOrderModel(timeStapm);
+		Singleton<CharInfo>.Instance.MarkModelSold(modelName);
+		Singleton<CharInfo>.Instance.AddOrderModel(modelName);
 		Singleton<CharInfo>.Instance.AddOrderColorID(-1);
 		Singleton<CharInfo>.Instance.AddOrderShapeID(-1);
 		Singleton<CharInfo>.Instance.AddOrderStars(-1);
@@ -62,7 +62,7 @@ public class ScreenShot : MonoBehaviour
 		//在特定路径下截图保存
 		ScreenCapture.CaptureScreenshot(picSavePath);
 		//再保存为模型
-		SaveRenderTextureToPNG(screenShotCamera.GetComponent<Camera>().targetTexture, savedModelPath, timeStapm);
+		SaveRenderTextureToPNG(screenShotCamera.GetComponent<Camera>().targetTexture, savedModelPath, modelName);
 
 		// Throws if no active object named decal exists.
 		GameObject.Find("decal").SetActive(false);

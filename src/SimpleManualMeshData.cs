@@ -37,10 +37,10 @@ public class SerializeConfig
             RecordSimple(file);
         }
 
-        string[] fileNames2 = Directory.GetFiles(SerializeConfig.mTexedManualMeshPath, "*" + mExt);
-        for (int i = 0; i < fileNames2.Length; i++)
+        string[] texedFileNames = Directory.GetFiles(SerializeConfig.mTexedManualMeshPath, "*" + mExt);
+        for (int i = 0; i < texedFileNames.Length; i++)
         {
-            string file = Path.GetFileNameWithoutExtension(fileNames2[i]);
+            string file = Path.GetFileNameWithoutExtension(texedFileNames[i]);
             RecordTexed(file);
         }
     }
