@@ -74,7 +74,7 @@ public class BurnCurve : ModelController
 		finishUI.transform.Find("btnFinish").GetComponent<UnityEngine.UI.Button>().onClick
 			.AddListener(OnFinishButtonClick);
 		photoUI.transform.Find("btnPhoto").GetComponent<UnityEngine.UI.Button>().onClick
-			.AddListener(OnPhotonButtonClick);
+			.AddListener(OnPhotoButtonClick);
 		btnPilaohu.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnBtnPilaohuClick);
 		StartBurn();
 	}
@@ -271,7 +271,7 @@ public class BurnCurve : ModelController
 		reset();
 	}
 
-	void OnPhotonButtonClick()
+	void OnPhotoButtonClick()
 	{
 		btnBack.SetActive(false);
 		photoUI.SetActive(false);

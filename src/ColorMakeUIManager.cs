@@ -160,7 +160,7 @@ public class ColorMakeUIManager : ModelController {
         // instead of closing. Both branches slide the money bar, which toggles its position.
         if (isTextureButtonActive)
         {
-            StartCoroutine(SwtichPanelAnim());
+            StartCoroutine(SwitchPanelAnim());
             StartCoroutine(MoveMoneyAndButton());
         }
         else
@@ -180,7 +180,7 @@ public class ColorMakeUIManager : ModelController {
         GlobalEvent.fire<object>(ID.makeprocess_showbook, null, null);
     }
 
-    IEnumerator SwtichPanelAnim()
+    IEnumerator SwitchPanelAnim()
     {
         // The texture button stays disabled during the swap, and after it while the bar still
         // slides, so a second tap can't start an overlapping animation.
@@ -576,7 +576,7 @@ public class ColorMakeUIManager : ModelController {
             bool result = Physics.Raycast(ray, out hit, Mathf.Infinity, LayerMask.GetMask("Model"));
             if (result)
             {
-				int floorIdx = makeUtil.GetVilidFloorIdxFromPoint(hit.point);
+				int floorIdx = makeUtil.GetValidFloorIdxFromPoint(hit.point);
 				if (floorIdx != lastDragFloor && (!makeUtil.IsNarrowTextureSame(hit.point))) 
 				{
 					if(makeUtil.IsCurrentNarrowAlpha())

@@ -271,21 +271,21 @@ public class ColorMakeUtil : MonoBehaviour
         qhEvent.GlobalEvent.fire(qhEvent.ID.makeprocess_getnarrowcolor, null, GetTextureColor(index));                                                      // 通知返回按钮 设置按钮颜色
     }
 
-    int GetVilidFloorIdx(int floorIdx)
+    int GetValidFloorIdx(int floorIdx)
     {
         // Rounds a floor index down to the start of its merged group, e.g. with mFloorMergeCnt 3,
         // floor 7 maps to 6. Narrow data is read and written only at these group-start indices.
         int idx = floorIdx / meshDecal.mFloorMergeCnt;
         return idx * meshDecal.mFloorMergeCnt;
     }
-    public int GetVilidFloorIdxFromPoint(Vector3 pos)                                                                       //从坐标中获取有效idx
+    public int GetValidFloorIdxFromPoint(Vector3 pos)                                                                       //从坐标中获取有效idx
     {
-        return GetVilidFloorIdx(meshMaker.whichFloor(pos));
+        return GetValidFloorIdx(meshMaker.whichFloor(pos));
     }
 
     public bool IsNarrowTextureSame(Vector3 pos)                                                                            //同窄贴图宽度间的颜色判定
     {
-        int floorIdx = GetVilidFloorIdx(meshMaker.whichFloor(pos));
+        int floorIdx = GetValidFloorIdx(meshMaker.whichFloor(pos));
         if (!meshMaker.isValidFloor(floorIdx))
         {
             return true;
@@ -311,7 +311,7 @@ public class ColorMakeUtil : MonoBehaviour
     public void SetNarrowTexture(Vector3 pos)                                                                                //设置窄贴图
     {
         //是否是合法的有效区域
-        int floorIdx = GetVilidFloorIdx(meshMaker.whichFloor(pos));
+        int floorIdx = GetValidFloorIdx(meshMaker.whichFloor(pos));
         if (!meshMaker.isValidFloor(floorIdx))
         {
             // Roughly one entry in four may be on an empty line that only opens a comment; lines
