@@ -182,12 +182,10 @@ public class ColorMakeUtil : MonoBehaviour
 
         if (texture == null) return null;
 
-        Texture tex = texture;
-
         // Clamp keeps an album photo from tiling when it is moved toward the edge.
-        tex.wrapMode = TextureWrapMode.Clamp;
+        texture.wrapMode = TextureWrapMode.Clamp;
 
-        return tex;
+        return texture;
     }
 
     #endregion
@@ -642,8 +640,7 @@ public class ColorMakeUtil : MonoBehaviour
             }
 
             string[] decl = line.Split(';');
-            TextureData ret;
-            ret = new TextureData();
+            TextureData ret = new TextureData();
             ret.name = decl[0];
             ret.x = float.Parse(decl[1]);
             ret.y = float.Parse(decl[2]);
@@ -684,9 +681,7 @@ public class ColorMakeUtil : MonoBehaviour
 
         // Samples one pixel inside the sprite's corner, so each color sprite must be a solid block
         // in defaultNarrowTexture2D and that texture must be readable.
-        Color c = defaultNarrowTexture2D.GetPixel((int)textureRect.x + 1, (int)textureRect.y + 1);
-
-        return c;
+        return defaultNarrowTexture2D.GetPixel((int)textureRect.x + 1, (int)textureRect.y + 1);
     }
     
     /// <summary>
@@ -809,8 +804,7 @@ public class ColorMakeUtil : MonoBehaviour
             texData = null;
             return false;
         }
-        SimpleManualMeshData mData;
-        mData = SimpleManualMeshData.SerializeInFromPath(meshFilePath);
+        SimpleManualMeshData mData = SimpleManualMeshData.SerializeInFromPath(meshFilePath);
         meshData = mData;
         texData = null;
         if (mData != null)

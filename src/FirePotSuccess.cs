@@ -39,7 +39,7 @@ public class FirePotSuccess : MonoBehaviour
     {
         _canvasGrop.alpha = 0;
         // Alpha goes from 0 to 1 over 0.5 s.
-        Tween t = DOTween.To(() => { return _canvasGrop.alpha; }, x => { _canvasGrop.alpha = x; }, 1, 0.5f);
+        DOTween.To(() => { return _canvasGrop.alpha; }, x => { _canvasGrop.alpha = x; }, 1, 0.5f);
         yield return null;
     }
 }

@@ -18,13 +18,13 @@ public class ImageFiFo : MonoBehaviour
         Image target = GetComponent<Image>();
         var clr = target.color;
         target.color = new Color(clr.r, clr.g, clr.b, 0f);
-        var t1 = DOTween.To(() => target.color.a, x => target.color = new Color(clr.r, clr.g, clr.b, x), 1, duration.x)
+        DOTween.To(() => target.color.a, x => target.color = new Color(clr.r, clr.g, clr.b, x), 1, duration.x)
             .OnComplete(() => { });
         yield return null;
 
         yield return new WaitForSeconds(duration.y);
 
-        var t2 = DOTween.To(() => target.color.a, x => target.color = new Color(clr.r, clr.g, clr.b, x), 0, duration.z)
+        DOTween.To(() => target.color.a, x => target.color = new Color(clr.r, clr.g, clr.b, x), 0, duration.z)
             .OnComplete(() => target.gameObject.SetActive(false));
         yield return null;
     }

@@ -205,8 +205,7 @@ public class Lapei : ModelController
     {
         float theta = 1.0f;
         float p = 0.1f;
-        float y = theta * Mathf.Exp(-p * x * x);
-        return y;
+        return theta * Mathf.Exp(-p * x * x);
     }
 
     //=================
@@ -245,7 +244,7 @@ public class Lapei : ModelController
         }
         if (mOutter != null)
         {
-            Vector3 screenPos = (Vector3)t.mPosition;
+            Vector3 screenPos = t.mPosition;
             var ray = Camera.main.ScreenPointToRay(screenPos);
             int floorIdx = this.mOutter.hitFloor(ray);
             if (floorIdx >= 0)

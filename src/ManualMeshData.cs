@@ -91,9 +91,7 @@ public class TexedManualMeshData
             files.Close();
 
             string json = new UTF8Encoding().GetString(readByte);
-            TexedManualMeshData g = JsonUtility.FromJson<TexedManualMeshData>(json);
-
-            return g;
+            return JsonUtility.FromJson<TexedManualMeshData>(json);
 
         }
         catch (Exception e)
@@ -115,8 +113,7 @@ public class TexedManualMeshData
         {
             TextAsset asset = Singleton<AssetMgr>.Instance.LoadAsset<TextAsset>(filePath);
             string json = asset.text;
-            TexedManualMeshData g = JsonUtility.FromJson<TexedManualMeshData>(json);
-            return g;
+            return JsonUtility.FromJson<TexedManualMeshData>(json);
 
         }
         catch (Exception e)
@@ -202,7 +199,7 @@ public class SinCosTable
         cos = new float[cyclotomicCnt + 1];
         for (int i = 0; i < cyclotomicCnt + 1; i++)
         {
-            float angle = (float)i / (float)cyclotomicCnt * Mathf.PI * 2;
+            float angle = (float)i / cyclotomicCnt * Mathf.PI * 2;
             sin[i] = Mathf.Sin(angle);
             cos[i] = Mathf.Cos(angle);
         }

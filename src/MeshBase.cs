@@ -78,8 +78,7 @@ public class MeshBase : MonoBehaviour
         var local = transform.InverseTransformPoint(p); // world to local
         float h = FloorHeight / FloorCnt;
         // Truncation toward zero makes points just below the base give floor 0 as well.
-        int lvl = (int)((local.y / h));
-        return lvl;
+        return (int)(local.y / h);
     }
 
     public virtual int hitFloor(Ray ray)
@@ -104,7 +103,7 @@ public class MeshBase : MonoBehaviour
         d.mFloorCnt = FloorCnt;
         d.mFloorHeight = FloorHeight;
         d.modelID = modelID;
-        bool bRet = SimpleManualMeshData.SerializeOut(d, type);
+        SimpleManualMeshData.SerializeOut(d, type);
 
         return d;
     }

@@ -238,8 +238,7 @@ public class MeshMaker : MeshBase
     {
         var local = transform.InverseTransformPoint(p); // world to local
         float h = mGD.UnitFloorHeight;
-        int lvl = (int)((local.y / h));
-        return lvl;
+        return (int)(local.y / h);
     }
 
     public override int hitFloor(Ray ray)
@@ -268,7 +267,7 @@ public class MeshMaker : MeshBase
         // The array is shared rather than copied, so later edits also change this returned data.
         d.mFloorRadius = mGD.FloorRadius;
 
-        bool bRet = SimpleManualMeshData.SerializeOut(d, type);
+        SimpleManualMeshData.SerializeOut(d, type);
 
         return d;
     }

@@ -47,8 +47,7 @@ public class ProModelMaker : MeshBase
     {
         Vector3 localP = transform.InverseTransformPoint(p);
         float unitFloorHeight = FloorHeight;
-        int floorIdx = (int)(localP.y / unitFloorHeight);
-        return floorIdx;
+        return (int)(localP.y / unitFloorHeight);
     }
 
     public override int hitFloor(Ray ray)
@@ -74,7 +73,7 @@ public class ProModelMaker : MeshBase
         d.mFloorHeight = this.FloorHeight;
         d.modelID = this.modelID;
 
-        bool isSuccess = SimpleManualMeshData.SerializeOut(d, type);
+        SimpleManualMeshData.SerializeOut(d, type);
         return d;
     }
 

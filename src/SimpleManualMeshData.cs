@@ -188,8 +188,7 @@ public class SimpleManualMeshData
             stream.Read(bytes, 0, bytes.Length);
             stream.Close();
             string jsondata = new UTF8Encoding().GetString(bytes);
-            SimpleManualMeshData d = JsonUtility.FromJson<SimpleManualMeshData>(jsondata);
-            return d;
+            return JsonUtility.FromJson<SimpleManualMeshData>(jsondata);
         }
         catch (System.Exception e)
         {
@@ -207,8 +206,7 @@ public class SimpleManualMeshData
         {
             TextAsset ta = Singleton<AssetMgr>.Instance.LoadAsset<TextAsset>(filePath);
             string js = ta.text;
-            SimpleManualMeshData d = JsonUtility.FromJson<SimpleManualMeshData>(js);
-            return d;
+            return JsonUtility.FromJson<SimpleManualMeshData>(js);
         }
         catch (System.Exception e)
         {

@@ -34,7 +34,7 @@ public class ShowColorPic : MonoBehaviour
         {
             descriptions.Add(desContainer.GetChild(i));
         }
-        cameraWidth = Camera.main.orthographicSize * (float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight;
+        cameraWidth = Camera.main.orthographicSize * Camera.main.pixelWidth / Camera.main.pixelHeight;
         // Inside ±halfAlphaArea alpha is 1; it then falls linearly to 0 one more halfAlphaArea
         // out. For example, a half width of 10 gives a band of ±8 and zero alpha at ±16.
         halfAlphaArea = cameraWidth * 0.8f / 2f;
