@@ -13,12 +13,12 @@ public class GoodPots : MonoBehaviour, IPointerClickHandler
     public Material[] StepMaterialArr;
     public static GoodPots choosed;//选中的锅具的对应物体
     public Transform brushPos;//笔刷放置点位置
-    private Vector3 originalTrans;
+    private Vector3 originalPosition;
 
     public Material origMat;
     void Start()
     {
-        originalTrans = transform.position;
+        originalPosition = transform.position;
     }
     /// <summary>
     /// Only the chosen pot gets reset by Restart, and clearing choosed here lets a pot be picked
@@ -26,7 +26,7 @@ public class GoodPots : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void Reset(int stepIndex, string[] param)
     {
-        transform.position = originalTrans;
+        transform.position = originalPosition;
         GetComponent<MeshRenderer>().material = origMat;
         HasSetThePot = false;
         choosed = null;

@@ -147,15 +147,15 @@ public class MakeProcessSwitchControl : MonoBehaviour {
         // Now is formatted and parsed back so it has whole-second precision, matching the stored
         // "yyyyMMddHHmmss" strings.
         string timeNow = System.DateTime.Now.ToString("yyyyMMddHHmmss");
-        System.DateTime d1 = System.DateTime.ParseExact(timeNow, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+        System.DateTime now = System.DateTime.ParseExact(timeNow, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
         for (int i = 0; i < mTimeSavedList.Count; i++)
         {
             if (mModelStatusList[i] >= 1)
             {
-                System.DateTime d2 = System.DateTime.ParseExact(mTimeSavedList[i], "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+                System.DateTime savedTime = System.DateTime.ParseExact(mTimeSavedList[i], "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
                 // SecondDiff returns a string, so it is parsed to a long. Example: with
                 // SellDuration 60, a slot saved 61 seconds ago counts as ready.
-                long diff = long.Parse(TimeUtil.SecondDiff(d1, d2));
+                long diff = long.Parse(TimeUtil.SecondDiff(now, savedTime));
 
                 if (diff > Singleton<CharInfo>.Instance.SellDuration)
                 {
