@@ -58,10 +58,10 @@ public class ColorMakePanelControl : MonoBehaviour
 	{
 		// Handlers are registered in Start and removed in OnDestroy with the same ids and
 		// delegates, so the global event table never keeps pointing at a destroyed panel.
-		GlobalEvent.subscribe<Color>(10106, RefreshNarrowColor);
-		GlobalEvent.subscribe<int>(10107, ShowChoosedBack);
-		GlobalEvent.subscribe<int>(10108, UnlockTexturePanelItem);
-		GlobalEvent.subscribe<int>(10110, ChangePanelShowState);
+		GlobalEvent.subscribe<Color>(ID.makeprocess_getnarrowcolor, RefreshNarrowColor);
+		GlobalEvent.subscribe<int>(ID.makeprocess_showchoosedback, ShowChoosedBack);
+		GlobalEvent.subscribe<int>(ID.makeprocess_unlocktexture, UnlockTexturePanelItem);
+		GlobalEvent.subscribe<int>(ID.makeprocess_changepanelstate, ChangePanelShowState);
 
         if (setModelButton != null)
         {
@@ -79,10 +79,10 @@ public class ColorMakePanelControl : MonoBehaviour
 
     private void OnDestroy()
 	{
-		GlobalEvent.unsubscribe<Color>(10106, RefreshNarrowColor);
-		GlobalEvent.unsubscribe<int>(10107, ShowChoosedBack);
-		GlobalEvent.unsubscribe<int>(10108, UnlockTexturePanelItem);
-		GlobalEvent.unsubscribe<int>(10110, ChangePanelShowState);
+		GlobalEvent.unsubscribe<Color>(ID.makeprocess_getnarrowcolor, RefreshNarrowColor);
+		GlobalEvent.unsubscribe<int>(ID.makeprocess_showchoosedback, ShowChoosedBack);
+		GlobalEvent.unsubscribe<int>(ID.makeprocess_unlocktexture, UnlockTexturePanelItem);
+		GlobalEvent.unsubscribe<int>(ID.makeprocess_changepanelstate, ChangePanelShowState);
     }
 
 	/// <summary>
@@ -133,7 +133,7 @@ public class ColorMakePanelControl : MonoBehaviour
             int j = i;
             colorButton.GetComponent<Button>().onClick.AddListener(() =>
             {
-                GlobalEvent.fire<int>(10100, null, j);
+                GlobalEvent.fire<int>(ID.makeprocess_glazecolor_onclick, null, j);
             });
             // idx counts only type 3 entries, so it lines up with colorIconList. For example, if
             // entries 4, 7 and 9 are type 3, they use sprites 0, 1 and 2.
@@ -181,16 +181,16 @@ public class ColorMakePanelControl : MonoBehaviour
             int j = i;
             GameObject colorImage = maskPanel.transform.Find("Image").gameObject;
             colorImage.SetActive(true);
-            Sprite spriteSoll= iconAtlas.GetSprite(item[i].icon_path);
+            Sprite iconSprite= iconAtlas.GetSprite(item[i].icon_path);
             Image image = colorImage.GetComponent<Image>();
-            image.sprite = spriteSoll;
+            image.sprite = iconSprite;
             // A default tint, kept until the 10106 event recolours every image in iconImages.
             image.color = new Color(130f / 255, 190f / 255, 190f / 255);
             iconImages.Add(image);
             textureIcons [i] = maskPanel;
             colorButton.GetComponent<Button>().onClick.AddListener(() =>
             {
-                GlobalEvent.fire<int>(10101, null, j);
+                GlobalEvent.fire<int>(ID.makeprocess_narrowtexture_onclick, null, j);
             });
 
             maskPanel.transform.SetParent(narrowTextureContent.transform);
@@ -207,17 +207,17 @@ public class ColorMakePanelControl : MonoBehaviour
             textureIcons = new GameObject[item.Count];
         }
         // The album item is added before the loop, so it is always the first cell in the grid.
-        GameObject maskPanel0 = GameObject.Instantiate(colorItem);
-        GameObject colorText0 = maskPanel0.transform.Find("Text").gameObject;
-        GameObject colorButton0 = maskPanel0.transform.Find("Button").gameObject;
-        colorText0.GetComponent<Text>().text = LangManager.GetTextItem(135);
+        GameObject albumPanel = GameObject.Instantiate(colorItem);
+        GameObject albumText = albumPanel.transform.Find("Text").gameObject;
+        GameObject albumButton = albumPanel.transform.Find("Button").gameObject;
+        albumText.GetComponent<Text>().text = LangManager.GetTextItem(135);
         Sprite sprite = Sprite.Create(photoAlbumSprite, new Rect(0, 0, photoAlbumSprite.width, photoAlbumSprite.height), new Vector2(0.5f, 0.5f));
-        colorButton0.GetComponent<Image>().sprite = sprite;
-        colorButton0.GetComponent<Button>().onClick.AddListener(() =>
+        albumButton.GetComponent<Image>().sprite = sprite;
+        albumButton.GetComponent<Button>().onClick.AddListener(() =>
         {
             OpenAlbum();
         });
-        maskPanel0.transform.SetParent(mainTextureContent.transform);
+        albumPanel.transform.SetParent(mainTextureContent.transform);
 
         for (int i = 0; i < item.Count; i++)
         {
@@ -237,14 +237,14 @@ public class ColorMakePanelControl : MonoBehaviour
             int j = i;
             colorButton.GetComponent<Button>().onClick.AddListener(() =>
             {
-                GlobalEvent.fire<int>(10103, null, j);
+                GlobalEvent.fire<int>(ID.makeprocess_maintexture_onclick, null, j);
             });
 
             GameObject colorImage = maskPanel.transform.Find("Image").gameObject;
 
-            Sprite sprite1 = iconAtlas.GetSprite(item[i].icon_path);
+            Sprite iconSprite = iconAtlas.GetSprite(item[i].icon_path);
             Image image = colorButton.GetComponent<Image>();
-            image.sprite = sprite1;
+            image.sprite = iconSprite;
             textureIcons [i] = maskPanel;
             maskPanel.transform.SetParent(mainTextureContent.transform);
 
@@ -270,7 +270,7 @@ public class ColorMakePanelControl : MonoBehaviour
             {
                 // Unlike the other panels, this fires the entry's atlas_index and not its table
                 // index.
-                GlobalEvent.fire<int>(10102, null, item[j].atlas_index);
+                GlobalEvent.fire<int>(ID.makeprocess_narrowcolor_onclick, null, item[j].atlas_index);
             });
 
             colorText.SetActive(false);
@@ -423,7 +423,7 @@ public class ColorMakePanelControl : MonoBehaviour
     //显示图书界面
 	private void ShowBook()
 	{
-		GlobalEvent.fire<object>(10119, null, null);
+		GlobalEvent.fire<object>(ID.makeprocess_showbook, null, null);
 		preModelPanel.SetActive(false);
 	}
     /// <summary>

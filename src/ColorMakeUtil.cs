@@ -121,7 +121,7 @@ public class ColorMakeUtil : MonoBehaviour
             SetGlazeColor(item.res_name);
         }
 
-        qhEvent.GlobalEvent.fire<int>(10117, this, entry.ID);                                                           //窄贴图启用烧制类型
+        qhEvent.GlobalEvent.fire<int>(qhEvent.ID.makeprocess_onglazecolorchange, this, entry.ID);                                                           //窄贴图启用烧制类型
     }
 
 
@@ -182,12 +182,10 @@ public class ColorMakeUtil : MonoBehaviour
 
         if (texture == null) return null;
 
-        Texture tex = texture;
-
         // Clamp keeps an album photo from tiling when it is moved toward the edge.
-        tex.wrapMode = TextureWrapMode.Clamp;
+        texture.wrapMode = TextureWrapMode.Clamp;
 
-        return tex;
+        return texture;
     }
 
     #endregion
@@ -268,24 +266,24 @@ public class ColorMakeUtil : MonoBehaviour
             index = colorIndex;
         }
         colorIndex = index;
-        qhEvent.GlobalEvent.fire(10106, null, GetTextureColor(index));                                                      // 通知返回按钮 设置按钮颜色
+        qhEvent.GlobalEvent.fire(qhEvent.ID.makeprocess_getnarrowcolor, null, GetTextureColor(index));                                                      // 通知返回按钮 设置按钮颜色
     }
 
-    int GetVilidFloorIdx(int floorIdx)
+    int GetValidFloorIdx(int floorIdx)
     {
         // Rounds a floor index down to the start of its merged group, e.g. with mFloorMergeCnt 3,
         // floor 7 maps to 6. Narrow data is read and written only at these group-start indices.
         int idx = floorIdx / meshDecal.mFloorMergeCnt;
         return idx * meshDecal.mFloorMergeCnt;
     }
-    public int GetVilidFloorIdxFromPoint(Vector3 pos)                                                                       //从坐标中获取有效idx
+    public int GetValidFloorIdxFromPoint(Vector3 pos)                                                                       //从坐标中获取有效idx
     {
-        return GetVilidFloorIdx(meshMaker.whichFloor(pos));
+        return GetValidFloorIdx(meshMaker.whichFloor(pos));
     }
 
     public bool IsNarrowTextureSame(Vector3 pos)                                                                            //同窄贴图宽度间的颜色判定
     {
-        int floorIdx = GetVilidFloorIdx(meshMaker.whichFloor(pos));
+        int floorIdx = GetValidFloorIdx(meshMaker.whichFloor(pos));
         if (!meshMaker.isValidFloor(floorIdx))
         {
             return true;
@@ -311,7 +309,7 @@ public class ColorMakeUtil : MonoBehaviour
     public void SetNarrowTexture(Vector3 pos)                                                                                //设置窄贴图
     {
         //是否是合法的有效区域
-        int floorIdx = GetVilidFloorIdx(meshMaker.whichFloor(pos));
+        int floorIdx = GetValidFloorIdx(meshMaker.whichFloor(pos));
         if (!meshMaker.isValidFloor(floorIdx))
         {
             // Roughly one entry in four may be on an empty line that only opens a comment; lines
@@ -356,7 +354,7 @@ public class ColorMakeUtil : MonoBehaviour
         meshDecal.SetTextureColor(color, floorIdx, isNeedMixColor(narrowIndex, floorIdx, meshDecal.mFloorMergeCnt), isNeedMixColor(narrowIndex, floorIdx, -meshDecal.mFloorMergeCnt));
 
         //更新主面板颜色
-        qhEvent.GlobalEvent.fire(10116, null, colorIndex);
+        qhEvent.GlobalEvent.fire(qhEvent.ID.makeprocess_setnarrowtexture_success, null, colorIndex);
 
         //储存
         AddTexHistory();
@@ -642,8 +640,7 @@ public class ColorMakeUtil : MonoBehaviour
             }
 
             string[] decl = line.Split(';');
-            TextureData ret;
-            ret = new TextureData();
+            TextureData ret = new TextureData();
             ret.name = decl[0];
             ret.x = float.Parse(decl[1]);
             ret.y = float.Parse(decl[2]);
@@ -684,9 +681,7 @@ public class ColorMakeUtil : MonoBehaviour
 
         // Samples one pixel inside the sprite's corner, so each color sprite must be a solid block
         // in defaultNarrowTexture2D and that texture must be readable.
-        Color c = defaultNarrowTexture2D.GetPixel((int)textureRect.x + 1, (int)textureRect.y + 1);
-
-        return c;
+        return defaultNarrowTexture2D.GetPixel((int)textureRect.x + 1, (int)textureRect.y + 1);
     }
     
     /// <summary>
@@ -809,8 +804,7 @@ public class ColorMakeUtil : MonoBehaviour
             texData = null;
             return false;
         }
-        SimpleManualMeshData mData;
-        mData = SimpleManualMeshData.SerializeInFromPath(meshFilePath);
+        SimpleManualMeshData mData = SimpleManualMeshData.SerializeInFromPath(meshFilePath);
         meshData = mData;
         texData = null;
         if (mData != null)

@@ -13,20 +13,20 @@ public class GoodPots : MonoBehaviour, IPointerClickHandler
     public Material[] StepMaterialArr;
     public static GoodPots choosed;//选中的锅具的对应物体
     public Transform brushPos;//笔刷放置点位置
-    private Vector3 originalTrans;
+    private Vector3 originalPosition;
 
     public Material origMat;
     void Start()
     {
-        originalTrans = transform.position;
+        originalPosition = transform.position;
     }
     /// <summary>
     /// Only the chosen pot gets reset by Restart, and clearing choosed here lets a pot be picked
     /// again.
     /// </summary>
-    public void Reset(int x, string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
-        transform.position = originalTrans;
+        transform.position = originalPosition;
         GetComponent<MeshRenderer>().material = origMat;
         HasSetThePot = false;
         choosed = null;

@@ -102,8 +102,8 @@ public class MakeProcessSwitchControl : MonoBehaviour {
         }
 	    // These subscriptions are matched by unsubscribes in OnDestroy, so the handlers never
 	    // outlive this object.
-	    GlobalEvent.subscribe<bool>(10115, SetTurntableMaterial);
-	    GlobalEvent.subscribe<object>(10119, ShowBook);
+	    GlobalEvent.subscribe<bool>(ID.makeprocess_changeturntable, SetTurntableMaterial);
+	    GlobalEvent.subscribe<object>(ID.makeprocess_showbook, ShowBook);
         // Shaping is always the starting stage; this also resets the turntable and model materials
         // to the unfired look.
         gotoLapei();
@@ -147,15 +147,15 @@ public class MakeProcessSwitchControl : MonoBehaviour {
         // Now is formatted and parsed back so it has whole-second precision, matching the stored
         // "yyyyMMddHHmmss" strings.
         string timeNow = System.DateTime.Now.ToString("yyyyMMddHHmmss");
-        System.DateTime d1 = System.DateTime.ParseExact(timeNow, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+        System.DateTime now = System.DateTime.ParseExact(timeNow, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
         for (int i = 0; i < mTimeSavedList.Count; i++)
         {
             if (mModelStatusList[i] >= 1)
             {
-                System.DateTime d2 = System.DateTime.ParseExact(mTimeSavedList[i], "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+                System.DateTime savedTime = System.DateTime.ParseExact(mTimeSavedList[i], "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
                 // SecondDiff returns a string, so it is parsed to a long. Example: with
                 // SellDuration 60, a slot saved 61 seconds ago counts as ready.
-                long diff = long.Parse(TimeUtil.SecondDiff(d1, d2));
+                long diff = long.Parse(TimeUtil.SecondDiff(now, savedTime));
 
                 if (diff > Singleton<CharInfo>.Instance.SellDuration)
                 {
@@ -168,8 +168,8 @@ public class MakeProcessSwitchControl : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		GlobalEvent.unsubscribe<bool>(10115, SetTurntableMaterial);
-        GlobalEvent.unsubscribe<object>(10119, ShowBook);
+		GlobalEvent.unsubscribe<bool>(ID.makeprocess_changeturntable, SetTurntableMaterial);
+        GlobalEvent.unsubscribe<object>(ID.makeprocess_showbook, ShowBook);
 	}
 
     /// <summary>
@@ -221,7 +221,7 @@ public class MakeProcessSwitchControl : MonoBehaviour {
         HideScrollPanel();
 
         // Event 10111 is fired with no sender and a default payload as it enters decorating.
-        GlobalEvent.fire<int>(10111, null, default(int));
+        GlobalEvent.fire<int>(ID.makeprocess_resetbutton, null, default(int));
         colorMakeUIManager.isTouchEnable = true;
     }
 
@@ -232,7 +232,7 @@ public class MakeProcessSwitchControl : MonoBehaviour {
     void gotoBurn()
     {
         StatisticsUtils.GLogEnterMakeStove(this);
-        GlobalEvent.fire<string>(10118, this, string.Empty);
+        GlobalEvent.fire<string>(ID.makeprocess_ongotoburn, this, string.Empty);
         if (backUICamera != null)
         {
             Camera.main.GetComponent<CameraGyroController>().StopGyro();
@@ -261,9 +261,9 @@ public class MakeProcessSwitchControl : MonoBehaviour {
 
     void pageLapei_onBack()
     {
-        string order_words3 = LangManager.GetTextItem(130);
-        string order_words4 = LangManager.GetTextItem(132);
-        msgBox.Show(order_words3, order_words4, new msgBox.ButtonArg[]{
+        string title = LangManager.GetTextItem(130);
+        string content = LangManager.GetTextItem(132);
+        msgBox.Show(title, content, new msgBox.ButtonArg[]{
                        msgBox.ButtonArg.OK(
                            () => 
                            {
@@ -342,11 +342,11 @@ public class MakeProcessSwitchControl : MonoBehaviour {
         imgBookHand.SetActive(false);
         book.SetActive(true);
 
-        string order_words = LangManager.GetTextItem(265);
+        string content = LangManager.GetTextItem(265);
 
         if (!Singleton<CharInfo>.Instance.EverEnterBook)
         {
-            msgBox.Show(string.Empty, order_words, new msgBox.ButtonArg[]{
+            msgBox.Show(string.Empty, content, new msgBox.ButtonArg[]{
                            msgBox.ButtonArg.Ack(
                             () => Singleton<CharInfo>.Instance.MarkEnterBook())
                        });
@@ -358,7 +358,7 @@ public class MakeProcessSwitchControl : MonoBehaviour {
 
     void HideScrollPanel()
     {
-        GlobalEvent.fire<int>(10110, null, default(int));
+        GlobalEvent.fire<int>(ID.makeprocess_changepanelstate, null, default(int));
     }
 
     /// <summary>

@@ -37,10 +37,10 @@ public class SerializeConfig
             RecordSimple(file);
         }
 
-        string[] fileNames2 = Directory.GetFiles(SerializeConfig.mTexedManualMeshPath, "*" + mExt);
-        for (int i = 0; i < fileNames2.Length; i++)
+        string[] texedFileNames = Directory.GetFiles(SerializeConfig.mTexedManualMeshPath, "*" + mExt);
+        for (int i = 0; i < texedFileNames.Length; i++)
         {
-            string file = Path.GetFileNameWithoutExtension(fileNames2[i]);
+            string file = Path.GetFileNameWithoutExtension(texedFileNames[i]);
             RecordTexed(file);
         }
     }
@@ -188,8 +188,7 @@ public class SimpleManualMeshData
             stream.Read(bytes, 0, bytes.Length);
             stream.Close();
             string jsondata = new UTF8Encoding().GetString(bytes);
-            SimpleManualMeshData d = JsonUtility.FromJson<SimpleManualMeshData>(jsondata);
-            return d;
+            return JsonUtility.FromJson<SimpleManualMeshData>(jsondata);
         }
         catch (System.Exception e)
         {
@@ -207,8 +206,7 @@ public class SimpleManualMeshData
         {
             TextAsset ta = Singleton<AssetMgr>.Instance.LoadAsset<TextAsset>(filePath);
             string js = ta.text;
-            SimpleManualMeshData d = JsonUtility.FromJson<SimpleManualMeshData>(js);
-            return d;
+            return JsonUtility.FromJson<SimpleManualMeshData>(js);
         }
         catch (System.Exception e)
         {
