@@ -77,13 +77,11 @@ public class AssetMgr : Singleton<AssetMgr> {
 	}
 		
 	private string GetAssetbundlePath(string bundleName) {
-		string path = string.Format ("{0}{1}", qhConsts.Path.AssetLoadPath, bundleName);
-		return path;
+		return string.Format ("{0}{1}", qhConsts.Path.AssetLoadPath, bundleName);
 	}
 
 	private string GetManifestPath(string bundleName) {
-		string path = string.Format ("{0}{1}.manifest", qhConsts.Path.AssetLoadPath, bundleName);
-		return path;
+		return string.Format ("{0}{1}.manifest", qhConsts.Path.AssetLoadPath, bundleName);
 	}
 
 	private BundleNode GetBundle(string bundleName) {
@@ -129,9 +127,7 @@ public class AssetMgr : Singleton<AssetMgr> {
 			}
 		}
 
-		BundleNode node = LoadBundle(bundleName);
-
-		return node;
+		return LoadBundle(bundleName);
 	}
 
 	public T LoadAsset<T>(string fullPath) where T : UnityEngine.Object {
@@ -172,9 +168,7 @@ public class AssetMgr : Singleton<AssetMgr> {
 			}
 
 			node.LastUsedTime = Time.realtimeSinceStartup;
-			T asset = node.Asset.LoadAsset<T> (assetName);
-
-			return asset;
+			return node.Asset.LoadAsset<T> (assetName);
 		}
 
 		return null;
@@ -260,7 +254,7 @@ public class AssetMgr : Singleton<AssetMgr> {
 	/// Id 0 is never looked up and always returns false.
 	/// </summary>
 	public bool CancelLoad(int tid) {
-		if (tid == 0) {
+		if (tid == AssetLoadTask.TID_NA) {
 			return false;
 		}
 

@@ -124,8 +124,7 @@ namespace dorlaTor
             string item = CF_Language_Image.GetLangStr(id_, LangSetting.Current);
             if (!string.IsNullOrEmpty(item))
             {
-                Sprite s = AssetEditorHelper.LoadAsset<Sprite>(item);
-                return s;
+                return AssetEditorHelper.LoadAsset<Sprite>(item);
             }
             return null;
         }
@@ -134,18 +133,16 @@ namespace dorlaTor
             string item = CF_Language_Image.GetLangStr(id_, LangSetting.Current);
             if (!string.IsNullOrEmpty(item))
             {
-                int request = AssetEditorHelper.LoadAssetAsync<Sprite>(item, loadedCb);
-                return request;
+                return AssetEditorHelper.LoadAssetAsync<Sprite>(item, loadedCb);
             }
-            return 0;
+            return AssetLoadTask.TID_NA;
         }
         public static AudioClip GetAudioItem(int id_)
         {
             string item = CF_Language_Audio.GetLangStr(id_, LangSetting.Current);
             if (!string.IsNullOrEmpty(item))
             {
-                AudioClip ac = AssetEditorHelper.LoadAsset<AudioClip>(item);
-                return ac;
+                return AssetEditorHelper.LoadAsset<AudioClip>(item);
             }
             return null;
         }
@@ -155,8 +152,7 @@ namespace dorlaTor
             if (!string.IsNullOrEmpty(item))
             {
                 GameObject prefab = AssetEditorHelper.LoadAsset<GameObject>(item);
-                GameObject go = GameObject.Instantiate(prefab) as GameObject;
-                return go;
+                return GameObject.Instantiate(prefab);
             }
             return null;
         }

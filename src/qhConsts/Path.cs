@@ -13,9 +13,7 @@ namespace qhConsts {
 		// 缓存区
 		public static string AssetCachesDir {
 			get {
-				string path = string.Empty;
-				path = Application.persistentDataPath + "/Download/";
-				return path;
+				return Application.persistentDataPath + "/Download/";
 			}
 		}
 		public static string OrderImagePathName {

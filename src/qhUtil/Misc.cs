@@ -178,8 +178,7 @@ namespace qhUtil
             byte[] data = new byte[fs.Length];
             fs.Read(data, 0, data.Length);
             fs.Close();
-            string ans = new UTF8Encoding().GetString(data);
-            return ans;
+            return new UTF8Encoding().GetString(data);
         }
 
         /// <summary>
@@ -202,8 +201,7 @@ namespace qhUtil
             var extension = System.IO.Path.GetExtension(path);
             if (extension.Length > 0)
             {
-                var ans = path.Remove(path.Length - extension.Length);
-                return ans;
+                return path.Remove(path.Length - extension.Length);
             }
             return path;
         }
