@@ -10,11 +10,11 @@ public class ABBuildConfig
         public string mSrcPath;
         public List<string> mExcludes;
         public Mode mMode;
-        public Dir(string a, Mode c, List<string> e)
+        public Dir(string srcPath, Mode mode, List<string> excludes)
         {
-            mSrcPath = a;
-            mMode = c;
-            mExcludes = e;
+            mSrcPath = srcPath;
+            mMode = mode;
+            mExcludes = excludes;
         }
     }
 
@@ -38,14 +38,14 @@ public class ABBuildConfig
     public static void Init()
     {
         TextAsset ta = Resources.Load<TextAsset>("ab_config");
-        JSONReader j = new JSONReader();
-        int n = j.Load(ta.text);
+        JSONReader reader = new JSONReader();
+        int n = reader.Load(ta.text);
         BuildEntries = new Dir[n];
 
         for (int i = 0; i < n; i++)
         {
-            string s = j.mRecords[i];
-            Dir e = JsonUtility.FromJson<Dir>(s);
+            string record = reader.mRecords[i];
+            Dir e = JsonUtility.FromJson<Dir>(record);
             BuildEntries[i] = e;
         }
 

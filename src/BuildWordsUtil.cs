@@ -55,9 +55,9 @@ public class BuildWordsUtil
     /// <returns></returns>
     public static string getDetail(DateTime date,int colorId,int shapeId)
     {
-        var shap = CF_ModelShapeLink.Instance.getItem(shapeId);
+        var shape = CF_ModelShapeLink.Instance.getItem(shapeId);
 
-        var clendar = new ChineseCalendar(date);
+        var calendar = new ChineseCalendar(date);
 
         // Only Chinese languages get the composed sentence with the lunar ganzhi date; others get
         // a fixed per-shape text at shapeId + 194 and ignore date and colour.
@@ -75,8 +75,8 @@ public class BuildWordsUtil
         if (colorId >= 0)
         {
             var item = CF_ModelTexture.Instance.getItem(colorId);
-            return clendar.GanZhiDateString + "制成此器。该器物造型别致，通体" + item.name + "，完成度高，质量上乘，堪称佳作。" + shap.res_name;
+            return calendar.GanZhiDateString + "制成此器。该器物造型别致，通体" + item.name + "，完成度高，质量上乘，堪称佳作。" + shape.res_name;
         }
-        return clendar.GanZhiDateString + "制成此器。该器物造型别致，完成度高，质量上乘，堪称佳作。" + shap.res_name;
+        return calendar.GanZhiDateString + "制成此器。该器物造型别致，完成度高，质量上乘，堪称佳作。" + shape.res_name;
     }
 }

@@ -104,16 +104,16 @@ public class CharInfo : Singleton<CharInfo>
 	public bool IncGold(int inc) {
 		// A change that would make gold negative is refused and leaves it unchanged, e.g. 50 +
 		// (-80) returns false; the event carries (new total, change).
-		int g = mData.mGold + inc;
+		int gold = mData.mGold + inc;
 
-		if (g < 0) {
+		if (gold < 0) {
 			return false;
 		}
 
-		mData.mGold = g;
+		mData.mGold = gold;
 		mbDirty = true;
 
-		qhEvent.GlobalEvent.fire (qhEvent.ID.charinfo_gold_changed, this, new Vector2Int(g, inc));
+		qhEvent.GlobalEvent.fire (qhEvent.ID.charinfo_gold_changed, this, new Vector2Int(gold, inc));
 		return true;
 	}
 
@@ -309,18 +309,18 @@ public class CharInfo : Singleton<CharInfo>
     }
     public int[] GetModelSoldInfo(int index)
     {
-        int[] temp = new int[2];
+        int[] info = new int[2];
 
         // A negative index, or one past the end of the sale lists, yields {-1, 0}.
         if (index < 0 || index >= ModelSoldDate.Count)
         {
-            temp[0] = -1;
-            return temp;
+            info[0] = -1;
+            return info;
         }
 
-        temp[0] = ModelSoldDate[index];
-        temp[1] = ModelSoldMoney[index];
-        return temp;
+        info[0] = ModelSoldDate[index];
+        info[1] = ModelSoldMoney[index];
+        return info;
     }
     public List<int> ModelSoldDate
     {
@@ -480,8 +480,7 @@ public class CharInfo : Singleton<CharInfo>
 	{
 		mData.mEverUserInfo = userInfo;
 		mbDirty = true;
-		var info = JsonUtility.FromJson<Models.User>(userInfo);
-		return info;
+		return JsonUtility.FromJson<Models.User>(userInfo);
 	}
 
     public void MarkEnteredMakeProcess()
@@ -712,9 +711,9 @@ public class CharInfo : Singleton<CharInfo>
 
 	private bool Load() {
 		try {
-			var bytes = qhUtil.Misc.ReadStringFromFile(msFilename);
+			var json = qhUtil.Misc.ReadStringFromFile(msFilename);
 
-			var data = JsonUtility.FromJson<SerializeData>(bytes);
+			var data = JsonUtility.FromJson<SerializeData>(json);
 			mData = data;
 
 			return data != null;

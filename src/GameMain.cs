@@ -33,7 +33,7 @@ public class app_event
     public static int VIEW_RESIZE = ("view.resize").GetHashCode();
     public static int INPUT_MICROPHONE = ("input.microphone").GetHashCode();
     public static int STORAGE_PHOTO_ALBUM = ("storage.photo_album").GetHashCode();
-    public static int DATA_OHTER_LOGIN = ("data.other_login").GetHashCode();
+    public static int DATA_OTHER_LOGIN = ("data.other_login").GetHashCode();
     public static int DATA_PAY = ("data.pay").GetHashCode();
 }
 
@@ -231,7 +231,7 @@ public class GameMain : MonoBehaviour {
                 new AppEventHandler(app_event.VIEW_RESIZE, new OnAppEventDelegate( on_event_VIEW_RESIZE)),
                 new AppEventHandler(app_event.INPUT_MICROPHONE, new OnAppEventDelegate( on_event_INPUT_MICROPHONE)),
                 new AppEventHandler(app_event.STORAGE_PHOTO_ALBUM, new OnAppEventDelegate( on_event_STORAGE_PHOTO_ALBUM)),
-                new AppEventHandler(app_event.DATA_OHTER_LOGIN, new OnAppEventDelegate( on_event_DATA_OHTER_LOGIN)),
+                new AppEventHandler(app_event.DATA_OTHER_LOGIN, new OnAppEventDelegate( on_event_DATA_OTHER_LOGIN)),
                 new AppEventHandler(app_event.DATA_PAY, new OnAppEventDelegate( on_event_DATA_PAY)),
         };
     }
@@ -291,7 +291,7 @@ public class GameMain : MonoBehaviour {
         GlobalEvent.fire(ID.input_photoalbum, null, url);
     }
 
-    void on_event_DATA_OHTER_LOGIN(int name, string[] param)
+    void on_event_DATA_OTHER_LOGIN(int name, string[] param)
     {
         WB_OtherLogin other = new WB_OtherLogin();
         other.read(param);
@@ -301,10 +301,10 @@ public class GameMain : MonoBehaviour {
 
     void on_event_DATA_PAY(int name, string[] param)
     {
-        WB_PAY other = new WB_PAY();
-        other.read(param);
+        WB_PAY pay = new WB_PAY();
+        pay.read(param);
 
-        GlobalEvent.fire(ID.input_pay, null, other);
+        GlobalEvent.fire(ID.input_pay, null, pay);
     }
 
 	/// <summary>

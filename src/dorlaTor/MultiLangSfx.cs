@@ -27,10 +27,10 @@ namespace dorlaTor
         {
             Clear();
 
-            GameObject prefab = LangManager.GetSfxItem(LangItemId);
-            if (prefab != null)
+            GameObject sfx = LangManager.GetSfxItem(LangItemId);
+            if (sfx != null)
             {
-                prefab.transform.SetParent(transform, false);
+                sfx.transform.SetParent(transform, false);
             }
         }
         private void Clear()

@@ -235,13 +235,13 @@ namespace qhEvent
 				// Listeners run from last subscribed to first.
 				for (int i = clist.Length - 1; i >= 0; --i)
 				{
-					var fullPtr = clist[i] as DelegateType<T>;
-					bool continueToInvoke = fullPtr(sender, arg);
+					var listener = clist[i] as DelegateType<T>;
+					bool continueToInvoke = listener(sender, arg);
 					if (!continueToInvoke)
 					{
 						// unsubscribe the delegate from the listeners as they are now, which a listener may have changed
 						m_Delegates.TryGetValue(evnt, out handle);
-						Delegate currentDel = Delegate.Remove(handle, fullPtr);
+						Delegate currentDel = Delegate.Remove(handle, listener);
 						handle = currentDel;
 
 						if (currentDel == null)

@@ -114,9 +114,9 @@ namespace qhInput
 
         ArgTouch Sample(Touch t, Vector2 delta)
         {
-            var a = new ArgTouch { mFingureId = t.fingerId, mPosition = t.position, mDeltaPosition = delta, mTimeStamp = Time.time };
-            mDrag.Add(a);
-            return a;
+            var sample = new ArgTouch { mFingureId = t.fingerId, mPosition = t.position, mDeltaPosition = delta, mTimeStamp = Time.time };
+            mDrag.Add(sample);
+            return sample;
         }
 
         void EndDrag(Vector2 position)
