@@ -25,7 +25,7 @@ public class CSVReader
 
     public int Load(string filename, System.Text.Encoding encoding)
     {
-        UnityEngine.TextAsset file = AssetEditorHelper.LoadAsset<UnityEngine.TextAsset>("Assets/Config/csv", filename);
+        UnityEngine.TextAsset file = AssetEditorHelper.LoadAsset<UnityEngine.TextAsset>(qhConsts.Path.Config, filename);
 
         string content = file.text;
         // Empty lines are dropped before indexing, so blank lines never count toward the three

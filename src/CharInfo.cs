@@ -697,7 +697,7 @@ public class CharInfo : Singleton<CharInfo>
 		}
 
 		// The plugin receives the enum name of the saved or default language on start-up.
-		PluginInterface.SendMessageToPlugin ("unity.language", mData.mLanguage.ToString(), string.Empty);
+		PluginInterface.SendMessageToPlugin (unity_event.UNITY_LANGUAGE, mData.mLanguage.ToString(), string.Empty);
 	}
 
 	private void Update() {

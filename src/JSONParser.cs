@@ -37,7 +37,7 @@ public class JSONParser
     /// </summary>
     public static List<CF_LanguageText_DataEntry> MiniJsonLoad(string jsFileName)
     {
-        TextAsset file = AssetEditorHelper.LoadAsset<TextAsset>("Assets/Config/csv", jsFileName);
+        TextAsset file = AssetEditorHelper.LoadAsset<TextAsset>(qhConsts.Path.Config, jsFileName);
         string content = file.text;
 
         object jsonResult = MiniJSON.Json.Deserialize(content);

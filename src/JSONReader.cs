@@ -18,7 +18,7 @@ public class JSONReader
 
     public int Load(string filename, System.Text.Encoding encoding)
     {
-        UnityEngine.TextAsset file = AssetEditorHelper.LoadAsset<UnityEngine.TextAsset>("Assets/Config/csv", filename);
+        UnityEngine.TextAsset file = AssetEditorHelper.LoadAsset<UnityEngine.TextAsset>(qhConsts.Path.Config, filename);
 
         string content = file.text;
         string[] lines = content.Split(qhConsts.Separator.NewLine, StringSplitOptions.RemoveEmptyEntries);

@@ -105,7 +105,7 @@ namespace dorlaTor
             if (LangSetting.Current != l || force)
             {
                 LangSetting.Current = l;
-                PluginInterface.SendMessageToPlugin("unity.language", l.ToString(), string.Empty);
+                PluginInterface.SendMessageToPlugin(unity_event.UNITY_LANGUAGE, l.ToString(), string.Empty);
                 if (onLangChange != null)
                 {
 					onLangChange(l);

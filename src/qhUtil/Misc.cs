@@ -13,7 +13,7 @@ namespace qhUtil
 
     public class Misc
     {
-        public const float F_ELIPSON = 0.01f;
+        public const float F_EPSILON = 0.01f;
 
         // 转换屏幕上的滑动为绕屏幕中心的视图矩阵的旋转轴
         public static Vector3 RotAxisOfScreenDeltaMove(Vector2 dv)
@@ -134,7 +134,7 @@ namespace qhUtil
 
         public static bool IsMute()
         {
-            return AudioListener.volume < F_ELIPSON;
+            return AudioListener.volume < F_EPSILON;
         }
 
         public static bool ToggleAudioMute()
@@ -219,13 +219,13 @@ namespace qhUtil
 
         public static AudioClip EnableMicrophone()
         {
-            PluginInterface.SendMessageToPlugin("microphone.start", string.Empty, string.Empty);
+            PluginInterface.SendMessageToPlugin(unity_event.MICROPHONE_START, string.Empty, string.Empty);
             return null;
         }
 
         public static void DisableMicrophone()
         {
-            PluginInterface.SendMessageToPlugin("microphone.stop", string.Empty, string.Empty);
+            PluginInterface.SendMessageToPlugin(unity_event.MICROPHONE_STOP, string.Empty, string.Empty);
         }
 
         public static string PathName2ABName(string path)
