@@ -13,10 +13,10 @@ public class JSONParser
     /// </summary>
     public static List<T> Load<T>(string jsFileName)
     {
-        JSONReader JSReader = new JSONReader();
+        JSONReader reader = new JSONReader();
 
-        int record_count = JSReader.Load(jsFileName, System.Text.Encoding.UTF8);
-        List<string> records = JSReader.mRecords;
+        int record_count = reader.Load(jsFileName, System.Text.Encoding.UTF8);
+        List<string> records = reader.mRecords;
 
         List<T> entries = new List<T>(record_count);
 
@@ -45,15 +45,15 @@ public class JSONParser
 
         // Expects a top-level object whose "list" member is an array of entries; other shapes give
         // null and throw.
-        List<object> Entrys = dictDatas["list"] as List<object>;
+        List<object> items = dictDatas["list"] as List<object>;
 
-        List<CF_LanguageText_DataEntry> entries = new List<CF_LanguageText_DataEntry>(Entrys.Count);
+        List<CF_LanguageText_DataEntry> entries = new List<CF_LanguageText_DataEntry>(items.Count);
 
-        for (int i = 0; i < Entrys.Count; ++i)
+        for (int i = 0; i < items.Count; ++i)
         {
             CF_LanguageText_DataEntry data = new CF_LanguageText_DataEntry();
 
-            Dictionary<string, object> itemData = Entrys[i] as Dictionary<string, object>;
+            Dictionary<string, object> itemData = items[i] as Dictionary<string, object>;
             // MiniJSON returns whole numbers as long, so the cast through long is needed to unbox;
             // a direct int cast would throw.
             data.ID = (int)((long)itemData["ID"]);

@@ -24,23 +24,23 @@ public class PluginInterface : Singleton<PluginInterface>
         get { return messageCenter; }
     }
 
-    private static AndroidJavaClass getAndroidPlayer( string ClassName)
+    private static AndroidJavaClass getAndroidPlayer( string className)
     {
-        AndroidJavaClass myClass = null;
+        AndroidJavaClass javaClass = null;
         if (null != PluginInterface.s_AndroidPlayer)
         {
-            if (PluginInterface.s_AndroidPlayer.ContainsKey(ClassName))
+            if (PluginInterface.s_AndroidPlayer.ContainsKey(className))
             {
-                myClass = PluginInterface.s_AndroidPlayer[ClassName];
+                javaClass = PluginInterface.s_AndroidPlayer[className];
             }
             else
             {
-                myClass = new AndroidJavaClass(packageName + ClassName);
-                PluginInterface.s_AndroidPlayer.Add(ClassName, myClass);
+                javaClass = new AndroidJavaClass(packageName + className);
+                PluginInterface.s_AndroidPlayer.Add(className, javaClass);
             }
         }
 
-        return myClass;
+        return javaClass;
     }
 
     // Use this for initialization
