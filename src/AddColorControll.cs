@@ -42,7 +42,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
         _audioSouce.volume = 0.4f;
     }
 
-    public void Reset(int x, string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
         gameObject.SetActive(true);
         // finishStep is static, so resetting here also clears it for any other code that reads

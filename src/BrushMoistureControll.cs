@@ -50,7 +50,7 @@ public class BrushMoistureControll : MonoBehaviour,IPointerClickHandler,IDragHan
         hasClean = false;
     }
 
-    public void Reset(int x,string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
         gameObject.SetActive(true);
         curDistance = 0;

@@ -32,7 +32,7 @@ public class ColorBrushControll : MonoBehaviour, IPointerClickHandler, IDragHand
         originalPos = transform.position;
         originalRot = transform.rotation;
     }
-    public void Reset(int x, string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
         gameObject.SetActive(true);
         finishStep = false;

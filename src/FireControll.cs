@@ -72,7 +72,7 @@ public class FireControll : MonoBehaviour
     /// <summary>
     /// Only clears values; microphone, coroutine and effects are set up again in Init.
     /// </summary>
-    public void Reset(int x, string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
         curDB = 0;
 

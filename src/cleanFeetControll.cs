@@ -41,7 +41,7 @@ public class cleanFeetControll : MonoBehaviour, IPointerClickHandler, IDragHandl
     /// <summary>
     /// Puts the step back to its first state; the parameters are not read here.
     /// </summary>
-    public void Reset(int x, string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
         gameObject.SetActive(true);
         finishStep = false;
