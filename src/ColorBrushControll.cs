@@ -104,7 +104,7 @@ public class ColorBrushControll : MonoBehaviour, IPointerClickHandler, IDragHand
             transform.position = newPos;//实时更新位置
 
             // Can exceed 1 on the final drag; the finish branch then sets it to exactly 1.
-            AddColorControll.Instance.SetMaterialMix(curDistance / 0.5f);
+            AddColorControll.Instance.SetMaterialMix(curDistance / finishDistance);
 
             if (curDistance >= finishDistance)
             {
