@@ -26,8 +26,7 @@ public class ActiveToggle : ToggleObject
 		}
 		if (mTargets != null && mTargets.Length != 0)
 		{
-			GameObject[] targets = mTargets;
-			foreach (GameObject target in targets)
+			foreach (GameObject target in mTargets)
 			{
 				target.SetActive(active);
 			}

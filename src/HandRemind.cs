@@ -26,7 +26,7 @@ public class HandRemind : MonoBehaviour
     {
         //设置为显示
         DOTween.CompleteAll();
-        Tween t = DOTween.To(() => { return _canvasGrop.alpha; }, x => { _canvasGrop.alpha = x; }, 1, disappearTime).OnComplete(() =>
+        DOTween.To(() => { return _canvasGrop.alpha; }, x => { _canvasGrop.alpha = x; }, 1, disappearTime).OnComplete(() =>
           {
               if (onComplete != null)
                   onComplete();

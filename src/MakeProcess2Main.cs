@@ -9,7 +9,7 @@ public class MakeProcess2Main : MonoBehaviour
     void Start () 
     {
         // The loaded prefab is created as a child of this object when the load callback fires.
-        int _aid = AssetMgr.Instance.LoadAsset<GameObject>("Assets/Prefabs/mp2_widget/nointeract.prefab", (obj) =>
+        AssetMgr.Instance.LoadAsset<GameObject>("Assets/Prefabs/mp2_widget/nointeract.prefab", (obj) =>
         {
             GameObject.Instantiate(obj, transform);
         }, null);

@@ -22,7 +22,7 @@ public class PotMsg : MonoBehaviour
     IEnumerator Show(UnityAction onComplete = null)
     {
         DOTween.Kill(_canvasGrop);
-        Tween t=DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 1, disappearTime).SetTarget(_canvasGrop).OnComplete( () =>
+        DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 1, disappearTime).SetTarget(_canvasGrop).OnComplete( () =>
         {
             if (onComplete != null)
             {
@@ -51,7 +51,7 @@ public class PotMsg : MonoBehaviour
         DOTween.CompleteAll();
         _canvasGrop.alpha = 1f;
         yield return new WaitForSeconds(stayTime);
-        Tween t=DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 0, disappearTime).SetTarget(_canvasGrop).OnComplete( () =>
+        DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 0, disappearTime).SetTarget(_canvasGrop).OnComplete( () =>
         {
             if (onComplete != null)
             {

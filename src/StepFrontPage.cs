@@ -37,7 +37,7 @@ public class StepFrontPage : MonoBehaviour {
     /// </summary>
     IEnumerator Show(UnityAction onComplete = null)
     {
-        Tween t=DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 1, disappearTime).OnComplete( () =>
+        DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 1, disappearTime).OnComplete( () =>
         {
             if (onComplete != null)
             {
@@ -64,7 +64,7 @@ public class StepFrontPage : MonoBehaviour {
         // after onComplete has run.
         _canvasGrop.blocksRaycasts = true;
         yield return new WaitForSeconds(stayTime);
-        Tween t=DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 0, disappearTime).OnComplete( () =>
+        DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 0, disappearTime).OnComplete( () =>
         {
             if (onComplete != null)
             {

@@ -67,8 +67,7 @@ public class StoneZoomCtrl : ModelController
 
             //等比放缩           
 
-            float scale = mCurrentScale;
-            transform.localScale = new Vector3(scale, scale, scale);
+            transform.localScale = new Vector3(mCurrentScale, mCurrentScale, mCurrentScale);
         }
     }
 
@@ -80,8 +79,7 @@ public class StoneZoomCtrl : ModelController
             mCurrentScale = mCurrentScale * t.mScale;
             mCurrentScale = Mathf.Clamp(mCurrentScale, fMinScale, fMaxScale);
             //插值于最大最下之间
-            float scale = mCurrentScale;
-            transform.localScale = new Vector3(scale, scale, scale);
+            transform.localScale = new Vector3(mCurrentScale, mCurrentScale, mCurrentScale);
         }
     }
 }

@@ -36,14 +36,12 @@ public class ToggleObject : MonoBehaviour
 		if (mLerp.InProgress)
 		{
 			isFinished = false;
-			float value = mLerp.CurrentValue.x;
-			onLerpApply(value);
+			onLerpApply(mLerp.CurrentValue.x);
 		}
 		else if (justFinished)
 		{
 			isFinished = true;
-			float finalValue = mLerp.CurrentValue.x;
-			onLerpApply(finalValue);
+			onLerpApply(mLerp.CurrentValue.x);
 			// isAlive is only cleared here and by the toggles; nothing in this class sets it back
 			// to true.
 			if (bShutdownAfterToggleOn && isOn)

@@ -31,7 +31,6 @@ public class ZoomToggle : ToggleObject
 	/// </summary>
 	protected override void onLerpApply(float v)
 	{
-		Vector3 s = new Vector3(v, v, v);
-		base.gameObject.transform.localScale = s;
+		base.gameObject.transform.localScale = new Vector3(v, v, v);
 	}
 }
