@@ -72,18 +72,18 @@ public class ToolLimitedMoveCtrl : ModelController {
 			//屏幕空间偏移量转世界空间坐标
 			Vector3 worldPos = Camera.main.ScreenToWorldPoint(screenSpace);
 			//获取Y轴坐标
-			float deltaPos = worldPos.y;
+			float newY = worldPos.y;
 			//限制Y轴的移动范围
-			if(deltaPos < minPos) {
-				deltaPos = minPos;
+			if(newY < minPos) {
+				newY = minPos;
 			}
-			else if(deltaPos > maxPos) {
-				deltaPos = maxPos;
+			else if(newY > maxPos) {
+				newY = maxPos;
 			}
 			//记录当前移动的距离
-			curDistance += Mathf.Abs(deltaPos - movTrans.localPosition.y);
+			curDistance += Mathf.Abs(newY - movTrans.localPosition.y);
 			//改变Y轴位置
-			movTrans.localPosition = new Vector3(movTrans.localPosition.x, deltaPos, movTrans.localPosition.z);
+			movTrans.localPosition = new Vector3(movTrans.localPosition.x, newY, movTrans.localPosition.z);
 			//判断距离到达成功标准,完成处理
 			if(curDistance >= finishDistance) {
 				// Disabling stops further drags, because every input handler checks enabled;

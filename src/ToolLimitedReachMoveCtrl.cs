@@ -201,9 +201,9 @@ public class ToolLimitedReachMoveCtrl : ModelController {
 				Vector3 worldPos = Camera.main.ScreenToWorldPoint(screenSpace + new Vector3(0, -t.mDeltaPosition.y, 0) / Mathf.Cos(angle));
 
 				//获取Y轴坐标
-				float deltaPos = worldPos.y;
+				float newY = worldPos.y;
 				//更改Y轴
-				UpdatePos(deltaPos);
+				UpdatePos(newY);
 			}
 		}
 	}

@@ -104,22 +104,22 @@ public class ToolLimitedXYMoveCtrl : ModelController {
 			Vector3 screenSpace = Camera.main.WorldToScreenPoint(movTrans.localPosition);
 			screenSpace += new Vector3(t.mDeltaPosition.x, -t.mDeltaPosition.y, 0);
 			//屏幕空间偏移量转世界空间坐标
-			Vector3 deltaPos = Camera.main.ScreenToWorldPoint(screenSpace);
+			Vector3 newPos = Camera.main.ScreenToWorldPoint(screenSpace);
 			// Keeps the original depth, so the clamped position and the distance tally cover only
 			// X and Y movement.
-			deltaPos.z = movTrans.localPosition.z;
+			newPos.z = movTrans.localPosition.z;
 			//限制XY的移动范围
-			if(deltaPos.x < minPos.x) {
-				deltaPos.x = minPos.x;
+			if(newPos.x < minPos.x) {
+				newPos.x = minPos.x;
 			}
-			else if(deltaPos.x > maxPos.x) {
-				deltaPos.x = maxPos.x;
+			else if(newPos.x > maxPos.x) {
+				newPos.x = maxPos.x;
 			}
-			if(deltaPos.y < minPos.y) {
-				deltaPos.y = minPos.y;
+			if(newPos.y < minPos.y) {
+				newPos.y = minPos.y;
 			}
-			else if(deltaPos.y > maxPos.y) {
-				deltaPos.y = maxPos.y;
+			else if(newPos.y > maxPos.y) {
+				newPos.y = maxPos.y;
 			}
 			//语音播放
 			if(!isPlaying) {
@@ -162,9 +162,9 @@ public class ToolLimitedXYMoveCtrl : ModelController {
 				}
 			}
 			//记录当前移动的距离
-			curDistance += Vector3.Distance(deltaPos, movTrans.localPosition);
+			curDistance += Vector3.Distance(newPos, movTrans.localPosition);
 			//改变位置
-			movTrans.localPosition = deltaPos;
+			movTrans.localPosition = newPos;
 			//判断距离到达成功标准,完成处理
 			if(curDistance >= finishDistance) {
 				this.enabled = false;
