@@ -18,7 +18,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
     private float curTime = 0;
     private const float finishTime=2;
     private Slider progressBar;
-    private bool mometerInWater=false;
+    private bool potInWater=false;
     private GameObject sliderObj;
     private Vector3 originalPos;
     private Quaternion originalRot;
@@ -51,7 +51,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
         curTime = 0;
         transform.position = originalPos;
         transform.rotation = originalRot;
-        mometerInWater = false;
+        potInWater = false;
         onThePot = false;
         waterRipple.Stop();
         SetMaterialMix(0);
@@ -101,7 +101,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
             {
                 // Lifting out on drag end plays the out-of-water clip unless OnDrag already played
                 // it.
-                if (mometerInWater || transform.position.y < 0.222)
+                if (potInWater || transform.position.y < 0.222)
                 {
                     if (!hasPlayedOutVoice) //未播放过
                     {
@@ -120,7 +120,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
                 // Letting go always returns the object to its start height, so time under water
                 // stops counting.
                 transform.position = startTrans.position;
-                mometerInWater = false;
+                potInWater = false;
             }
         }
     }
@@ -144,7 +144,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
                     {
                         waterRipple.Play();
                     }
-                    if (!mometerInWater)//第一次放入水面中播放
+                    if (!potInWater)//第一次放入水面中播放
                     {
                         if (eventData.delta.y < 0) //往水里放时
                         {
@@ -163,12 +163,12 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
                 // lower.
                 if (curPos.y - endTrans.position.y < 0.001)
                 {
-                    mometerInWater = true;
+                    potInWater = true;
                     curPos.y = endTrans.position.y;
                 }
                 else
                 { //拿出水中播放
-                    if (mometerInWater)
+                    if (potInWater)
                     {
                         if (_audioSouce.clip != clipArr[1])
                         {
@@ -181,7 +181,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
                             hasPlayedOutVoice = true;
                         }
                     }
-                    mometerInWater = false;
+                    potInWater = false;
                 }
                 // It also cannot rise above the start position.
                 if (curPos.y > startTrans.position.y)
@@ -209,7 +209,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
 
     void Update()
     {
-        if (mometerInWater && !finishStep)
+        if (potInWater && !finishStep)
         {
             if (!waterRipple.isPlaying)
             {

@@ -19,7 +19,7 @@ public class NetControll : MonoBehaviour,IPointerClickHandler,IDragHandler,IEndD
    public Transform endTrans;
    private bool onThePot;
    private int count;
-   private bool mometerInWater;
+   private bool netInWater;
    public static NetControll Instance;
  
    public AudioSource _audioSource;
@@ -45,7 +45,7 @@ public class NetControll : MonoBehaviour,IPointerClickHandler,IDragHandler,IEndD
       finishStep = false;
       this.transform.position = originalPos;
       this.transform.rotation = originalRot;
-      mometerInWater = false;
+      netInWater = false;
       onThePot = false;
       waterRipple.Stop();
       dirty.SetActive(true);
@@ -90,7 +90,7 @@ public class NetControll : MonoBehaviour,IPointerClickHandler,IDragHandler,IEndD
    {
       if (onThePot)
       {
-         if (mometerInWater)
+         if (netInWater)
          {
             dirty.SetActive(false);
             dirtOnNET.SetActive(true);
@@ -128,7 +128,7 @@ public class NetControll : MonoBehaviour,IPointerClickHandler,IDragHandler,IEndD
          }
             
          this.transform.position = startTrans.position;
-         mometerInWater = false;
+         netInWater = false;
          // After release the net is put back at the top and upright, whatever its tilt was.
          this.transform.rotation = Quaternion.Euler(0f,0f,0f);
          if (dirtOnNET.activeSelf)
@@ -180,7 +180,7 @@ public class NetControll : MonoBehaviour,IPointerClickHandler,IDragHandler,IEndD
          // next drag frame above the bottom.
          if (pos.y - endTrans.position.y < 0.001)
          {
-            mometerInWater = true;
+            netInWater = true;
             pos.y = endTrans.position.y;
          }
          else
@@ -194,7 +194,7 @@ public class NetControll : MonoBehaviour,IPointerClickHandler,IDragHandler,IEndD
             this.transform.position = pos;
             // Coming up from the bottom moves the dirt onto the net and starts the single check
             // that waits for it to reach the top.
-            if (mometerInWater)
+            if (netInWater)
             {
                dirtOnNET.SetActive(true);
                dirty.SetActive(false);
@@ -213,7 +213,7 @@ public class NetControll : MonoBehaviour,IPointerClickHandler,IDragHandler,IEndD
                float curAngle = perc*50f;
                this.transform.rotation = Quaternion.Euler(-curAngle,0f,0f);
             }
-            mometerInWater = false;
+            netInWater = false;
             if (dirtOnNET.activeSelf)
             {
                if (this.transform.position.y > 0.62)
