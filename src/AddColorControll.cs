@@ -65,7 +65,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
         finishStep = false;
     }
 
-    private void showMometer()
+    private void showProgressBar()
     {
         sliderObj = GameObject.Instantiate(sliderObject, GameObject.Find("Canvas").transform);
         progressBar = sliderObj.GetComponent<Slider>();
@@ -87,7 +87,7 @@ public class AddColorControll : MonoBehaviour, IPointerClickHandler,IDragHandler
             {
                 InitProcessScene.Instance.showHand(3, transform.GetChild(0).position);
                 InitProcessScene.Instance.setCameraFinish = null;
-                showMometer();
+                showProgressBar();
             });
             onThePot = true;
         }

@@ -96,7 +96,7 @@ public class FireControll : MonoBehaviour
 
         StartCoroutine(FirePot());
 
-        showMometer();
+        showProgressBar();
 
 
 
@@ -226,7 +226,7 @@ public class FireControll : MonoBehaviour
          });
     }
 
-    void showMometer()
+    void showProgressBar()
     {
         // Needs an object named Canvas in the scene.
         sliderObj = Instantiate(sliderObject, GameObject.Find("Canvas").transform);

@@ -61,7 +61,7 @@ public class mometerControll : MonoBehaviour,IPointerClickHandler,IDragHandler,I
        finishStep = false;
     }
     
-    private void showMometer()
+    private void showProgressBar()
    {
       // The slider is created under the object named "Canvas" only when the move onto the pot
       // ends, so progressBar stays null until then.
@@ -78,7 +78,7 @@ public class mometerControll : MonoBehaviour,IPointerClickHandler,IDragHandler,I
          this.transform.DOMove(startTrans.position, 1f);
          this.transform.DORotate(startTrans.rotation.eulerAngles, 1).OnComplete(() =>
          {
-            showMometer();
+            showProgressBar();
             // Dragging stays locked until the tween ends, so Update never writes to progressBar
             // before the slider exists.
             onThePot = true;
