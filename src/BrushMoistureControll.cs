@@ -82,8 +82,8 @@ public class BrushMoistureControll : MonoBehaviour,IPointerClickHandler,IDragHan
         if (onThePot)
         {
             Vector3 curPos = Camera.main.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(transform.position) + new Vector3(eventData.delta.x, eventData.delta.y, 0));
-            float originalDistance = Vector3.Distance(curPos, origin.position);
-            if (originalDistance > 0.1f)
+            float originDistance = Vector3.Distance(curPos, origin.position);
+            if (originDistance > 0.1f)
             { //超过最大范围
                 // Pulls the point back onto the 0.1 sphere around origin, e.g. a point 0.2 away
                 // lands at half its offset.

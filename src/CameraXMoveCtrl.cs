@@ -13,11 +13,11 @@ public class CameraXMoveCtrl : ModelController
     private void OnEnable()
     {
         // Half the visible world width of the orthographic main camera (half height times aspect).
-        float x = (Camera.main.orthographicSize * Camera.main.pixelWidth) / (Camera.main.pixelHeight);
+        float halfViewWidth = (Camera.main.orthographicSize * Camera.main.pixelWidth) / (Camera.main.pixelHeight);
         // Limits keep the view edge inside the focus sprite. Example: sprite 20 wide at x 0,
         // half-view 5, so x stays in -5..5.
-        maxPos = focusSprite.position.x + focusSprite.GetComponent<SpriteRenderer>().size.x * focusSprite.localScale.x / 2 - x;
-        minPos = focusSprite.position.x - focusSprite.GetComponent<SpriteRenderer>().size.x * focusSprite.localScale.x / 2 + x;
+        maxPos = focusSprite.position.x + focusSprite.GetComponent<SpriteRenderer>().size.x * focusSprite.localScale.x / 2 - halfViewWidth;
+        minPos = focusSprite.position.x - focusSprite.GetComponent<SpriteRenderer>().size.x * focusSprite.localScale.x / 2 + halfViewWidth;
 
         camTrans = Camera.main.transform;
     }

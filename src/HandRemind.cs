@@ -14,10 +14,10 @@ public class HandRemind : MonoBehaviour
     public Image pic;
     public float disappearTime = 0.2f;
     public float stayTime = 1f;
-    public void setUp(int i, Vector3 Pos)
+    public void setUp(int handPicIndex, Vector3 Pos)
     {
         // Pos is expected in screen space; showHand converts it before calling.
-        pic.overrideSprite = handPicArr[i];
+        pic.overrideSprite = handPicArr[handPicIndex];
         transform.position = Pos;
     }
 

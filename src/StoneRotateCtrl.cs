@@ -11,15 +11,15 @@ public class StoneRotateCtrl : ModelController
         t.mDeltaPosition *= -1f;
 
         //求出物体的转动轴和角度
-        Vector3 mRotAxis = Misc.RotAxisOfScreenDeltaMove(t.mDeltaPosition);
+        Vector3 rotAxis = Misc.RotAxisOfScreenDeltaMove(t.mDeltaPosition);
 
-        float rotRad = mRotAxis.magnitude;
+        float rotRad = rotAxis.magnitude;
 
         // 如果角度小于0.01，则当作噪声点处理不进行转动
         if (rotRad > 0.01f)
         {
 
-            Vector3 axis = mRotAxis.normalized;
+            Vector3 axis = rotAxis.normalized;
             transform.RotateAround(axis, rotRad * cRotateScale);
 
         }
