@@ -32,7 +32,7 @@ public class ColorBrushControll : MonoBehaviour, IPointerClickHandler, IDragHand
         originalPos = transform.position;
         originalRot = transform.rotation;
     }
-    public void Reset(int x, string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
         gameObject.SetActive(true);
         finishStep = false;
@@ -104,7 +104,7 @@ public class ColorBrushControll : MonoBehaviour, IPointerClickHandler, IDragHand
             transform.position = newPos;//实时更新位置
 
             // Can exceed 1 on the final drag; the finish branch then sets it to exactly 1.
-            AddColorControll.Instance.SetMaterialMix(curDistance / 0.5f);
+            AddColorControll.Instance.SetMaterialMix(curDistance / finishDistance);
 
             if (curDistance >= finishDistance)
             {

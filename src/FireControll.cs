@@ -72,7 +72,7 @@ public class FireControll : MonoBehaviour
     /// <summary>
     /// Only clears values; microphone, coroutine and effects are set up again in Init.
     /// </summary>
-    public void Reset(int x, string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
         curDB = 0;
 
@@ -96,7 +96,7 @@ public class FireControll : MonoBehaviour
 
         StartCoroutine(FirePot());
 
-        showMometer();
+        showProgressBar();
 
 
 
@@ -226,7 +226,7 @@ public class FireControll : MonoBehaviour
          });
     }
 
-    void showMometer()
+    void showProgressBar()
     {
         // Needs an object named Canvas in the scene.
         sliderObj = Instantiate(sliderObject, GameObject.Find("Canvas").transform);

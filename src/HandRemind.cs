@@ -14,10 +14,10 @@ public class HandRemind : MonoBehaviour
     public Image pic;
     public float disappearTime = 0.2f;
     public float stayTime = 1f;
-    public void setUp(int i, Vector3 Pos)
+    public void setUp(int handPicIndex, Vector3 Pos)
     {
         // Pos is expected in screen space; showHand converts it before calling.
-        pic.overrideSprite = handPicArr[i];
+        pic.overrideSprite = handPicArr[handPicIndex];
         transform.position = Pos;
     }
 
@@ -26,7 +26,7 @@ public class HandRemind : MonoBehaviour
     {
         //设置为显示
         DOTween.CompleteAll();
-        Tween t = DOTween.To(() => { return _canvasGrop.alpha; }, x => { _canvasGrop.alpha = x; }, 1, disappearTime).OnComplete(() =>
+        DOTween.To(() => { return _canvasGrop.alpha; }, x => { _canvasGrop.alpha = x; }, 1, disappearTime).OnComplete(() =>
           {
               if (onComplete != null)
                   onComplete();

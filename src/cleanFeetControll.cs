@@ -41,7 +41,7 @@ public class cleanFeetControll : MonoBehaviour, IPointerClickHandler, IDragHandl
     /// <summary>
     /// Puts the step back to its first state; the parameters are not read here.
     /// </summary>
-    public void Reset(int x, string[] xxx)
+    public void Reset(int stepIndex, string[] param)
     {
         gameObject.SetActive(true);
         finishStep = false;
@@ -143,7 +143,7 @@ public class cleanFeetControll : MonoBehaviour, IPointerClickHandler, IDragHandl
             else
             {
                 // Same divisor as finishDistance; at 0.25 travelled the mix shows 0.5.
-                SetMaterialMix(curDistance / 0.5f);
+                SetMaterialMix(curDistance / finishDistance);
             }
         }
     }
