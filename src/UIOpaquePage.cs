@@ -4,10 +4,10 @@ public class UIOpaquePage : MonoBehaviour
 {
     void OnEnable()
     {
-        qhEvent.GlobalEvent.fire(1001, gameObject, true);
+        qhEvent.GlobalEvent.fire(qhEvent.ID.ui_full_opaque_activate, gameObject, true);
     }
     void OnDisable()
     {
-        qhEvent.GlobalEvent.fire(1001, gameObject, false);
+        qhEvent.GlobalEvent.fire(qhEvent.ID.ui_full_opaque_activate, gameObject, false);
     }
 }

@@ -9,12 +9,12 @@ public class UIOpaquePageResponse : MonoBehaviour
 
 	void Awake()
 	{
-		qhEvent.GlobalEvent.subscribe<bool>(1001, onOpaquePageActivate);
+		qhEvent.GlobalEvent.subscribe<bool>(qhEvent.ID.ui_full_opaque_activate, onOpaquePageActivate);
 	}
 
 	void OnDestroy()
 	{
-		qhEvent.GlobalEvent.unsubscribe<bool>(1001, onOpaquePageActivate);
+		qhEvent.GlobalEvent.unsubscribe<bool>(qhEvent.ID.ui_full_opaque_activate, onOpaquePageActivate);
 	}
 
     private bool onOpaquePageActivate(object sender, bool e)

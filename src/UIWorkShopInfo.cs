@@ -55,7 +55,7 @@ public class UIWorkShopInfo : MonoBehaviour
         }
 
         // Fired whether or not the save succeeds; UIWorkShop opens the confirm page on this event.
-        qhEvent.GlobalEvent.fire(10302, this, userInfo);
+        qhEvent.GlobalEvent.fire(qhEvent.ID.workshop_onInfoSumbited, this, userInfo);
     }
 
     /// <summary>

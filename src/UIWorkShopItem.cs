@@ -208,11 +208,11 @@ public class UIWorkShopItem : MonoBehaviour
 
     private void OnBtnShowDetailClick()
     {
-        qhEvent.GlobalEvent.fire(10300, this, Id);
+        qhEvent.GlobalEvent.fire(qhEvent.ID.workshop_onItemShowDetailClick, this, Id);
     }
 
     private void OnBtnBuyClick()
     {
-        qhEvent.GlobalEvent.fire(10301, this, Id);
+        qhEvent.GlobalEvent.fire(qhEvent.ID.workshop_onItemBuyClick, this, Id);
     }
 }

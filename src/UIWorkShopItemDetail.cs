@@ -197,7 +197,7 @@ public class UIWorkShopItemDetail : MonoBehaviour
 
     void OnBtnBuyClicked()
     {
-        qhEvent.GlobalEvent.fire(10301, this, curItemId);
+        qhEvent.GlobalEvent.fire(qhEvent.ID.workshop_onItemBuyClick, this, curItemId);
     }
 
     void OnBtnCustomServiceClicked()

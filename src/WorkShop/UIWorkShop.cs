@@ -92,9 +92,9 @@ public class UIWorkShop : ModelController
         // Event ids 10300, 10301 and 10302 are fired by UIWorkShopItem (show detail, buy) and
         // UIWorkShopInfo (info submitted); they must match on both sides and are unsubscribed in
         // OnDestroy.
-        qhEvent.GlobalEvent.subscribe<int>(10300, OnItemShowDetailClick);
-        qhEvent.GlobalEvent.subscribe<int>(10301, OnItemBuyClick);
-        qhEvent.GlobalEvent.subscribe<WorkShop.UserInfo>(10302, OnInfoSumbited);
+        qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID.workshop_onItemShowDetailClick, OnItemShowDetailClick);
+        qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID.workshop_onItemBuyClick, OnItemBuyClick);
+        qhEvent.GlobalEvent.subscribe<WorkShop.UserInfo>(qhEvent.ID.workshop_onInfoSumbited, OnInfoSumbited);
         btnRefresh.GetComponent<Button>().onClick.AddListener(OnBtnRefreshClick);
         btnBack.GetComponent<Button>().onClick.AddListener(() =>
         {
@@ -230,9 +230,9 @@ public class UIWorkShop : ModelController
     void OnDestroy()
     {
         base.OnDestroy();
-        qhEvent.GlobalEvent.unsubscribe<int>(10300, OnItemShowDetailClick);
-        qhEvent.GlobalEvent.unsubscribe<int>(10301, OnItemBuyClick);
-        qhEvent.GlobalEvent.unsubscribe<WorkShop.UserInfo>(10302, OnInfoSumbited);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID.workshop_onItemShowDetailClick, OnItemShowDetailClick);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID.workshop_onItemBuyClick, OnItemBuyClick);
+        qhEvent.GlobalEvent.unsubscribe<WorkShop.UserInfo>(qhEvent.ID.workshop_onInfoSumbited, OnInfoSumbited);
     }
 
     public override void injectPay(WB_PAY t)
