@@ -61,13 +61,13 @@ public class UIWorkShopInfo : MonoBehaviour
     /// <summary>
     /// 保存收货人信息
     /// </summary>
-    public void SaveInfo(string oldPassword, string password, string confirmPwd)
+    public void SaveInfo(string buyer, string phone, string address)
     {
         Dictionary<string, string> parameter = new Dictionary<string, string>();
         parameter.Add("uid", UserStore.GetUserId().ToString());
-        parameter.Add("buyer", oldPassword);
-        parameter.Add("phone", password);
-        parameter.Add("address", confirmPwd);
+        parameter.Add("buyer", buyer);
+        parameter.Add("phone", phone);
+        parameter.Add("address", address);
         parameter.Add("token", UserStore.GetToken());
         HttpUtils.Post<Models.BaseModel>(this, "https://api.shop.example/handler/User/UserHandler.ashx?method=UpdateBuyerInfo",
             parameter,

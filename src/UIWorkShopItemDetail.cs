@@ -112,10 +112,10 @@ public class UIWorkShopItemDetail : MonoBehaviour
         // The extra element is the homepage picture.
         ResizeTheContent(itemDetailPics.Count + 1);
         
-        string name = UIWorkShopItem.GetFileNameFromURL(itemHomepagePicURL);
-        if (imgsFromCache.Contains(name))//图片从Cache中获取
+        string fileName = UIWorkShopItem.GetFileNameFromURL(itemHomepagePicURL);
+        if (imgsFromCache.Contains(fileName))//图片从Cache中获取
         {
-            Texture2D texture = UIWorkShopItem.GetSavedImage(qhConsts.Path.WorkshopImageDetailPathName + name + ".png");
+            Texture2D texture = UIWorkShopItem.GetSavedImage(qhConsts.Path.WorkshopImageDetailPathName + fileName + ".png");
             Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             imgHomePage.GetComponent<Image>().sprite = sp;
         }
@@ -134,10 +134,10 @@ public class UIWorkShopItemDetail : MonoBehaviour
             picHolder.SetActive(true);
             GameObject picSprite = picHolder.transform.GetChild(0).gameObject;
 
-            name = UIWorkShopItem.GetFileNameFromURL(URL);
-            if (imgsFromCache.Contains(name))//图片从Cache中获取
+            fileName = UIWorkShopItem.GetFileNameFromURL(URL);
+            if (imgsFromCache.Contains(fileName))//图片从Cache中获取
             {
-                Texture2D texture = UIWorkShopItem.GetSavedImage(qhConsts.Path.WorkshopImageDetailPathName + name + ".png");
+                Texture2D texture = UIWorkShopItem.GetSavedImage(qhConsts.Path.WorkshopImageDetailPathName + fileName + ".png");
                 Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                 picSprite.GetComponent<Image>().sprite = sp;
                 // Yields one frame per cached picture to spread the decoding over frames.

@@ -195,8 +195,8 @@ public class UIWorkShop : ModelController
         // query ends with "&language=...".
         HttpUtils.Get<WorkShop.KeyWordItemList>(this, "https://api.shop.example/handler/OrderSystemHandler.ashx?method=GetAllKeyWord" + mLang, (WorkShop.KeyWordItemList data) =>
         {
-            List<WorkShop.KeyWordModel> Models = data.List;
-            foreach (var item in Models)
+            List<WorkShop.KeyWordModel> keywordModels = data.List;
+            foreach (var item in keywordModels)
             {
                 GameObject tabHead = Instantiate(objTab, tabs.transform);
                 tabHead.SetActive(true);
@@ -207,9 +207,9 @@ public class UIWorkShop : ModelController
 
                 // Each toggle captures its own item and tabText, so the tag id added or removed
                 // always belongs to that toggle.
-                curToggle.onValueChanged.AddListener((bool agree) =>
+                curToggle.onValueChanged.AddListener((bool isOn) =>
                 {
-                    if (agree)
+                    if (isOn)
                     {
                         tabText.color = new Color(211 / 255f, 222 / 255f, 237 / 255f);
                         keywords.Add(item.Id.ToString());
@@ -320,9 +320,9 @@ public class UIWorkShop : ModelController
     {
         // Two items per row, rounding up: 5 items give 2 + 1 = 3 rows.
         elementCount = (elementCount / 2) + (elementCount % 2);
-        RectTransform transform = transContect.gameObject.GetComponent<RectTransform>();
-        float curWidth = transform.sizeDelta.x;
-        transform.sizeDelta = new Vector2(curWidth, elementCount * rowHeight);
+        RectTransform contentRect = transContect.gameObject.GetComponent<RectTransform>();
+        float curWidth = contentRect.sizeDelta.x;
+        contentRect.sizeDelta = new Vector2(curWidth, elementCount * rowHeight);
     }
 
     //显示具体商品的详细页面，并请求数据
