@@ -28,12 +28,12 @@ public class HttpUtils
             wForm.AddField(pair.Key, pair.Value);
         }
 
-        Loading l = null;
+        Loading loading = null;
         if (!isBg)
         {
-            l = Loading.Show();
+            loading = Loading.Show();
         }
-        context.StartCoroutine(SendPost<T>(context, l, url, wForm, successAction, errorAction));
+        context.StartCoroutine(SendPost<T>(context, loading, url, wForm, successAction, errorAction));
     }
 
     /// <summary>
@@ -89,13 +89,13 @@ public class HttpUtils
         param.Add("edition","1");
         param.Add("deviceID", SystemInfo.deviceUniqueIdentifier);
         param.Add("platOS", "3");
-        Loading l = null;
+        Loading loading = null;
         if (!isBg)
         {
-            l = Loading.Show();
+            loading = Loading.Show();
         }
         
-        context.StartCoroutine(SendGet<T>(context, l, url, param, successAction, errorAction));
+        context.StartCoroutine(SendGet<T>(context, loading, url, param, successAction, errorAction));
     }
 
     private static IEnumerator SendPost<T>(

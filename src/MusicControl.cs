@@ -134,21 +134,21 @@ public class MusicControl : MonoBehaviour
 		audioSource.volume = FinalVolume;
 	}
 
-	IEnumerator FadeOut(AudioSource _audioSource, float FadeTime, float FinalVolume)
+	IEnumerator FadeOut(AudioSource audioSource, float FadeTime, float FinalVolume)
 	{
 		// The step is based on the starting volume, so the fade length stays FadeTime whatever the
 		// start level.
-		float adjustedVolume = _audioSource.volume;
-		_audioSource.volume = adjustedVolume;
+		float adjustedVolume = audioSource.volume;
+		audioSource.volume = adjustedVolume;
 
 		do
 		{
-			_audioSource.volume -= adjustedVolume * Time.deltaTime / FadeTime;
+			audioSource.volume -= adjustedVolume * Time.deltaTime / FadeTime;
 			yield return null;
 		}
-		while (_audioSource.volume > FinalVolume);
+		while (audioSource.volume > FinalVolume);
 
-		_audioSource.volume = FinalVolume;
+		audioSource.volume = FinalVolume;
 	}
 
 	IEnumerator PlayDelayed(AudioClip clip, float waitTime)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Observers are keyed by an int event id; PluginMessageCenter derives it from the event-name
 /// string's hash code.
 /// </summary>
-public delegate void OnAppEventDelegate(int name, string[] param);
+public delegate void OnAppEventDelegate(int eventId, string[] param);
 public class NotificationCenter
 {
     private static NotificationCenter mInstance;
@@ -27,58 +27,58 @@ public class NotificationCenter
         return mInstance;
     }
 
-    public void AddObsever(int name, OnAppEventDelegate onNotified)
+    public void AddObsever(int eventId, OnAppEventDelegate onNotified)
     {
-        OnAppEventDelegate onNotified2 = null;
-        this.notificationDelegateDict.TryGetValue(name, out onNotified2);
+        OnAppEventDelegate handlers = null;
+        this.notificationDelegateDict.TryGetValue(eventId, out handlers);
         // Only a delegate identical to the whole stored chain is skipped; adding the same handler
         // to a multi-handler chain still registers it twice.
-        if (onNotified != onNotified2)
+        if (onNotified != handlers)
         {
-            onNotified2 += onNotified;
-            this.notificationDelegateDict[name] = onNotified2;
+            handlers += onNotified;
+            this.notificationDelegateDict[eventId] = handlers;
         }
     }
 
-    public void RemoveObsever(int name, OnAppEventDelegate onNotified)
+    public void RemoveObsever(int eventId, OnAppEventDelegate onNotified)
     {
         OnAppEventDelegate onAppEventDelegate = null;
         // A null handler drops every observer of this event id.
         if (onNotified == null)
         {
-            if (this.notificationDelegateDict.ContainsKey(name))
+            if (this.notificationDelegateDict.ContainsKey(eventId))
             {
-                this.notificationDelegateDict.Remove(name);
+                this.notificationDelegateDict.Remove(eventId);
             }
         }
-        else if (this.notificationDelegateDict.TryGetValue(name, out onAppEventDelegate))
+        else if (this.notificationDelegateDict.TryGetValue(eventId, out onAppEventDelegate))
         {
             onAppEventDelegate -= onNotified;
             // Removing the last handler leaves null, so the key is removed and hasEvent turns
             // false.
             if (onAppEventDelegate == null)
             {
-                this.notificationDelegateDict.Remove(name);
+                this.notificationDelegateDict.Remove(eventId);
             }
             else
             {
-                this.notificationDelegateDict[name] = onAppEventDelegate;
+                this.notificationDelegateDict[eventId] = onAppEventDelegate;
             }
         }
     }
 
-    public void PostNotification(int name, string[] param)
+    public void PostNotification(int eventId, string[] param)
     {
-        OnAppEventDelegate _copy = null;
-        if (this.notificationDelegateDict.TryGetValue(name, out _copy) && _copy != null)
+        OnAppEventDelegate handlers = null;
+        if (this.notificationDelegateDict.TryGetValue(eventId, out handlers) && handlers != null)
         {
             // All handlers run in registration order; an exception in one stops the rest.
-            _copy(name, param);
+            handlers(eventId, param);
         }
     }
 
-    public bool hasEvent(int name)
+    public bool hasEvent(int eventId)
     {
-        return this.notificationDelegateDict.ContainsKey(name);
+        return this.notificationDelegateDict.ContainsKey(eventId);
     }
 }
