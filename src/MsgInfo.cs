@@ -36,7 +36,7 @@ public class MsgInfo : MonoBehaviour,IPointerClickHandler
     {
         // Kills all DOTween tweens, so a move or fade still running elsewhere stops where it is.
         DOTween.KillAll();
-        Tween t=DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 1, disappearTime).OnComplete( () =>
+        DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 1, disappearTime).OnComplete( () =>
         {
            // Clicks are taken only after the fade-in ends, so the page cannot be hidden halfway
            // in.
@@ -57,7 +57,7 @@ public class MsgInfo : MonoBehaviour,IPointerClickHandler
         // Here too all tweens stop, and onFadeOut runs only when no onComplete is passed; the step
         // scripts rely on onFadeOut to go on.
         DOTween.KillAll();
-        Tween t=DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 0, disappearTime).OnComplete( () =>
+        DOTween.To(() => _canvasGrop.alpha, x => _canvasGrop.alpha = x, 0, disappearTime).OnComplete( () =>
         {
             _canvasGrop.blocksRaycasts = false;
                 if (onComplete != null)

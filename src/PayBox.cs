@@ -43,8 +43,7 @@ public class PayBox : ModelController
         if (canvas != null)
         {
             var prefab = Singleton<AssetMgr>.Instance.LoadAsset<GameObject>("Assets/Prefabs/shared/payBox.prefab");
-            GameObject go = Instantiate(prefab, canvas.transform);
-            return go;
+            return Instantiate(prefab, canvas.transform);
         }
 
         return null;

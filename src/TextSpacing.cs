@@ -22,7 +22,6 @@ public class TextSpacing : BaseMeshEffect
         }
         List<UIVertex> vertexlist = new List<UIVertex>();
         vh.GetUIVertexStream(vertexlist);
-        int m_currentVertCount = vh.currentIndexCount;
 
 
 

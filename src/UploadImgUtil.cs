@@ -42,8 +42,7 @@ public class UploadImgUtil
 
     public static void SendImg(MonoBehaviour monoBehaviour, List<string> photos, Action<RePicUrls> successCallback, Action<string> errorCallback = null)
     {
-        UploadImgUtil temp = new UploadImgUtil(monoBehaviour);
-        temp.Send(photos, successCallback, errorCallback);
+        new UploadImgUtil(monoBehaviour).Send(photos, successCallback, errorCallback);
     }
 
     public void Send(List<string> photos, Action<RePicUrls> successCallback, Action<string> errorCallback = null)

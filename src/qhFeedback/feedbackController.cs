@@ -294,8 +294,7 @@ public class feedbackController : ModelController
     public Sprite DisplayPhoto(string pathToFile){
         
         Texture2D screenShot = GetScreenshotImage(pathToFile);
-        Sprite sprite = Sprite.Create(screenShot, new Rect(0.0f, 0.0f, screenShot.width, screenShot.height), new Vector2(0.5f, 0.5f));
-        return sprite;
+        return Sprite.Create(screenShot, new Rect(0.0f, 0.0f, screenShot.width, screenShot.height), new Vector2(0.5f, 0.5f));
     }
 
     private Texture2D GetScreenshotImage(string filePath)

@@ -582,7 +582,6 @@ namespace UnityEngine.UI
         public VertexHelper() { }
         public VertexHelper(Mesh m) { }
         public int currentVertCount { get { return mVerts.Count; } }
-        public int currentIndexCount { get { return mIndices.Count; } }
         public void Clear() { mVerts.Clear(); mIndices.Clear(); }
         public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = mVerts[i]; }
         public void SetUIVertex(UIVertex vertex, int i) { mVerts[i] = vertex; }
