@@ -109,16 +109,16 @@ public class PayBox : ModelController
         {
             // Pay type codes: 1 PayPal, 2 AliPay, 3 WeChat, the same codes sent as payType and
             // passed to OpenPay.
-            btnPayPal.onClick.AddListener(() => { CustomizedOrder(1, customizedOrder); });
-            btnAliPay.onClick.AddListener(() => { CustomizedOrder(2, customizedOrder); });
-            btnWeChat.onClick.AddListener(() => { CustomizedOrder(3, customizedOrder); });
+            btnPayPal.onClick.AddListener(() => { CreateCustomizedOrder(1, customizedOrder); });
+            btnAliPay.onClick.AddListener(() => { CreateCustomizedOrder(2, customizedOrder); });
+            btnWeChat.onClick.AddListener(() => { CreateCustomizedOrder(3, customizedOrder); });
         }
 
         if (shoppingOrder != null)
         {
-            btnPayPal.onClick.AddListener(() => { ShoppingOrder(1, shoppingOrder); });
-            btnAliPay.onClick.AddListener(() => { ShoppingOrder(2, shoppingOrder); });
-            btnWeChat.onClick.AddListener(() => { ShoppingOrder(3, shoppingOrder); });
+            btnPayPal.onClick.AddListener(() => { CreateShoppingOrder(1, shoppingOrder); });
+            btnAliPay.onClick.AddListener(() => { CreateShoppingOrder(2, shoppingOrder); });
+            btnWeChat.onClick.AddListener(() => { CreateShoppingOrder(3, shoppingOrder); });
         }
         
         btnBg.onClick.AddListener(Close);
@@ -141,7 +141,7 @@ public class PayBox : ModelController
         DOTween.To(() => canvasGrop.alpha, x => canvasGrop.alpha = x, 0, 0.5f).OnComplete(() => { GameObject.Destroy(gameObject); });
     }
 
-    private void CustomizedOrder(int payType, CustomizedOrder order)
+    private void CreateCustomizedOrder(int payType, CustomizedOrder order)
     {
         var userid = UserStore.GetUserId().ToString();
         var token = UserStore.GetToken();
@@ -182,7 +182,7 @@ public class PayBox : ModelController
             });
     }
 
-    private void ShoppingOrder(int payType, ShoppingOrder order)
+    private void CreateShoppingOrder(int payType, ShoppingOrder order)
     {
         var param = GetLang();
         param.Add("uid", UserStore.GetUserId().ToString());
