@@ -44,22 +44,22 @@ public class TextSpacing : BaseMeshEffect
         }
         for (int i = 0; i < line_list.Length; i++)
         {
-            for (int m_Count = line_list[i].StartVertexIndex+6; m_Count <= line_list[i].EndVertexIndex; m_Count++)
+            for (int vertexIndex = line_list[i].StartVertexIndex+6; vertexIndex <= line_list[i].EndVertexIndex; vertexIndex++)
             {
-                if (m_Count < 0 || m_Count >= vertexlist.Count)
+                if (vertexIndex < 0 || vertexIndex >= vertexlist.Count)
                     continue;
 
-                UIVertex uiVertex = vertexlist[m_Count];
-                uiVertex.position += new Vector3(_textSpacing * ((m_Count - line_list[i].StartVertexIndex) / 6), 0, 0);
-                vertexlist[m_Count] = uiVertex;
+                UIVertex uiVertex = vertexlist[vertexIndex];
+                uiVertex.position += new Vector3(_textSpacing * ((vertexIndex - line_list[i].StartVertexIndex) / 6), 0, 0);
+                vertexlist[vertexIndex] = uiVertex;
 
-                if (m_Count % 6 <= 2)
+                if (vertexIndex % 6 <= 2)
                 {
-                    vh.SetUIVertex(uiVertex, m_Count / 6 * 4 + m_Count % 6);
+                    vh.SetUIVertex(uiVertex, vertexIndex / 6 * 4 + vertexIndex % 6);
                 }
-                if (m_Count % 6 == 4)
+                if (vertexIndex % 6 == 4)
                 {
-                    vh.SetUIVertex(uiVertex, m_Count / 6 * 4 + m_Count % 6 - 1);
+                    vh.SetUIVertex(uiVertex, vertexIndex / 6 * 4 + vertexIndex % 6 - 1);
                 }
             }
         }

@@ -44,10 +44,10 @@ public class UIWorkShopItemDetail : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        string[] fileName = Directory.GetFiles(qhConsts.Path.WorkshopImageDetailPathName);
-        foreach (string i in fileName)
+        string[] files = Directory.GetFiles(qhConsts.Path.WorkshopImageDetailPathName);
+        foreach (string file in files)
         {
-            string shortName = Path.GetFileNameWithoutExtension(i);
+            string shortName = Path.GetFileNameWithoutExtension(file);
             if (!imgsFromCache.Contains(shortName))
             {
                 imgsFromCache.Add(shortName);
@@ -80,9 +80,9 @@ public class UIWorkShopItemDetail : MonoBehaviour
     /// </summary>
     public void ClearPics()
     {
-        foreach (GameObject i in mListPicsObj)
+        foreach (GameObject picHolder in mListPicsObj)
         {
-            Destroy(i);
+            Destroy(picHolder);
         }
         mListPicsObj.Clear();
         imgHomePage.GetComponent<Image>().sprite = spOrignalBg;
