@@ -138,12 +138,12 @@ public class MusicControl : MonoBehaviour
 	{
 		// The step is based on the starting volume, so the fade length stays FadeTime whatever the
 		// start level.
-		float adjustedVolume = audioSource.volume;
-		audioSource.volume = adjustedVolume;
+		float startVolume = audioSource.volume;
+		audioSource.volume = startVolume;
 
 		do
 		{
-			audioSource.volume -= adjustedVolume * Time.deltaTime / FadeTime;
+			audioSource.volume -= startVolume * Time.deltaTime / FadeTime;
 			yield return null;
 		}
 		while (audioSource.volume > FinalVolume);
