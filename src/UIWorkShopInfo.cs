@@ -55,19 +55,19 @@ public class UIWorkShopInfo : MonoBehaviour
         }
 
         // Fired whether or not the save succeeds; UIWorkShop opens the confirm page on this event.
-        qhEvent.GlobalEvent.fire(10302, this, userInfo);
+        qhEvent.GlobalEvent.fire(qhEvent.ID.workshop_onInfoSumbited, this, userInfo);
     }
 
     /// <summary>
     /// 保存收货人信息
     /// </summary>
-    public void SaveInfo(string oldPassword, string password, string confirmPwd)
+    public void SaveInfo(string buyer, string phone, string address)
     {
         Dictionary<string, string> parameter = new Dictionary<string, string>();
         parameter.Add("uid", UserStore.GetUserId().ToString());
-        parameter.Add("buyer", oldPassword);
-        parameter.Add("phone", password);
-        parameter.Add("address", confirmPwd);
+        parameter.Add("buyer", buyer);
+        parameter.Add("phone", phone);
+        parameter.Add("address", address);
         parameter.Add("token", UserStore.GetToken());
         HttpUtils.Post<Models.BaseModel>(this, "https://api.shop.example/handler/User/UserHandler.ashx?method=UpdateBuyerInfo",
             parameter,

@@ -92,9 +92,9 @@ public class UIWorkShop : ModelController
         // Event ids 10300, 10301 and 10302 are fired by UIWorkShopItem (show detail, buy) and
         // UIWorkShopInfo (info submitted); they must match on both sides and are unsubscribed in
         // OnDestroy.
-        qhEvent.GlobalEvent.subscribe<int>(10300, OnItemShowDetailClick);
-        qhEvent.GlobalEvent.subscribe<int>(10301, OnItemBuyClick);
-        qhEvent.GlobalEvent.subscribe<WorkShop.UserInfo>(10302, OnInfoSumbited);
+        qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID.workshop_onItemShowDetailClick, OnItemShowDetailClick);
+        qhEvent.GlobalEvent.subscribe<int>(qhEvent.ID.workshop_onItemBuyClick, OnItemBuyClick);
+        qhEvent.GlobalEvent.subscribe<WorkShop.UserInfo>(qhEvent.ID.workshop_onInfoSumbited, OnInfoSumbited);
         btnRefresh.GetComponent<Button>().onClick.AddListener(OnBtnRefreshClick);
         btnBack.GetComponent<Button>().onClick.AddListener(() =>
         {
@@ -195,8 +195,8 @@ public class UIWorkShop : ModelController
         // query ends with "&language=...".
         HttpUtils.Get<WorkShop.KeyWordItemList>(this, "https://api.shop.example/handler/OrderSystemHandler.ashx?method=GetAllKeyWord" + mLang, (WorkShop.KeyWordItemList data) =>
         {
-            List<WorkShop.KeyWordModel> Models = data.List;
-            foreach (var item in Models)
+            List<WorkShop.KeyWordModel> keywordModels = data.List;
+            foreach (var item in keywordModels)
             {
                 GameObject tabHead = Instantiate(objTab, tabs.transform);
                 tabHead.SetActive(true);
@@ -207,9 +207,9 @@ public class UIWorkShop : ModelController
 
                 // Each toggle captures its own item and tabText, so the tag id added or removed
                 // always belongs to that toggle.
-                curToggle.onValueChanged.AddListener((bool agree) =>
+                curToggle.onValueChanged.AddListener((bool isOn) =>
                 {
-                    if (agree)
+                    if (isOn)
                     {
                         tabText.color = new Color(211 / 255f, 222 / 255f, 237 / 255f);
                         keywords.Add(item.Id.ToString());
@@ -230,9 +230,9 @@ public class UIWorkShop : ModelController
     void OnDestroy()
     {
         base.OnDestroy();
-        qhEvent.GlobalEvent.unsubscribe<int>(10300, OnItemShowDetailClick);
-        qhEvent.GlobalEvent.unsubscribe<int>(10301, OnItemBuyClick);
-        qhEvent.GlobalEvent.unsubscribe<WorkShop.UserInfo>(10302, OnInfoSumbited);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID.workshop_onItemShowDetailClick, OnItemShowDetailClick);
+        qhEvent.GlobalEvent.unsubscribe<int>(qhEvent.ID.workshop_onItemBuyClick, OnItemBuyClick);
+        qhEvent.GlobalEvent.unsubscribe<WorkShop.UserInfo>(qhEvent.ID.workshop_onInfoSumbited, OnInfoSumbited);
     }
 
     public override void injectPay(WB_PAY t)
@@ -320,9 +320,9 @@ public class UIWorkShop : ModelController
     {
         // Two items per row, rounding up: 5 items give 2 + 1 = 3 rows.
         elementCount = (elementCount / 2) + (elementCount % 2);
-        RectTransform transform = transContect.gameObject.GetComponent<RectTransform>();
-        float curWidth = transform.sizeDelta.x;
-        transform.sizeDelta = new Vector2(curWidth, elementCount * rowHeight);
+        RectTransform contentRect = transContect.gameObject.GetComponent<RectTransform>();
+        float curWidth = contentRect.sizeDelta.x;
+        contentRect.sizeDelta = new Vector2(curWidth, elementCount * rowHeight);
     }
 
     //显示具体商品的详细页面，并请求数据
