@@ -510,7 +510,7 @@ public class ColorMakePanelControl : MonoBehaviour
     // 打开相册
     public void OpenAlbum()
     {
-        PluginInterface.SendMessageToPlugin("unity.get_photo_album", string.Empty, string.Empty);
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_GET_PHOTO_ALBUM, string.Empty, string.Empty);
     }
 
     private bool RefreshNarrowColor(object sender, Color color)

@@ -248,11 +248,11 @@ public class DisplayUIManager : MonoBehaviour
         {
             if (LangSetting.Current == LanguageID.ChineseSimplified)
             {
-                PluginInterface.SendMessageToPlugin("unity.share", "http://api.share-page.example/cn_free?bgpic=" + picUrls.l, string.Empty);
+                PluginInterface.SendMessageToPlugin(unity_event.UNITY_SHARE, "http://api.share-page.example/cn_free?bgpic=" + picUrls.l, string.Empty);
             }
             else
             {
-                PluginInterface.SendMessageToPlugin("unity.share", "http://api.share-page.example/cn_free/en.html?bgpic=" + picUrls.l, string.Empty);
+                PluginInterface.SendMessageToPlugin(unity_event.UNITY_SHARE, "http://api.share-page.example/cn_free/en.html?bgpic=" + picUrls.l, string.Empty);
             }
         }, delegate (string error)
         {

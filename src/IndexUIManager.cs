@@ -328,11 +328,11 @@ public class IndexUIManager : MonoBehaviour {
 			// alternate page.
 			if (LangSetting.Current == LanguageID.ChineseSimplified)
 			{
-				PluginInterface.SendMessageToPlugin("unity.share", "http://share.example/cn_free", string.Empty);
+				PluginInterface.SendMessageToPlugin(unity_event.UNITY_SHARE, "http://share.example/cn_free", string.Empty);
 			}
 			else
 			{
-				PluginInterface.SendMessageToPlugin("unity.share", "http://share.example/cn_free/en.html", string.Empty);
+				PluginInterface.SendMessageToPlugin(unity_event.UNITY_SHARE, "http://share.example/cn_free/en.html", string.Empty);
 			}
 		}
 		);
@@ -373,7 +373,7 @@ public class IndexUIManager : MonoBehaviour {
 		
 		t.Find("btnRating").GetComponent<Button>().onClick.AddListener(() =>
 		{
-			PluginInterface.SendMessageToPlugin("unity.rating", string.Empty, string.Empty);
+			PluginInterface.SendMessageToPlugin(unity_event.UNITY_RATING, string.Empty, string.Empty);
 		}
 		);
 

@@ -7,7 +7,7 @@ public class ShielUtil
 
     public static bool filter(string content, out string result_str, int filter_deep = 1, bool check_only = false, bool bTrim = false , string replace_str="*")
     {
-        TextAsset ta = AssetEditorHelper.LoadAsset<TextAsset>("Assets/Config/csv", "shield.txt");
+        TextAsset ta = AssetEditorHelper.LoadAsset<TextAsset>(qhConsts.Path.Config, "shield.txt");
         //去除空行
         var dataArr = ta.text.Split(new string[1] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries);
         if (dataArr.Length <= 1)

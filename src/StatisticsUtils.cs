@@ -117,7 +117,7 @@ public class StatisticsUtils
         HttpUtils.PostBg<string>(context, "https://log.app.example/handler/Log/EventHandler.ashx?method=ClickAck", dict, null, null);
 
         // 通知插件
-        PluginInterface.SendMessageToPlugin("unity.statistics", action, string.Empty);
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_STATISTICS, action, string.Empty);
     }
 
     // 发送UM
@@ -127,7 +127,7 @@ public class StatisticsUtils
             {"userid", userId}
         };
         var paramJson = JsonMapper.ToJson(dict);
-        PluginInterface.SendMessageToPlugin("unity.statistics", "__register", paramJson);
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_STATISTICS, "__register", paramJson);
     }
     public static void UMLoginEvent(string userId)
     {
@@ -135,7 +135,7 @@ public class StatisticsUtils
             {"userid", userId}
         };
         var paramJson = JsonMapper.ToJson(dict);
-        PluginInterface.SendMessageToPlugin("unity.statistics", "__login", paramJson);
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_STATISTICS, "__login", paramJson);
     }
     public static void UMSubmitPayEvent(string userId, string orderid, string item, string amount)
     {
@@ -146,7 +146,7 @@ public class StatisticsUtils
             {"amount", amount},
         };
         var paramJson = JsonMapper.ToJson(dict);
-        PluginInterface.SendMessageToPlugin("unity.statistics", "__submit_payment", paramJson);
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_STATISTICS, "__submit_payment", paramJson);
     }
     public static void UMFinishPayEvent(string userId, string orderid, string item, string amount)
     {
@@ -157,23 +157,23 @@ public class StatisticsUtils
             {"amount", amount},
         };
         var paramJson = JsonMapper.ToJson(dict);
-        PluginInterface.SendMessageToPlugin("unity.statistics", "__finish_payment", paramJson);
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_STATISTICS, "__finish_payment", paramJson);
     }
     public static void UMEnterCustomized()
     {
-        PluginInterface.SendMessageToPlugin("unity.statistics",
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_STATISTICS,
                                             "__cust_event_1",
                                             string.Empty);
     }
     public static void UMEnterShop()
     {
-        PluginInterface.SendMessageToPlugin("unity.statistics",
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_STATISTICS,
                                             "__cust_event_2",
                                             string.Empty);
     }
     public static void UMEnterShopDetail()
     {
-        PluginInterface.SendMessageToPlugin("unity.statistics",
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_STATISTICS,
                                             "__cust_event_3",
                                             string.Empty);
     }

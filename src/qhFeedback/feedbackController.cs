@@ -367,7 +367,7 @@ public class feedbackController : ModelController
         // Only the remaining free slots are requested from the album plugin, e.g. 3 minus 1
         // attached gives 2.
         int count = photoMax - photos.Count;
-        PluginInterface.SendMessageToPlugin("unity.get_photo_album", count.ToString(), string.Empty);
+        PluginInterface.SendMessageToPlugin(unity_event.UNITY_GET_PHOTO_ALBUM, count.ToString(), string.Empty);
     }
     private void AddPhotos(string photoPath)
     {
