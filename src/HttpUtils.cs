@@ -113,7 +113,7 @@ public class HttpUtils
 
         if (loading != null)
         {
-            loading.Dissmiss();
+            loading.Dismiss();
         }
     }
 
@@ -138,7 +138,7 @@ public class HttpUtils
 
         if (loading != null)
         {
-            loading.Dissmiss();
+            loading.Dismiss();
         }
     }
 

@@ -66,7 +66,7 @@ public class IndexMain : MonoBehaviour
             else
             {
                 string title = modelNameToDate(modelNames[i]);
-                string name = BuildWordsUtil.getName(colorArray[i], modelArray[i]);
+                string displayName = BuildWordsUtil.getName(colorArray[i], modelArray[i]);
                 string detail = BuildWordsUtil.getDetail(title, colorArray[i], modelArray[i]);
                 DisplayModelInfo.OrderNode ordernode = new DisplayModelInfo.OrderNode();
                 ordernode.id1 = starArray[i];

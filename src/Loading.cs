@@ -23,7 +23,7 @@ public class Loading : MonoBehaviour
         return gameObject != null && gameObject.activeSelf;
     }
 
-    public void Dissmiss()
+    public void Dismiss()
     {
         Destroy(gameObject);
     }

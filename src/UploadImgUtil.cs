@@ -161,7 +161,7 @@ public class UploadImgUtil
             {
                 successCallback(res);
             }
-            DissmissLoading();
+            DismissLoading();
         }
     }
 
@@ -172,17 +172,17 @@ public class UploadImgUtil
             errorCallback(error);
         }
 
-        DissmissLoading();
+        DismissLoading();
     }
 
-    void DissmissLoading()
+    void DismissLoading()
     {
         photoNum--;
         if (photoNum < 0)
             photoNum = 0;
         if (loading != null && photoNum == 0)
         {
-            loading.Dissmiss();
+            loading.Dismiss();
             loading = null;
         }
     }

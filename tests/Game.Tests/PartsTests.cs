@@ -300,7 +300,7 @@ public class PartsTests : GameTest
         Player.Frame();
         Assert.True(loading.IsShow());
         Assert.Equal(360f - 500f / 30, loading.starImg.rectTransform.eulerAngles.z, 2);
-        loading.Dissmiss();
+        loading.Dismiss();
         Player.Frame();
         Assert.True(loading == null);
         var box = msgBox.Show("title", "sure?", msgBox.ButtonArg.Yes(() => yes = true), msgBox.ButtonArg.No());
