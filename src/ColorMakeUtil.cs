@@ -312,8 +312,7 @@ public class ColorMakeUtil : MonoBehaviour
         int floorIdx = GetValidFloorIdx(meshMaker.whichFloor(pos));
         if (!meshMaker.isValidFloor(floorIdx))
         {
-            // Roughly one entry in four may be on an empty line that only opens a comment; lines
-            // not starting with their number are not usable.
+            // A point off the pot's valid floors places no stripe.
             return;
         }
 

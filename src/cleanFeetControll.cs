@@ -142,7 +142,7 @@ public class cleanFeetControll : MonoBehaviour, IPointerClickHandler, IDragHandl
             }
             else
             {
-                // Same divisor as finishDistance; at 0.25 travelled the mix shows 0.5.
+                // At 0.25 travelled the mix shows 0.5.
                 SetMaterialMix(curDistance / finishDistance);
             }
         }
