@@ -522,16 +522,16 @@ namespace UnityEngine
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
             smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime, x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target, originalTo = target, maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (originalTo - current > 0f == output > originalTo) { output = originalTo; currentVelocity = (output - originalTo) / deltaTime; }
-            return output;
+            float stiffness = 2f / smoothTime, step = stiffness * deltaTime;
+            float decay = 1f / (1f + step + 0.48f * step * step + 0.235f * step * step * step);
+            float offset = current - target, goal = target, maxOffset = maxSpeed * smoothTime;
+            offset = Clamp(offset, -maxOffset, maxOffset);
+            target = current - offset;
+            float pull = (currentVelocity + stiffness * offset) * deltaTime;
+            currentVelocity = (currentVelocity - stiffness * pull) * decay;
+            float result = target + (offset + pull) * decay;
+            if (goal - current > 0f == result > goal) { result = goal; currentVelocity = (result - goal) / deltaTime; }
+            return result;
         }
         public static bool IsPowerOfTwo(int v) { return v > 0 && (v & (v - 1)) == 0; }
         public static float PerlinNoise(float x, float y) { return 0.5f; }
