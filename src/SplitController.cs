@@ -120,12 +120,12 @@ public class SplitController : MonoBehaviour
         }
     }
 
-    void Reset(GameObject layout, Vector3 vector3)
+    void Reset(GameObject layout, Vector3 targetScale)
     {
         if (layout != null)
         {
             Transform trans = layout.transform;
-            trans.localScale = Vector3.Slerp(trans.localScale, vector3, curAnimTime / cSplitTime);
+            trans.localScale = Vector3.Slerp(trans.localScale, targetScale, curAnimTime / cSplitTime);
         }
     }
 
